@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class Cloud : MonoBehaviour
+{
+	/// <summary>
+	/// Hides the mesh; the cloud is drawn as a particle instead.
+	/// </summary>
+	public void UpdateMaterial(Camera look)
+	{
+		this.lookCam = look;
+		MeshRenderer component = GetComponent<MeshRenderer>();
+		component.enabled = false;
+	}
+
+	private void Update()
+	{
+	}
+
+	public ParticleSystem.Particle particle;
+
+	private Camera lookCam;
+
+	private int upMod;
+}

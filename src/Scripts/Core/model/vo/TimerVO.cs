@@ -1,0 +1,12 @@
+namespace Scripts.Core.model.vo
+{
+	/// <summary>
+	/// Empty object with no fields.
+	/// </summary>
+	public class TimerVO
+	{
+		public TimerVO ()
+		{
+		}
+	}
+}
