@@ -1,0 +1,25 @@
+using System.IO;
+using System.Xml.Linq;
+using UnityEngine;
+using Xunit;
+
+// The engine and the facade are singletons: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts every test on a fresh engine and a fresh facade, as a new run of the game would.
+/// </summary>
+public static class TestGame
+{
+	public static void Reset()
+	{
+		Host.Reset();
+		PureMVC.Patterns.Facade.Reset();
+	}
+
+	/// <summary>The sitemap the game ships.</summary>
+	public static XDocument Sitemap()
+	{
+		return XDocument.Load(Path.Combine(Application.streamingAssetsPath, "sitemap.xml"));
+	}
+}
