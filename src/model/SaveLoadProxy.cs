@@ -81,7 +81,7 @@ namespace model
 			Debug.Log ("Load Game");
 			// The remote path only starts CapeLegoID's load. LoadGameExternalDone later reads
 			// latestLoadedData and applies a save.
-			if (CapeLegoID.Instance.legoIDReady() && 
+			if ((bool)CapeLegoID.Instance && CapeLegoID.Instance.legoIDReady() && 
 			    !forceLocal && 
 			    Application.internetReachability != NetworkReachability.NotReachable && 
 			    CapeLegoID.Instance.Authenticated  ) {
@@ -207,6 +207,7 @@ namespace model
 
 				((EconomyProxy)Facade.RetrieveProxy("EconomyProxy")).SetBricks(int.Parse(((XElement)gamesettings.Element("economy")).AttributeValueOrDefault("bricks")));
 				((WorldProxy)Facade.RetrieveProxy("WorldProxy")).SetState (WorldStateParser.GetWorldState((XElement)gamesettings.Element("world")));
+				((AchivementProxy)Facade.RetrieveProxy("AchivementProxy")).ResetState ();
 				((AchivementProxy)Facade.RetrieveProxy("AchivementProxy")).SetState (gamesettings.Element("achivements"));
 
 				// State is restored first, then the scene changes to the saved current island.

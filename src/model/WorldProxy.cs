@@ -104,12 +104,12 @@ namespace model
 		public void SetState(WorldState state)
 		{
 			// Islands must already be loaded by SetWorldData. A state holding an island id that is
-			// not in allIslands throws.
-			SetCurrentIsland(state.currentIsland);
+			// not in allIslands throws. The island is entered once its state is restored.
 			foreach (IslandState island in state.islandStates) {
 				allIslands[island.id].SetState(island, Facade.RetrieveProxy<LegoModelProxy>().GetAllLegoModelGameData());
 				allIslands[island.id].CheckObstacleStatus(Facade.RetrieveProxy<PlayerProxy>().GetUnlockedModelIds());
 			}
+			SetCurrentIsland(state.currentIsland);
 			CheckDynamicMissions();
 		}
 		#endregion
@@ -243,22 +243,22 @@ namespace model
 					}
 				}
 
-				// one extra share per goal type
-				numberOfValues = numberOfValues + missionGoalCount.Values.Count;
 				// we need some extra space, since even the most represented type shouldn't get 0 chance
 				maxValue = maxValue + 1;
+				// the sum of the weights below
+				numberOfValues = missionGoalCount.Values.Count * maxValue - numberOfValues;
 				
 				// determine the type, is there a specific need for certain type of missions? 
 				var rand = UnityEngine.Random.Range(0, numberOfValues);
 				
 				// Each type's weight is maxValue minus its open count, so rarer types are
 				// favoured. Example: counts MICROBUILDS 2, CLEAR 0, REPAIR 1 give maxValue 3,
-				// weights 1, 3, 2, rand in 0..5. Then 0–1 picks MICROBUILDS, 2–4 CLEAR, 5 REPAIR.
+				// weights 1, 3, 2, rand in 0..5. Then 0 picks MICROBUILDS, 1–3 CLEAR, 4–5 REPAIR.
 				int count = 0;
 				foreach (KeyValuePair<GoalEnum.GOALTYPE, int> kvp in missionGoalCount)
 				{
 					count = count + (maxValue - kvp.Value);
-					if (count >= rand)
+					if (count > rand)
 					{
 						missionType = kvp.Key;
 						break;
