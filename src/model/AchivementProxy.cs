@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PureMVC.Patterns;
 using model.vo;
 using System.Xml.Linq;
-using WelbeTec.Collections;
 using model.vo.legomodel;
 
 namespace model

@@ -5,8 +5,6 @@ using System.Linq;
 using UnityEngine;
 using System.Xml.Linq;
 using model.vo.legomodel;
-using ExtensionMethods;
-using Drawers;
 using PureMVC.Interfaces;
 using System.IO;
 using utils;

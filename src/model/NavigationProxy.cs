@@ -8,7 +8,6 @@ using model.vo.legomodel;
 using PureMVC.Patterns;
 using UnityEngine;
 using view.components.sound;
-using app;
 using view.components.gui;
 using helpers;
 

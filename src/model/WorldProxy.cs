@@ -8,7 +8,6 @@ using helpers;
 using model.vo.legomodel;
 using model.vo.state;
 using model.vo.island;
-using model.vo.economy;
 
 using UnityEngine;
 	

@@ -3,7 +3,6 @@ using UnityEngine;
 
 using PureMVC.Interfaces;
 using model;
-using view.events;
 using model.vo;
 using view.components.build;
 using view.components;

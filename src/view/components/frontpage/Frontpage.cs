@@ -1,6 +1,5 @@
 using UnityEngine;
 using model.vo;
-using AchivementEnum;
 using view;
 
 namespace view.components.frontpage {

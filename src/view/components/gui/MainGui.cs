@@ -1,6 +1,4 @@
-using model.locale;using UnityEngine;
-using setting;
-using IXVIRO.Settings;
+using UnityEngine;
 
 namespace view.components.gui
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using model.locale;
 using model.vo.island;
 using UnityEngine;
 using view.components.island;

@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using view.vo.gui.minifig;
-using Holoville.HOTween;
 using System.Collections;
-using strange.extensions.signal.impl;
-using view.vo;
-using view.signal;
 using System.Linq;
 
 namespace view.components.island

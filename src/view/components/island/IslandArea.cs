@@ -1,6 +1,4 @@
 using UnityEngine;
-using system.signals;
-using view.chip;
 
 namespace view.components.island
 {

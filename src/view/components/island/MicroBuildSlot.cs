@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using system.signals;
 using System.Collections;
-using view.chip;
 
 namespace view.components.island
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using system.signals;
 
 namespace view.components.island
 {
