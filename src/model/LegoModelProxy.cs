@@ -187,13 +187,12 @@ namespace model
 					return;
 
 				//check if it was a brick bundle
-				if(brickpackageIds != null && brickpackageIds.Contains( bundle.name ))
+				string id = modelLoadId[loadId];
+				if(brickpackageIds != null && brickpackageIds.Contains( id ))
 				{
-					string id = bundle.name;
 					modelRessources.UnpackageBrickAssetBundle(id, content as AssetBundle);
 					onLoadComplete(id);
 				}else{
-					string id = modelLoadId[loadId];
 					modelRessources.UnpackageAssetbundle(id,content as AssetBundle);
 				}
 			}
