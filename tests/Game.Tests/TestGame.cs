@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,8 @@ public static class TestGame
 	{
 		Host.Reset();
 		PureMVC.Patterns.Facade.Reset();
+		// The model store is a plain singleton, made anew by a new run.
+		typeof(utils.ModelResources).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	/// <summary>The sitemap the game ships.</summary>
