@@ -12,9 +12,12 @@ using Xunit;
 /// </summary>
 public static class TestGame
 {
-	public static void Reset()
+	/// <summary>
+	/// Given the persistent folder of an earlier run, what that run saved there stays.
+	/// </summary>
+	public static void Reset(string persistentDataPath = null)
 	{
-		Host.Reset();
+		Host.Reset(null, persistentDataPath);
 		PureMVC.Patterns.Facade.Reset();
 		// The model store is a plain singleton, made anew by a new run.
 		typeof(utils.ModelResources).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

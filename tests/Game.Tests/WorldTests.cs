@@ -1,0 +1,240 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using model;
+using model.vo;
+using model.vo.island;
+using model.vo.legomodel;
+using PureMVC.Interfaces;
+using PureMVC.Patterns;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The island rules: the world of the shipped sitemap in WorldProxy and its IslandData, with the
+/// player, economy, achievement, unlock code and save proxies, as the game registers them.
+/// </summary>
+public class WorldTests
+{
+	/// <summary>Hears what the rules tell the rest of the game.</summary>
+	class Listener : Mediator
+	{
+		public List<INotification> heard = new List<INotification>();
+		public Listener() : base("WorldTestsListener", null) { }
+		public override IList<string> ListNotificationInterests() { return new List<string> { "achivement", "changeScene", "start_new_game" }; }
+		public override void HandleNotification(INotification note) { heard.Add(note); }
+		public IEnumerable<T> Bodies<T>(string name) { return heard.Where(n => n.Name == name).Select(n => (T)n.Body); }
+	}
+
+	Listener listener;
+	LegoModelProxy models;
+	WorldProxy world;
+	PlayerProxy player;
+	EconomyProxy economy;
+	AchivementProxy achivements;
+	UnlockCodeProxy codes;
+
+	/// <summary>
+	/// A new run (on the same machine, when restart): the proxies registered and fed the sitemap's
+	/// sections as the sitemap load hands them out, then the player enters HomeIsland.
+	/// </summary>
+	void Start(bool restart = false, bool enter = true)
+	{
+		TestGame.Reset(restart ? Application.persistentDataPath : null);
+		IFacade facade = Facade.Instance;
+		facade.RegisterProxy(models = new LegoModelProxy());
+		facade.RegisterProxy(world = new WorldProxy());
+		facade.RegisterProxy(player = new PlayerProxy());
+		facade.RegisterProxy(economy = new EconomyProxy());
+		facade.RegisterProxy(achivements = new AchivementProxy());
+		facade.RegisterProxy(codes = new UnlockCodeProxy());
+		facade.RegisterMediator(new view.MainGuiMediator(new GameObject("MainGui")));
+		facade.RegisterMediator(listener = new Listener());
+		XDocument sitemap = TestGame.Sitemap();
+		models.SetModelSettings(sitemap.Descendants("models").First());
+		models.SetMicrobuildMission(sitemap.Descendants("microbuild-mission").First());
+		economy.SetBricks(0);
+		world.SetWorldData(sitemap.Descendants("world").First());
+		codes.SetCodeData(sitemap.Descendants("unlockcodes").First());
+		if (enter)
+			world.SetCurrentIsland("HomeIsland");
+	}
+
+	IslandData Home { get { return world.getIsland("HomeIsland"); } }
+	MissionData Mission(string id) { return Home.GetAllMissions().First(m => m.id == id); }
+	ModelGameData Model(string id) { return models.GetLegoModelGameData(id); }
+	void Build(string slotId, string modelId) { Home.SetModelBuild(slotId, Model(modelId), false); }
+	void Micro(string modelId, string nearSlotId, float dx = 0) { Home.AddMicroBuild(Model(modelId), Home.GetBuildSlotData(nearSlotId).position + new Vector3(dx, 0, 0)); }
+
+	#region Jobs
+	[Fact]
+	public void MissionWhoseGoalsAreMetCompletesAndHandsOutItsRewards()
+	{
+		Start();
+		Assert.Equal(50, economy.currentBricks);
+
+		Build("s1", "House");
+
+		Assert.True(Mission("house").isCompleted);
+		Assert.True(player.HasModel("Windmill"));
+		Assert.False(Mission("house").rewards[0].hasBeenAwarded);
+		Assert.Equal(80, economy.currentBricks);
+		Assert.True(world.GetIslandUnlockState()["DesertIsland"]);
+		Assert.False(Home.GetBuildSlotData("s5").isLocked);
+		Assert.False(world.getIsland("DesertIsland").GetBuildSlotData("t1").isLocked);
+		Assert.Equal("Lighthouse", Home.GetBuildSlotData("s5").modelGameData.id);
+		Assert.Equal(2, Home.GetBuildSlotData("s5").brokenModules);
+		Assert.True(Mission("repair").isActive);
+		// the built model itself, shown as a reward
+		Assert.Equal("House", world.GetUnawardedMission("Unawarded_0").rewards[0].modelId[0]);
+	}
+
+	
+	
+	[Fact]
+	public void DynamicMissionsOfEveryKindAppearOnABuiltIslandAndCanBeMet()
+	{
+		Start();
+		foreach (string id in new[] { "Flowerbed", "MailBox", "TrashCan", "31021_Bunny" })
+			player.AwardModel(id);
+		Build("s1", "House");
+		Build("s2", "Windmill");
+		Home.SetModelRepaired("s5");
+		Host.RandomSeed = 3;
+
+		HashSet<GoalEnum.GOALTYPE> met = new HashSet<GoalEnum.GOALTYPE>();
+		for (int i = 0; i < 200 && met.Count < 3; i++) {
+			world.CheckDynamicMissions();
+			foreach (MissionData mission in Home.GetDynamicMissions().Where(m => !m.isCompleted)) {
+				GoalData goal = mission.goals.Single();
+				if (goal.type == GoalEnum.GOALTYPE.MICROBUILDS)
+					Micro(goal.microbuildRequired, goal.slotId);
+				else if (goal.type == GoalEnum.GOALTYPE.CLEAR) {
+					Home.GetObstacleData(goal.obstacleId).isCleared = true;
+					Home.CheckMissionStatus();
+				}
+				else
+					Home.SetModelRepaired(goal.slotId);
+				Assert.True(mission.isCompleted);
+				met.Add(goal.type);
+			}
+		}
+		Assert.Equal(3, met.Count);
+	}
+
+	[Fact]
+	public void AchivementsFireForBuildsAndForBricksCollected()
+	{
+		Start();
+		for (int i = 0; i < 5; i++)
+			Micro("Flowerbed", "s1");
+		economy.AddBricks(50);
+
+		AchivementVO[] fired = listener.Bodies<AchivementVO>("achivement").ToArray();
+		Assert.Equal(3, fired.Length);
+		Assert.Contains(fired, a => a.category == AchivementEnum.ACHIVEMENT_CATEGORY.NUM_MODEL_BUILD && a.id == "Flowerbed" && a.count == 5);
+		Assert.Contains(fired, a => a.category == AchivementEnum.ACHIVEMENT_CATEGORY.NUM_MODEL_CATEGORY_BUILD && a.modelCategory == ModelEnum.CATEGORY.MICROBUILD && a.count == 5);
+		Assert.Contains(fired, a => a.category == AchivementEnum.ACHIVEMENT_CATEGORY.BRICKS_COLLECTED && a.count == 100);
+	}
+
+	[Fact]
+	public void UnlockCodeGivesItsModelAndAnUnknownOrEmptyCodeGivesNothing()
+	{
+		Start();
+		Assert.False(player.HasModel("Lighthouse"));
+		foreach (string code in new[] { "LIGHTHOUSE1", "NOTACODE", "" })
+			if (codes.HasCode(code))
+				player.AwardModel(codes.GetModelId(code));
+		Assert.Equal(new[] { "Lighthouse" }, player.GetUnlockedModelIds());
+	}
+	#endregion
+
+	#region Rules
+	[Fact]
+	public void BuildGoalWantsItsModelOnItsSlot()
+	{
+		Start();
+		Build("s1", "Windmill");
+		Build("s2", "House");
+		Assert.False(Mission("house").isCompleted);
+		Build("s1", "House");
+		Assert.True(Mission("house").isCompleted);
+	}
+
+	[Fact]
+	public void MicrobuildGoalCountsTheConnectedMicrobuildsOfItsModel()
+	{
+		Start();
+		Micro("Flowerbed", "s1");
+		Micro("MailBox", "s1");
+		Micro("Flowerbed", "s1", Config.MICROBUILDSLOT_CONNECTION_DISTANCE + 1);
+		Assert.False(Mission("flowers").isCompleted);
+		Micro("Flowerbed", "s1", -30);
+		Assert.True(Mission("flowers").isCompleted);
+		Assert.True(player.HasModel("IceCreamStand"));
+	}
+
+	[Fact]
+	public void ClearGoalWantsItsObstacleClearedAndItsRewardsUnlockObstacleAndExit()
+	{
+		Start();
+		Home.CheckMissionStatus();
+		Assert.False(Mission("grass").isCompleted);
+		Assert.True(Home.GetObstacleData("o2").isLocked);
+		Home.GetObstacleData("o1").isCleared = true;
+		Home.CheckMissionStatus();
+		Assert.True(Mission("grass").isCompleted);
+		Assert.False(Home.GetObstacleData("o2").isLocked);
+		Assert.False(Home.GetAllExitData().Single().isLocked);
+		Assert.True(Home.GetObstacleData("o3").isLocked);
+	}
+
+	[Fact]
+	public void RepairGoalWantsItsActiveMissionAndAWholeBuildingAndItsRewardsUnlockDecorationAndObstacle()
+	{
+		Start();
+		Build("s5", "Lighthouse");
+		Assert.False(Mission("repair").isCompleted);
+		Build("s1", "House");
+		Assert.True(Home.GetBuildSlotData("s5").isBroken);
+		Assert.False(Mission("repair").isCompleted);
+		Home.SetModelRepaired("s5");
+		Assert.True(Mission("repair").isCompleted);
+		Assert.False(Home.GetAllDecorationData().Single().isLocked);
+		Assert.False(Home.GetObstacleData("o3").isLocked);
+	}
+
+	[Fact]
+	public void ObstacleCanBeClearedOnlyWithTheModelThatClearsIt()
+	{
+		Start();
+		ObstacleData grass = Home.GetObstacleData("o1");
+		Assert.False(grass.playerCanClear);
+		player.AwardModel("31021_Bunny");
+		world.SetCurrentIsland("HomeIsland");
+		Assert.True(grass.playerCanClear);
+		Assert.False(Home.GetObstacleData("o2").playerCanClear);
+	}
+
+	[Fact]
+	public void DynamicMissionsNeedRoomAndRewardBricksOrTheGivenBlueprint()
+	{
+		Start();
+		Assert.False(Home.AddNewRepairMission(""));
+		Assert.True(Home.AddNewClearActivity("Rock", "31008_Mech", ""));
+		Assert.True(Home.AddNewClearActivity("Rock", "31008_Mech", "CampFire"));
+		Assert.False(Home.AddNewClearActivity("Rock", "31008_Mech", ""));
+
+		foreach (ObstacleData rock in Home.GetAllObstacleData().Where(o => o.isDynamic))
+			rock.isCleared = true;
+		Home.CheckMissionStatus();
+		Assert.Equal(60, economy.currentBricks);
+		Assert.True(player.HasModel("CampFire"));
+		// the next check drops the awarded mission and its rock; the blueprint waits for the player
+		Home.CheckMissionStatus();
+		Assert.Equal("CampFire", Home.GetDynamicMissions().Single().rewards[0].modelId[0]);
+		Assert.Single(Home.GetAllObstacleData(), o => o.isDynamic);
+	}
+
+		#endregion
+}
