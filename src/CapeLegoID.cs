@@ -92,10 +92,11 @@ public class CapeLegoID : LEGOIDCallbackHandler {
 		DontDestroyOnLoad(this);
 		// The endpoint wait always runs; the readiness wait runs only on tablet builds, so on
 		// other builds legoIDisReady stays false and logIn, logOut and getProfile do nothing.
-		StartCoroutine(waitForEndpointSetup());
+		// The readiness wait starts first: it sets domainChecked, which the config load reads.
 		if(CapeEndpointSettings.LEGOID_ENABLED_TABLET){
 			StartCoroutine(waitForLegoIDReady());
 		}
+		StartCoroutine(waitForEndpointSetup());
 	}
 
 	public override void Init () {
