@@ -155,6 +155,87 @@ public class AccountTests : IDisposable
 	}
 	#endregion
 
+	#region Parents' area
+	static bool Shown(Component panel, string child)
+	{
+		return panel.transform.FindChild(child).gameObject.activeSelf;
+	}
+
+	[Fact]
+	public void TheParentsAreaOpensAfterTheLockIsHeldForTwoSecondsAndItsButtonsWork()
+	{
+		ParentsPanel panel = Start(1);
+		CapeEndpointConfiguration config = CapeEndpointConfiguration.Instance;
+		panel.OnSwitchButtonRelease();
+		panel.OnParentsLockPress();
+		Run(1.9f);
+		Assert.False(Shown(panel, "CookieButton"));
+		Run(0.2f);
+		Assert.True(Shown(panel, "CookieButton"));
+
+		panel.OnCookieButtonPress();
+		panel.OnPrivacyButtonPress();
+		panel.OnSupportButtonPress();
+		foreach (string url in new[] { config.cookieURL, config.privacyURL, config.supportURL })
+			Assert.Contains(Host.Log, line => line.EndsWith("OpenURL: " + url));
+		panel.OnTermsButtonPress();
+		Assert.True(Shown(panel, "termswindow"));
+		Assert.Equal(config.currentTerms, panel.transform.FindChild("termswindow").GetComponentInChildren<UILabel>(true).text);
+		panel.OnClose();
+
+		panel.OnNewGameButtonPress();
+		Assert.Equal(config.locParentsConfirmation, Label(panel, "WarningBox"));
+		Assert.Equal("Yes", Label(panel, "OKButton"));
+	}
+
+	[Fact]
+	public void ALockReleasedBeforeTwoSecondsStaysLocked()
+	{
+		ParentsPanel panel = Start(1);
+		panel.OnSwitchButtonRelease();
+		panel.OnParentsLockPress();
+		Run(1.5f);
+		panel.OnParentsLockRelease();
+		Run(1);
+
+		Assert.False(Shown(panel, "CookieButton"));
+		Assert.False(Shown(panel, "ParentsLock"));
+		Assert.True(Shown(panel, "SwitchButton"));
+	}
+	#endregion
+
+	#region Gates
+	[Fact]
+	public void TheKillSwitchShowsItsTextAndClosingQuits()
+	{
+		Online(c => c.Element("killswitch").Value = "true");
+		ParentsPanel panel = Start(1);
+
+		Assert.Equal(CapeEndpointConfiguration.eEndPointConfigResult.killApp, CapeEndpointConfiguration.Instance.endPointConfigResult);
+		Assert.True(Shown(panel, "WarningBox"));
+		Assert.Equal(CapeEndpointConfiguration.Instance.killText, Label(panel, "WarningBox"));
+		Assert.False(Shown(panel, "OKButton"));
+		panel.OnSwitchButtonRelease();
+		Assert.False(Shown(panel, "ParentsLock"));
+		panel.OnClose();
+		Assert.True(Host.QuitRequested);
+	}
+
+	[Fact]
+	public void AMinimumVersionAboveTheGamesStaysInForceAfterClosing()
+	{
+		Online(c => c.Element("minimumversion").Value = "1.0.1");
+		ParentsPanel panel = Start(1);
+
+		Assert.Equal(CapeEndpointConfiguration.eEndPointConfigResult.versionOld, CapeEndpointConfiguration.Instance.endPointConfigResult);
+		Assert.Equal("A newer version of the game is needed. Please update it.", Label(panel, "WarningBox"));
+		panel.OnClose();
+		Assert.True(Host.QuitRequested);
+		panel.OnSwitchButtonRelease();
+		Assert.False(Shown(panel, "ParentsLock"));
+	}
+	#endregion
+
 	/// <summary>A bounded HTTP server on this machine: answers every GET with one body until disposed.</summary>
 	sealed class LocalServer : IDisposable
 	{

@@ -565,7 +565,6 @@ namespace view.components.gui {
 					okbutton.SetActive(false);
 					cancelbutton.SetActive(false);
 				}
-				versionOld = false;
 				
 				if (OnEnableFrontPagePanel != null) {
 					OnEnableFrontPagePanel.Invoke(true);
