@@ -1,8 +1,7 @@
 /// <summary>
-/// Version of this build; digits and dots only, since the minimum-version check strips the dots
-/// and parses the rest as a number.
+/// The game's version. Digits and dots only: the minimum-version check compares it as a number.
 /// </summary>
-public static class VersionNumber
+public class VersionNumber
 {
 	public static string version = "1.0.0";
 }
