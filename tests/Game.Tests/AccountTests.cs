@@ -96,6 +96,25 @@ public class AccountTests : IDisposable
 		new GameObject("CapeLegoID").AddComponent<CapeLegoID>().parentsPanel = parentsPanel;
 	}
 
+	/// <summary>The front page panel as its prefab holds it.</summary>
+	static FrontpagePanel Frontpage(GameObject parent)
+	{
+		GameObject go = Child(parent, "FrontpagePanel");
+		go.SetActive(false);
+		Child(go, "Continue", typeof(UIWidget), typeof(UIEventTrigger));
+		GameObject account = Child(go, "LegoLogIn", typeof(UIWidget));
+		Child(account, "Label", typeof(UILabel));
+		Child(account, "LabelName", typeof(UILabel));
+		Child(go, "Quit", typeof(UIWidget));
+		Child(Child(go, "QuitConfirm"), "BgMain");
+		Child(go, "ButtonClose", typeof(UIWidget));
+		Child(go, "ButtonConfirm", typeof(UIWidget));
+		FrontpagePanel panel = go.AddComponent<FrontpagePanel>();
+		Set(panel, "versionLabel", Child(go, "VersionLabel"));
+		go.SetActive(true);
+		return panel;
+	}
+
 	static ParentsPanel Start(int seconds)
 	{
 		ParentsPanel panel = null;
@@ -106,6 +125,22 @@ public class AccountTests : IDisposable
 		Application.LoadLevel("Bootstrap");
 		Run(seconds);
 		return panel;
+	}
+
+	static GameObject gui;
+
+	static FrontpagePanel StartGame(int seconds)
+	{
+		FrontpagePanel front = null;
+		Host.RegisterScene("Bootstrap", root => {
+			gui = new GameObject("GUI");
+			AccountObjects(Parents(gui).gameObject);
+			front = Frontpage(gui);
+			PureMVC.Patterns.Facade.Instance.RegisterMediator(new view.MainGuiMediator(gui));
+		});
+		Application.LoadLevel("Bootstrap");
+		Run(seconds);
+		return front;
 	}
 
 	static void Run(float seconds)
@@ -152,6 +187,31 @@ public class AccountTests : IDisposable
 
 		Assert.True(CapeEndpointConfiguration.Instance.endpointConfigurationDone);
 		Assert.Equal("http://support.studio.example/", CapeEndpointConfiguration.Instance.supportURL);
+	}
+	#endregion
+
+	#region Sign in
+	[Fact]
+	public void TheAccountButtonLogsInAndOutThroughTheSdk()
+	{
+		Online(c => { });
+		FrontpagePanel front = StartGame(3);
+		Assert.Equal("Log in", Label(front, "LegoLogIn"));
+		Assert.True(front.transform.FindChild("Continue").GetComponent<UIEventTrigger>().enabled);
+
+		front.OnLegoLogInButtonRelease();
+		Assert.False(Shown(front, "Quit"));
+		Run(0.1f);
+		Assert.True(CapeLegoID.Instance.Authenticated);
+		Assert.Equal("Log out", Label(front, "LegoLogIn"));
+		Assert.Equal(LEGOSDKFacade.LocalPlayerName, front.transform.FindChild("LegoLogIn/LabelName").GetComponent<UILabel>().text);
+		Assert.True(Shown(front, "Quit"));
+
+		front.OnLegoLogInButtonRelease();
+		Run(0.1f);
+		Assert.False(CapeLegoID.Instance.Authenticated);
+		Assert.Equal("Log in", Label(front, "LegoLogIn"));
+		Assert.True(Shown(front, "Quit"));
 	}
 	#endregion
 
