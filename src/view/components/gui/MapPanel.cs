@@ -136,7 +136,7 @@ namespace view.components.gui
             iTween.ScaleTo(mapScaleRoot.gameObject, iTween.Hash(
                             "scale", origScale * destScale,
                             "time", 0.36f,
-                            "ease", enableDisable ? iTween.EaseType.easeInSine : iTween.EaseType.easeOutSine));
+                            "easetype", enableDisable ? iTween.EaseType.easeInSine : iTween.EaseType.easeOutSine));
 
             // Waits the same 0.36 seconds as the tween so hiding and unloading happen after it
             // ends.
