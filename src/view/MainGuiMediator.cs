@@ -13,10 +13,18 @@ namespace view {
 		public delegate void GuiEvent();
 		public delegate void GuiEventBool(bool value);
 		public delegate void GuiEventId(string id);
+		public delegate void BuildSlotEvent(model.vo.island.BuildslotData data);
 
 		public MainGuiMediator(object viewComponent)
 			: base(NAME, viewComponent) {
 			RegisterAccount();
+		}
+
+		/// <summary>
+		/// Called by WorldProxy after it added a dynamic mission: the mission panels show
+		/// WorldProxy.GetCurrentIslandMissions() again. The panels are not in the build yet.
+		/// </summary>
+		public void UpdateDynamicMission() {
 		}
 
 		#region Account
