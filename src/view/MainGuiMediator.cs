@@ -24,7 +24,8 @@ namespace view {
 		/// Called by WorldProxy after it added a dynamic mission: the mission panels show
 		/// WorldProxy.GetCurrentIslandMissions() again. The panels are not in the build yet.
 		/// </summary>
-		public void UpdateDynamicMission() {
+		public void UpdateDynamicMission()
+		{
 		}
 
 		#region Account
