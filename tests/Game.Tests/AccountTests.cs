@@ -182,7 +182,7 @@ public class AccountTests : IDisposable
 
 		server.Dispose();
 		Host.InternetReachability = NetworkReachability.NotReachable;
-		Host.Reset(null, Application.persistentDataPath);
+		TestGame.Reset(Application.persistentDataPath);
 		Start(1);
 
 		Assert.True(CapeEndpointConfiguration.Instance.endpointConfigurationDone);
