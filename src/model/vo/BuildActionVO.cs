@@ -1,9 +1,11 @@
+using UnityEngine;
+
 namespace model.vo
 {
     /// <summary>
-    /// Names a model type and the build slot it targets.
+    /// Names a model type and the build slot it targets; a micro build also names the spot it goes to.
     /// </summary>
-    internal class BuildActionVO
+    public class BuildActionVO
     {
         #region Public
         public BuildActionVO ()
@@ -16,6 +18,11 @@ namespace model.vo
         }
 
         public string buildSlotId{
+            get;
+            set;
+        }
+
+        public Vector3 worldPosition{
             get;
             set;
         }

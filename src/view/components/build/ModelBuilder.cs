@@ -200,7 +200,7 @@ namespace view.components.build
                 panCamera = false;
             }
 
-            if(input.type == InputVO.INPUT_TYPE.ZOOM && cameraHolder.state == CameraState.IDLE)
+            if(input.type == InputVO.INPUT_TYPE.ZOOM && cameraHolder.state == CameraHolder.CAMERA_STATE.RAIL)
             {
                 cameraHolder.AdjustZoom(input.zoomDelta / 20f);
                 // Zoom input is treated as a release, so the block at the end ends any drag and
