@@ -28,6 +28,7 @@ namespace model
 		private string currentSceneId = string.Empty;
 		private string currentMediator = string.Empty;
 		private List<string> currentRequiredModels = new List<string>();
+		private SceneDataVO sceneData;
 
         private XDocument nav;
 		private GameObject coroutineGameObject;
@@ -189,9 +190,14 @@ namespace model
 
 			SendNotification("onSceneChanged");
 
+			// The scene's own data (data-url, under the streaming assets) goes out with
+			// "onSceneLoadComplete".
+			string url = node.Attribute("data-url").Value;
+			sceneData = new SceneDataVO();
+			sceneData.XMLData = url == string.Empty ? null : XDocument.Load(System.IO.Path.Combine(Config.streamingAssetsPath, url));
+
 			// Models and sounds are chosen by view class ("Island", "ModelBuilder"), not by scene
 			// id. Both loads report to OnSceneDataLoaded.
-			string url = node.Attribute("data-url").Value;
 			// Load LoadRequiredModels
 			LoadRequiredModels(viewClass);
 			// Load new musics
@@ -204,7 +210,7 @@ namespace model
 			// sends the notification.
 			if (sceneSoundsLoaded && sceneModelsLoaded)
 			{
-				SendNotification("onSceneLoadComplete");
+				SendNotification("onSceneLoadComplete", sceneData);
 			}
 		}
 
@@ -321,7 +327,7 @@ namespace model
 			if (!currentMediator.Equals(string.Empty))
 			{
 				SceneTearDownVO data = new SceneTearDownVO();
-				data.sceneId = currentSceneId;
+				data.sceneId = previousSceneId;
 				SendNotification("teardownScene", data);
 
 				Facade.RemoveMediator(currentMediator);

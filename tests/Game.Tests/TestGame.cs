@@ -21,6 +21,8 @@ public static class TestGame
 		PureMVC.Patterns.Facade.Reset();
 		// The model store is a plain singleton, made anew by a new run.
 		typeof(utils.ModelResources).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		// Main starts once a run.
+		typeof(Main).GetProperty("INITIALIZED").SetValue(null, false);
 	}
 
 	/// <summary>The sitemap the game ships.</summary>

@@ -48,6 +48,10 @@ namespace view.components.sound{
 		}
 		
 		public void Awake () {
+			// A manager placed in a scene (on the GUI root) is the one instance returns.
+			if (_instance == null) {
+				_instance = this;
+			}
 			// Pre-warms the pool; more sources are added on demand when all are busy.
 			for (int i=0; i<20; i++) { // create 20 audiosources
 				CreateAudioSource();
