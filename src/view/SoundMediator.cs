@@ -122,9 +122,9 @@ namespace view {
 				case "teardownScene":
 					///unload island sounds
 					string sceneId = (note.Body as SceneTearDownVO).sceneId;
-					// An empty sceneId skips unloading. Otherwise the island's music and ambience
-					// ids are derived from the scene id and unloaded.
-					if(sceneId != string.Empty) {
+					// sceneId is the scene left. An island's music and ambience are unloaded when
+					// it is left, except for its builder, which plays over the island's ambience.
+					if(sceneId != string.Empty && Facade.RetrieveProxy<NavigationProxy>().GetCurrentScene() != "ModelBuilder") {
 						string musicSoundName = SoundNames.GetIslandMusicName( sceneId );
 						soundManager.UnloadSound(musicSoundName);//unload music for island
 						string ambienceSoundName = SoundNames.GetIslandAmbienceName( sceneId );
