@@ -193,6 +193,12 @@ namespace view.components.gui
             clearMissionModels.Add("31021_Bunny", widgets.Where(g => g.name == "ClearBubbleMissionBunny").First().gameObject);
             clearMissionModels.Add("31014_PowerDigger", widgets.Where(g => g.name == "ClearBubbleMissionDigger").First().gameObject);
             clearMissionModels.Add("31008_Mech", widgets.Where(g => g.name == "ClearBubbleMissionMech").First().gameObject);
+
+            // The templates are only copied, never shown themselves.
+            foreach (GameObject template in clearBubbleModels.Values.Concat(clearMissionModels.Values).Concat(new[] { rewardBubble, buildHereBubble, clearBubble, repairBubble, clearBubbleSmall, buildBubble, attentionBubble, happyBubble, exitBubble }))
+            {
+                template.SetActive(false);
+            }
         }
 
         public void Clear()
@@ -866,7 +872,8 @@ namespace view.components.gui
             {
                 OnAcceptClearDone(id);
             }
-            ClearBubble("ac_" + id);
+            // The bubble is keyed by the clearing creature's slot when it has one.
+            ClearBubble(bubbles.Where(b => b.Key.StartsWith("ac_") && b.Value.GetComponent<BuildButton>().id == id).Select(b => b.Key).DefaultIfEmpty("ac_" + id).First());
         }
 
         private void HandleOnSmallClearBubble(string id)
@@ -1101,7 +1108,7 @@ namespace view.components.gui
                     acceptRewardButton.gameObject.SetActive(false);
 
                     iTween.MoveTo(rewardBlueprint.gameObject, iTween.Hash("position", microbuildAnimOutPos, "time", 0.8f, "islocal", true, "oncompletetarget", this.gameObject, "oncomplete", "OnBlueprintAnimComplete"));
-                    iTween.ScaleTo(rewardBlueprint.gameObject, iTween.Hash("scale", new Vector3(0.25f, 0.25f, 0), "time", 0.8f, "ease", iTween.EaseType.easeInBack));
+                    iTween.ScaleTo(rewardBlueprint.gameObject, iTween.Hash("scale", new Vector3(0.25f, 0.25f, 0), "time", 0.8f, "easetype", iTween.EaseType.easeInBack));
                 }
                 else
                 {

@@ -82,8 +82,12 @@ namespace view.components.gui
 			clearWindowDepth.UpdateDepth(1100);
 
 			// Hidden only after all lookups, because an inactive window would not have been found
-			// above.
+			// above. The bubble templates are only copied, never shown themselves.
 			clearWindow.gameObject.SetActive(false);
+			foreach (GameObject template in new GameObject[] { repairBubble, rewardBubble, needBubble, happyBubble })
+			{
+				template.SetActive(false);
+			}
 		}
 		
 		public void Update() 
