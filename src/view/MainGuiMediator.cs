@@ -276,13 +276,14 @@ namespace view
 		{
 			SaveLoadProxy saveLoadProxy = Facade.RetrieveProxy<SaveLoadProxy>();
 			saveLoadProxy.ClearSavedGames();
-			WorldProxy worldProxy = Facade.RetrieveProxy<WorldProxy>();
-			worldProxy.ResetState();
-			worldProxy.SetWorldData(Facade.RetrieveProxy<SitemapAndLoginProxy>().GetSitemap().Descendants("world").First());
 			Facade.RetrieveProxy<PlayerProxy>().SetAllowedModelIds(new List<string>());
 			Facade.RetrieveProxy<EconomyProxy>().SetBricks(0);
 			Facade.RetrieveProxy<AchivementProxy>().ResetState();
 			Facade.RetrieveProxy<BuildStateProxy>().ResetCameraPositionVO();
+			// Last, as the first start does it: the world's opening rewards go to the fresh player.
+			WorldProxy worldProxy = Facade.RetrieveProxy<WorldProxy>();
+			worldProxy.ResetState();
+			worldProxy.SetWorldData(Facade.RetrieveProxy<SitemapAndLoginProxy>().GetSitemap().Descendants("world").First());
 			saveLoadProxy.Save(true);
 		}
 

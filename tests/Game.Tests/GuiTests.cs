@@ -124,6 +124,11 @@ public class GuiTests
 		return go.AddComponent<BuildButton>();
 	}
 
+	static void Widgets(GameObject parent, params string[] names)
+	{
+		foreach (string name in names) Add<UIWidget>(parent, name);
+	}
+
 	/// <summary>An inspector field.</summary>
 	static void Set(object target, string field, object value)
 	{
@@ -138,10 +143,7 @@ public class GuiTests
 		Add<UILabel>(login, "Label");
 		Add<UILabel>(login, "LabelName");
 		Add<UIWidget>(panel, "Quit");
-		GameObject dialog = Child(panel, "QuitConfirm");
-		Add<UIWidget>(dialog, "BgMain");
-		Add<UIWidget>(dialog, "ButtonClose");
-		Add<UIWidget>(dialog, "ButtonConfirm");
+		Widgets(Child(panel, "QuitConfirm"), "BgMain", "ButtonClose", "ButtonConfirm");
 		Set(panel.AddComponent<FrontpagePanel>(), "versionLabel", Child(panel, "Version"));
 	}
 
@@ -174,16 +176,16 @@ public class GuiTests
 		Add<UIWidget>(print, "BlueprintBg");
 		Add<UILabel>(print, "ModelName");
 		Add<UILabel>(print, "Cost");
-		foreach (string name in new[] { "Unlocked", "Insufficient", "costPos1" }) Add<UIWidget>(print, name);
+		Widgets(print, "Unlocked", "Insufficient", "costPos1");
 		GameObject window = Add<UIWidget>(panel, "Window").gameObject;
 		window.AddComponent<DepthSort>();
-		foreach (string name in new[] { "ButtonClose", "BgMain", "MicrobuildLogo", "BlueprintLogo", "ScrollForeground" }) Add<UIWidget>(window, name);
+		Widgets(window, "ButtonClose", "BgMain", "MicrobuildLogo", "BlueprintLogo", "ScrollForeground");
 		GameObject tabs = Add<UIWidget>(window, "Tabs").gameObject;
 		foreach (string name in new[] { "ButtonBuilding", "ButtonCreature", "ButtonVehicle" }) Add<UIWidget>(tabs, name).gameObject.AddComponent<BlueprintTab>();
 		GameObject scroll = Add<UIScrollView>(window, "ScrollView").gameObject;
 		Add<UIDragScrollView>(scroll, "Grid").gameObject.AddComponent<BoxCollider>();
 		Button(panel, "UnlockButton");
-		foreach (string name in new[] { "LockIcon", "UnlockReadyIcon", "CodeWindow" }) Add<UIWidget>(panel, name);
+		Widgets(panel, "LockIcon", "UnlockReadyIcon", "CodeWindow");
 		Add<UIInput>(panel, "Input");
 		GameObject award = Add<UIWidget>(panel, "AwardWindow").gameObject;
 		award.AddComponent<DepthSort>();
@@ -209,8 +211,7 @@ public class GuiTests
 		foreach (string island in Scripts.Core.SceneNames.ALL_ISLANDS)
 		{
 			Button(map, island + "_button").id = island;
-			Add<UIWidget>(map, island + "_cloud");
-			Add<UIWidget>(map, island + "_path");
+			Widgets(map, island + "_cloud", island + "_path");
 		}
 		Button(panel, "SwitchButton");
 		Button(map, "Close");
@@ -220,8 +221,7 @@ public class GuiTests
 	static void Back(GameObject gui)
 	{
 		GameObject panel = Child(gui, "BackPanel");
-		Add<UIWidget>(panel, "Back");
-		Add<UIWidget>(panel, "Exit");
+		Widgets(panel, "Back", "Exit");
 		panel.AddComponent<BackPanel>();
 	}
 
@@ -252,7 +252,7 @@ public class GuiTests
 	{
 		GameObject panel = Child(gui, "ModelInfoPanel");
 		panel.AddComponent<UIWidget>();
-		foreach (string name in new[] { "RepairButton", "DeleteButton" }) Add<UIWidget>(panel, name);
+		Widgets(panel, "RepairButton", "DeleteButton");
 		foreach (string name in new[] { "RepairBubble", "RewardBubble", "NeedBubble", "HappyBubble", "ClearAcceptButton", "ClearRejectButton" }) Button(panel, name);
 		GameObject window = Add<UIWidget>(panel, "ClearWindow").gameObject;
 		window.AddComponent<DepthSort>();
@@ -278,7 +278,7 @@ public class GuiTests
 	{
 		GameObject panel = Child(gui, "AchivementPanel");
 		Add<UILabel>(panel, "Label");
-		foreach (string name in new[] { "AchivementHolder", "3in1", "bricks", "buildings", "vehicles", "creatures", "microbuilds" }) Add<UIWidget>(panel, name);
+		Widgets(panel, "AchivementHolder", "3in1", "bricks", "buildings", "vehicles", "creatures", "microbuilds");
 		panel.AddComponent<AchivementPanel>();
 	}
 	#endregion
@@ -640,5 +640,20 @@ public class GuiTests
 		Assert.True(Find("Exit").activeSelf);
 		Panel<BackPanel>().OnExitButtonPress();
 		Assert.NotNull(heard.Last(GuiVO.GUI_TYPE.CONTINUE));
+	}
+
+	[Fact]
+	public void TheNewGameResetsTheWorldPlayerEconomyAndAchivementsSavesAndStartsOnHomeIsland()
+	{
+		Start();
+		EnterIsland(0, "Windmill");
+		Economy.AddBricks(100);
+		World.getIsland("DesertIsland").isLocked = false;
+		mediator.NewGame();
+		Assert.False(Player.HasModel("Windmill"));
+		Assert.True(World.getIsland("DesertIsland").isLocked);
+		Assert.Equal(50, Economy.currentBricks);
+		Assert.Contains("<achivements bricks=\"50\"", PlayerPrefs.GetString("savegame", ""));
+		Assert.Equal("HomeIsland", Navigation.GetCurrentScene());
 	}
 }
