@@ -8,6 +8,8 @@ using model.vo.legomodel;
 using PureMVC.Interfaces;
 using PureMVC.Patterns;
 using UnityEngine;
+using view;
+using view.components.gui;
 using Xunit;
 
 /// <summary>
@@ -33,6 +35,7 @@ public class WorldTests
 	EconomyProxy economy;
 	AchivementProxy achivements;
 	UnlockCodeProxy codes;
+	SaveLoadProxy saveLoad;
 
 	/// <summary>
 	/// A new run (on the same machine, when restart): the proxies registered and fed the sitemap's
@@ -41,16 +44,23 @@ public class WorldTests
 	void Start(bool restart = false, bool enter = true)
 	{
 		TestGame.Reset(restart ? Application.persistentDataPath : null);
-		IFacade facade = Facade.Instance;
+		IFacade facade = ApplicationFacade.Instance;
+		facade.RegisterProxy(new NavigationProxy());
 		facade.RegisterProxy(models = new LegoModelProxy());
 		facade.RegisterProxy(world = new WorldProxy());
 		facade.RegisterProxy(player = new PlayerProxy());
 		facade.RegisterProxy(economy = new EconomyProxy());
 		facade.RegisterProxy(achivements = new AchivementProxy());
 		facade.RegisterProxy(codes = new UnlockCodeProxy());
-		facade.RegisterMediator(new view.MainGuiMediator(new GameObject("MainGui")));
+		facade.RegisterProxy(saveLoad = new SaveLoadProxy());
+		GameObject gui = new GameObject("GUI");
+		gui.SetActive(false);
+		gui.AddComponent<MainGui>().nessecaryEnabledObjects = new GameObject[0];
+		gui.SetActive(true);
+		facade.RegisterMediator(new MainGuiMediator(gui));
 		facade.RegisterMediator(listener = new Listener());
 		XDocument sitemap = TestGame.Sitemap();
+		facade.RetrieveProxy<NavigationProxy>().SetNavigationData(sitemap);
 		models.SetModelSettings(sitemap.Descendants("models").First());
 		models.SetMicrobuildMission(sitemap.Descendants("microbuild-mission").First());
 		economy.SetBricks(0);
@@ -89,8 +99,68 @@ public class WorldTests
 		Assert.Equal("House", world.GetUnawardedMission("Unawarded_0").rewards[0].modelId[0]);
 	}
 
-	
-	
+	[Fact]
+	public void SaveAndLoadKeepEverything()
+	{
+		Start();
+		player.AwardModel("31021_Bunny");
+		Build("s1", "House");
+		Micro("Flowerbed", "s1");
+		Assert.True(Home.AddNewMicroBuildMission("s1", "MailBox", "TrashCan"));
+		Assert.True(Home.AddNewClearActivity("Grass", "31021_Bunny", ""));
+		System.DateTime yieldReset = Home.GetBuildSlotData("s1").lastYieldReset;
+		string savedAchivements = achivements.GetState().ToString();
+
+		saveLoad.Save();
+		Assert.NotEqual(string.Empty, PlayerPrefs.GetString("savegame", string.Empty));
+
+		Start(restart: true, enter: false);
+		saveLoad.Load();
+
+		Assert.True(world.GetIslandUnlockState()["DesertIsland"]);
+		Assert.Equal(2, Home.numVisits);
+		BuildslotData s1 = Home.GetBuildSlotData("s1");
+		Assert.Equal("House", s1.modelGameData.id);
+		Assert.Equal(yieldReset.AddSeconds(60), s1.nextYieldTime);
+		Assert.False(s1.hasReward);
+		Assert.Equal(2, Home.GetBuildSlotData("s5").brokenModules);
+		Assert.False(Home.GetBuildSlotData("s5").isLocked);
+		MicrobuildData flowerbed = Home.GetAllMicrobuildData().Single();
+		Assert.Equal(new List<string> { "s1" }, flowerbed.connectedBuildSlotIds);
+		Assert.Equal(s1.position, flowerbed.position);
+		ObstacleData grass = Home.GetAllObstacleData().Single(o => o.isDynamic);
+		Assert.True(grass.playerCanClear);
+		List<MissionData> dynamic = Home.GetDynamicMissions();
+		Assert.Equal(new[] { GoalEnum.GOALTYPE.MICROBUILDS, GoalEnum.GOALTYPE.CLEAR }, dynamic.Select(m => m.goals[0].type));
+		Assert.All(dynamic, m => Assert.False(m.isCompleted));
+		Assert.Equal("TrashCan", dynamic[0].rewards[0].modelId[0]);
+		Assert.Equal(grass.id, dynamic[1].goals[0].obstacleId);
+		Assert.True(Mission("house").isCompleted);
+		Assert.True(Mission("repair").isActive);
+		Assert.Equal(new[] { "31021_Bunny", "House", "Windmill", "Flowerbed" }, player.GetUnlockedModelIds());
+		Assert.Equal(80, economy.currentBricks);
+		Assert.Equal(savedAchivements, achivements.GetState().ToString());
+		Assert.Equal("HomeIsland", listener.Bodies<ChangeSceneVO>("changeScene").Single().SceneId);
+
+		// the saved dynamic missions still want their micro build and obstacle
+		Micro("MailBox", "s1");
+		grass.isCleared = true;
+		Home.CheckMissionStatus();
+		Assert.All(dynamic, m => Assert.True(m.isCompleted));
+		Assert.Equal(90, economy.currentBricks);
+	}
+
+	[Fact]
+	public void EmptySaveStartsANewGame()
+	{
+		Start(enter: false);
+		saveLoad.Load();
+
+		Assert.Single(listener.heard, n => n.Name == "start_new_game");
+		Assert.Equal("HomeIsland", listener.Bodies<ChangeSceneVO>("changeScene").Single().SceneId);
+		Assert.Contains("<economy bricks=\"50\" />", PlayerPrefs.GetString("savegame"));
+	}
+
 	[Fact]
 	public void DynamicMissionsOfEveryKindAppearOnABuiltIslandAndCanBeMet()
 	{
@@ -236,5 +306,16 @@ public class WorldTests
 		Assert.Single(Home.GetAllObstacleData(), o => o.isDynamic);
 	}
 
-		#endregion
+	[Fact]
+	public void LoadingTwiceInARunKeepsTheSavedAchivements()
+	{
+		Start();
+		Build("s1", "House");
+		saveLoad.Save();
+		string saved = achivements.GetState().ToString();
+		saveLoad.Load();
+		saveLoad.Load();
+		Assert.Equal(saved, achivements.GetState().ToString());
+	}
+	#endregion
 }
