@@ -418,9 +418,12 @@ namespace view
 			}
 		}
 
+		/// <summary>
+		/// A hidden back panel is set when its scene shows it.
+		/// </summary>
 		private void ShowButtons(BackPanel panel, bool back, bool exit)
 		{
-			if (panel != null)
+			if (panel != null && panel.gameObject.activeInHierarchy)
 			{
 				panel.ShowButtons(back, exit);
 			}

@@ -636,7 +636,10 @@ public class GuiTests
 		Panel<BackPanel>().OnBackButtonPress();
 		Assert.NotNull(heard.Last(GuiVO.GUI_TYPE.BACK));
 
+		Facade.SendNotification("changeScene", new ChangeSceneVO { SceneId = "ModelBuilder" });
+		RunUntilShown("ModelBuilder");
 		Facade.SendNotification("buildModeEvent", new BuildModeVO { modulesTotal = 4, modulesPlacedCorrect = 4 });
+		Assert.False(Find("Back").activeSelf);
 		Assert.True(Find("Exit").activeSelf);
 		Panel<BackPanel>().OnExitButtonPress();
 		Assert.NotNull(heard.Last(GuiVO.GUI_TYPE.CONTINUE));
