@@ -237,7 +237,7 @@ public class CameraHolder : MonoBehaviour {
 
     public model.vo.CameraPositionVO GetCameraPosition() {        
         // TRANSISTION is saved as RESTRICTED so a restore never waits on a tween that is not
-        // running. currentArea.id is read unconditionally, so an area must be current.
+        // running. On the rail there is no area.
         model.vo.CameraPositionVO vo = new model.vo.CameraPositionVO(){
             state =           (CAMERA_STATE) (state == CAMERA_STATE.TRANSISTION ? CAMERA_STATE.RESTRICTED : state),
             worldPosition =  transform.position,
@@ -247,7 +247,7 @@ public class CameraHolder : MonoBehaviour {
             zoomLevel =      zoomLevel,
             roamingOffset =  roamingPlaneOffset,
             area=            currentArea,
-            areaId=          currentArea.id
+            areaId=          currentArea != null ? currentArea.id : null
         };
 
         return vo;

@@ -1,28 +1,30 @@
 namespace helpers {
 	using UnityEngine;
 
-	/// <summary>
-	/// Path look-ups on iTween paths. Minimal: the island part writes it.
-	/// </summary>
 	public class PathHelper {
-		private const int SAMPLES = 200;
+		private const int SAMPLES_PER_POINT = 20;
 
 		/// <summary>
-		/// The fraction of the path (0 to 1) whose point lies closest to the given point, found by
-		/// sampling the path.
+		/// The percent (0 to 1) whose iTween.PointOnPath lies nearest to point, found by sampling
+		/// the curve and then refining between the neighbours of the best sample.
 		/// </summary>
 		public static float GetClosestPercentageOnPath(Vector3 point, Vector3[] path) {
-			float closest = 0f;
-			float closestDistance = float.MaxValue;
-			for (int i = 0; i <= SAMPLES; i++) {
-				float percent = (float)i / SAMPLES;
-				float distance = (iTween.PointOnPath(path, percent) - point).sqrMagnitude;
-				if (distance < closestDistance) {
-					closestDistance = distance;
-					closest = percent;
+			float step = 1.0f / (path.Length * SAMPLES_PER_POINT);
+			float best = Closest(point, path, 0.0f, 1.0f, step);
+			return Closest(point, path, Mathf.Max(0.0f, best - step), Mathf.Min(1.0f, best + step), step / SAMPLES_PER_POINT);
+		}
+
+		private static float Closest(Vector3 point, Vector3[] path, float from, float to, float step) {
+			float best = from;
+			float bestDistance = float.MaxValue;
+			for (float t = from; t <= to + step / 2; t += step) {
+				float distance = (iTween.PointOnPath(path, Mathf.Min(t, to)) - point).sqrMagnitude;
+				if (distance < bestDistance) {
+					bestDistance = distance;
+					best = Mathf.Min(t, to);
 				}
 			}
-			return closest;
+			return best;
 		}
 	}
 }

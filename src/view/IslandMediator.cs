@@ -1,46 +1,348 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+
 using PureMVC.Interfaces;
 using model;
+using model.vo;
+using model.vo.island;
+using model.vo.legomodel;
+using model.vo.state;
 using view.components.island;
 using view.components.sound;
 
-namespace view
-{
-	/// <summary>
-	/// Mediator of an island scene. Minimal: the island part writes the whole mediator; here only
-	/// the island's music and ambience start, looping, once the scene is complete.
-	/// </summary>
-	public class IslandMediator : StandardMediator, IMediator
-	{
+/**
+ * View > Mediator > StandardMediator > IslandMediator
+ * 
+ * Suported notifications:
+ * "onSceneChanged", //find the scene's objects
+ * "onSceneModelsLoaded", //show the island as its data has it, put the camera back
+ * "onSceneLoadComplete", //start the island's music and ambience
+ * "onSceneLoadStart", "timer_update", //keep how far the vehicles have come
+ * "input", //taps, drags and zooms on the island
+ * "guiEvent", //the island's buttons
+ * "brick_reward" //a reward brick pops up
+ * 
+ * Registered proxy vars:
+ * WorldProxy, LegoModelProxy, BuildStateProxy, SaveLoadProxy
+ * 
+ * Description:
+ * Sends and handles events between the Island and the rest of the PureMVC application. Builds go
+ * through "modelbuild"; every other change of the island's state is made here and saved.
+ * 
+ **/
+namespace view {
+	public class IslandMediator : StandardMediator, IMediator {
+
 		public new const string NAME = "IslandMediator";
 
-		public IslandMediator(object viewComponent) : base(NAME, viewComponent)
-		{
+		// The id of the micro build placed but not built yet.
+		private const string NEW_MICRO_BUILD = "new";
+
+		private Island island;
+		private WorldProxy worldProxy;
+		private LegoModelProxy legoModelProxy;
+
+		private MicrobuildData placedMicroBuild;
+		private string loadingMicroBuildId;
+
+		/// <summary>
+		/// viewComponent is the scene root carrying the Island.
+		/// </summary>
+		public IslandMediator ( object viewComponent ) : base (IslandMediator.NAME, viewComponent) {
+			island = (viewComponent as GameObject).GetComponent<Island>();
 		}
 
-		public override IList<string> ListNotificationInterests()
-		{
-			return new List<string> { "onSceneLoadComplete" };
+		public override void OnRegister() {
+			base.OnRegister();
+			island.OnIslandModeChange += HandleOnIslandModeChange;
+			island.OnObstacleSmashed += HandleOnObstacleSmashed;
+			island.OnRouteComplete += HandleOnRouteComplete;
+			island.OnExit += HandleOnExit;
+			island.OnMicroBuildMoved += HandleOnMicroBuildMoved;
+			worldProxy = Facade.RetrieveProxy<WorldProxy>();
+			legoModelProxy = Facade.RetrieveProxy<LegoModelProxy>();
 		}
 
-		public override void HandleNotification(INotification note)
-		{
-			switch (note.Name)
+		public override IList<string> ListNotificationInterests() {
+			IList<string> interests = new List<string>();
+			interests.Add( "onSceneChanged" );
+			interests.Add( "onSceneModelsLoaded" );
+			interests.Add( "onSceneLoadComplete" );
+			interests.Add( "onSceneLoadStart" );
+			interests.Add( "timer_update" );
+			interests.Add( "input" );
+			interests.Add( "guiEvent" );
+			interests.Add( "brick_reward" );
+			return interests;
+		}
+
+		public override void HandleNotification( INotification note ) {
+			switch ( note.Name )
 			{
+				case "onSceneChanged":
+					island.InitializeScene();
+					break;
+				case "onSceneModelsLoaded":
+					island.SetupIsland(worldProxy.currentIsland, legoModelProxy.GetAllLegoModelVOs());
+					island.SetCameraPosition(Facade.RetrieveProxy<BuildStateProxy>().islandCameraPosition);
+					break;
 				case "onSceneLoadComplete":
-					string islandId = Facade.RetrieveProxy<WorldProxy>().currentIslandId;
-					Island island = (ViewComponent as GameObject).GetComponent<Island>();
+					string islandId = worldProxy.currentIslandId;
 					island.PlaySound(SoundNames.GetIslandMusicName(islandId), 1f, true);
 					island.PlaySound(SoundNames.GetIslandAmbienceName(islandId), 1f, true);
+					// The builder turns the ambience down.
 					SetSoundGroupVolume("ambience", 1f);
+					break;
+				case "onSceneLoadStart":
+				case "timer_update":
+					StoreRouteProgress();
+					break;
+				case "input":
+					island.HandleInput(note.Body as InputVO);
+					break;
+				case "brick_reward":
+					island.SpawnRewardBrick(note.Body as RewardVO);
+					break;
+				case "guiEvent":
+					HandleGuiEvent(note.Body as GuiVO);
 					break;
 			}
 		}
 
-		public override void OnRemove()
-		{
-			ViewComponent = null;
+		public override void OnRemove() {
+			legoModelProxy.OnAssetLoaded -= HandleOnAssetLoaded;
+			this.ViewComponent = null;
 		}
+
+		private void HandleGuiEvent(GuiVO guiVO) {
+			IslandData data = worldProxy.currentIsland;
+			switch (guiVO.type) {
+				case GuiVO.GUI_TYPE.SELECT_BUILDSLOT:
+					island.SelectBuildSlot(guiVO.buildSlotId);
+					break;
+				case GuiVO.GUI_TYPE.BUILD:
+					SendModelBuild(guiVO.legoModelId, guiVO.buildSlotId, Vector3.zero);
+					break;
+				case GuiVO.GUI_TYPE.REPAIR:
+					SendModelBuild(data.GetBuildSlotData(guiVO.buildSlotId).modelGameData.id, guiVO.buildSlotId, Vector3.zero);
+					break;
+				case GuiVO.GUI_TYPE.CLEAR:
+					ClearBuildSlot(data.GetBuildSlotData(guiVO.buildSlotId));
+					break;
+				case GuiVO.GUI_TYPE.CLEAR_OBSTACLE:
+					ObstacleData obstacle = data.GetObstacleData(guiVO.obstacleId);
+					// The creature must be the player's and the obstacle open.
+					if (!obstacle.isLocked && obstacle.playerCanClear && !obstacle.isCleared) {
+						island.ClearObstacle(obstacle.id, obstacle.modelRequired);
+					}
+					break;
+				case GuiVO.GUI_TYPE.CLEAR_OBSTACLE_ACCEPT:
+					AcceptClear(data.GetObstacleData(guiVO.obstacleId));
+					break;
+				case GuiVO.GUI_TYPE.START_MOVE:
+					if (data.GetAllMicrobuildData().Any(m => m.id == guiVO.buildSlotId)) {
+						island.StartMicroBuildMove(guiVO.buildSlotId);
+					}
+					else {
+						StartMove(data, data.GetBuildSlotData(guiVO.buildSlotId));
+					}
+					break;
+				case GuiVO.GUI_TYPE.PLACE_MICRO_BUILD:
+					RemovePlacedMicroBuild();
+					loadingMicroBuildId = guiVO.legoModelId;
+					legoModelProxy.OnAssetLoaded += HandleOnAssetLoaded;
+					legoModelProxy.LoadModel(guiVO.legoModelId);
+					break;
+				case GuiVO.GUI_TYPE.BUILD_MICRO_BUILD:
+					if (placedMicroBuild != null) {
+						string slotId = guiVO.buildSlotIds != null && guiVO.buildSlotIds.Count > 0 ? guiVO.buildSlotIds[0] : placedMicroBuild.connectedBuildSlotIds.FirstOrDefault();
+						SendModelBuild(placedMicroBuild.modelGameData.id, slotId, placedMicroBuild.position);
+					}
+					break;
+				case GuiVO.GUI_TYPE.REMOVE_MICRO_BUILD:
+					RemoveMicroBuild(data, guiVO.microbuildId);
+					break;
+				case GuiVO.GUI_TYPE.BACK:
+					RemovePlacedMicroBuild();
+					island.Back();
+					break;
+			}
+		}
+
+		private void HandleOnIslandModeChange(IslandModeVO vo) {
+			SendNotification("changeIslandMode", vo);
+		}
+
+		/// <summary>
+		/// ModelBuildCommand pays, keeps the camera and opens the builder.
+		/// </summary>
+		private void SendModelBuild(string modelId, string slotId, Vector3 worldPosition) {
+			BuildActionVO action = new BuildActionVO();
+			action.modelType = modelId;
+			action.buildSlotId = slotId;
+			action.worldPosition = worldPosition;
+			SendNotification("modelbuild", action);
+		}
+
+		private void Save() {
+			StoreRouteProgress();
+			Facade.RetrieveProxy<SaveLoadProxy>().Save();
+		}
+
+		private void StoreRouteProgress() {
+			foreach (BuildslotData slotData in worldProxy.currentIsland.GetAllBuildSlotData()) {
+				island.StoreRouteProgress(slotData);
+			}
+		}
+
+		#region Build slots
+		/// <summary>
+		/// The model is taken down; the slot is empty and yields nothing.
+		/// </summary>
+		private void ClearBuildSlot(BuildslotData slotData) {
+			slotData.modelGameData = null;
+			slotData.brokenModules = 0;
+			slotData.ResetYield();
+			slotData.Reset();
+			island.ClearBuildSlot(slotData.id);
+			island.ChangeMode(IslandEnum.MODE.MODEL, slotData.id);
+			Save();
+		}
+
+		/// <summary>
+		/// A vehicle sets out on a route of its class from one of its slot's move activities.
+		/// </summary>
+		private void StartMove(IslandData data, BuildslotData slotData) {
+			if (!slotData.isBuildOn || !slotData.modelGameData.canMove || slotData.isMoving || slotData.moveMissionComplete) {
+				return;
+			}
+			VehicleEnum.VEHICLE_CLASS vehicleClass = slotData.modelGameData.vehicleClass;
+			ActivityData activity = slotData.activityIds.Select(a => data.GetActivityData(a))
+				.FirstOrDefault(a => a != null && a.type == ActivityEnum.TYPE.MOVE && a.GetAllRoutes().Any(r => r.vehicleClass == vehicleClass));
+			if (activity == null) {
+				return;
+			}
+			RouteData route = activity.GetRandomRoute(vehicleClass);
+			slotData.isMoving = true;
+			slotData.currentModelActivity = activity.id;
+			slotData.currentModelRoute = route.id;
+			island.StartDriveMission(slotData.id, route);
+			Save();
+		}
+
+		/// <summary>
+		/// A finished trip yields.
+		/// </summary>
+		private void HandleOnRouteComplete(string slotId) {
+			BuildslotData slotData = worldProxy.currentIsland.GetBuildSlotData(slotId);
+			slotData.isMoving = false;
+			slotData.moveMissionComplete = true;
+			slotData.currentRouteProgress = 1f;
+			slotData.currentRouteSubRoute = -1;
+			Save();
+		}
+		#endregion
+
+		#region Obstacles
+		private void HandleOnObstacleSmashed(string obstacleId) {
+			worldProxy.currentIsland.GetObstacleData(obstacleId).isReadyToBeCleared = true;
+			Save();
+		}
+
+		/// <summary>
+		/// The smashed obstacle is cleared, which may meet a CLEAR goal.
+		/// </summary>
+		private void AcceptClear(ObstacleData obstacle) {
+			if (!obstacle.isReadyToBeCleared) {
+				return;
+			}
+			obstacle.isReadyToBeCleared = false;
+			obstacle.isCleared = true;
+			island.FinishClearing(obstacle.id);
+			worldProxy.currentIsland.CheckMissionStatus();
+			island.UpdateIsland(worldProxy.currentIsland);
+			Save();
+		}
+		#endregion
+
+		#region Exits
+		/// <summary>
+		/// An open exit leads to its island once that island is open too.
+		/// </summary>
+		private void HandleOnExit(string exitId) {
+			ExitData exit = worldProxy.currentIsland.GetAllExitData().Find(e => e.id == exitId);
+			IslandData target = worldProxy.getIsland(exit.islandId);
+			if (target == null || target.isLocked) {
+				return;
+			}
+			ChangeSceneVO changeVO = new ChangeSceneVO();
+			changeVO.SceneId = exit.islandId;
+			SendNotification("changeScene", changeVO);
+			Facade.RetrieveProxy<SaveLoadProxy>().Save();
+		}
+		#endregion
+
+		#region Micro builds
+		private void HandleOnAssetLoaded(string id, LegoModelVO model) {
+			if (id != loadingMicroBuildId) {
+				return;
+			}
+			legoModelProxy.OnAssetLoaded -= HandleOnAssetLoaded;
+			loadingMicroBuildId = null;
+			MicrobuildState state = new MicrobuildState();
+			state.id = NEW_MICRO_BUILD;
+			state.rotation = Quaternion.identity;
+			placedMicroBuild = new MicrobuildData(state, model.modelGameData);
+			island.PlaceMicroBuild(placedMicroBuild);
+			SendMoveMicroBuild(placedMicroBuild, placedMicroBuild.position);
+		}
+
+		/// <summary>
+		/// A micro build counts for the slots near where it was let go. One already built keeps
+		/// its new place; a placed one waits for the build.
+		/// </summary>
+		private void HandleOnMicroBuildMoved(MicroBuildSlot slot) {
+			IslandData data = worldProxy.currentIsland;
+			MicrobuildData microBuildData = slot.id == NEW_MICRO_BUILD ? placedMicroBuild : data.GetAllMicrobuildData().Find(m => m.id == slot.id);
+			SendMoveMicroBuild(microBuildData, slot.transform.position);
+			if (microBuildData != placedMicroBuild) {
+				island.StopMicroBuildMove();
+				data.CheckMissionStatus();
+				Save();
+			}
+		}
+
+		private void SendMoveMicroBuild(MicrobuildData microBuildData, Vector3 position) {
+			microBuildData.position = position;
+			microBuildData.connectedBuildSlotIds = worldProxy.currentIsland.GetAllBuildSlotData()
+				.Where(b => Vector3.Distance(b.position, position) <= Config.MICROBUILDSLOT_CONNECTION_DISTANCE).Select(b => b.id).ToList();
+			MoveMicrobuildVO vo = new MoveMicrobuildVO();
+			vo.microBuildData = microBuildData;
+			vo.lastPosition = position;
+			SendNotification("moveMicroBuild", vo);
+		}
+
+		private void RemovePlacedMicroBuild() {
+			if (placedMicroBuild != null) {
+				island.RemoveMicroBuild(NEW_MICRO_BUILD);
+				placedMicroBuild = null;
+			}
+		}
+
+		/// <summary>
+		/// The placed micro build goes, or else the built one with this id.
+		/// </summary>
+		private void RemoveMicroBuild(IslandData data, string microBuildId) {
+			MicrobuildData microBuildData = data.GetAllMicrobuildData().Find(m => m.id == microBuildId);
+			if (microBuildData == null) {
+				RemovePlacedMicroBuild();
+				return;
+			}
+			data.GetAllMicrobuildData().Remove(microBuildData);
+			island.RemoveMicroBuild(microBuildData.id);
+			Save();
+		}
+		#endregion
 	}
 }

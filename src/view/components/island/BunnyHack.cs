@@ -18,7 +18,7 @@ namespace view.components.island
 
 		private void Update()
 		{
-			if(this.creature.state == Creature.State.WALKING)
+			if(this.creature.state == Creature.CreatureState.WALKING)
 			{
 				// Frames are counted at 30 per second; with the defaults the pet moves only on
 				// frames 2 to 14 (0.067 to 0.467 s) of each loop and uses stopSpeed otherwise.

@@ -87,7 +87,7 @@ namespace view.components.island
             }
         }
 
-        public virtual void Update()
+        public override void Update()
         {
             base.Update();
             // SMASHING never outlasts this Update, because it is turned straight into IDLE.

@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using PureMVC.Interfaces;
+using PureMVC.Patterns;
+using UnityEngine;
+using Xunit;
+using model;
+using model.vo;
+using model.vo.island;
+using view.components.island;
+
+/// <summary>
+/// What the island scene HomeIsland holds, placed as the sitemap's world has it: the camera holder
+/// on its rail, two areas with the build slots, the obstacles with their collapse steps, a
+/// decoration, an exit, the island's ground with a no-build patch, and the road network "roads".
+/// Built under the inactive root, so every Awake sees the inspector fields.
+/// </summary>
+public static class IslandScene
+{
+	public static readonly Vector3 NoBuild = new Vector3(150, 0, 150);
+
+	public static void Build(GameObject root)
+	{
+		root.SetActive(false);
+		GameObject holder = Child(root, "CameraHolder", new Vector3(150, 150, -250));
+		Child(holder, "Main Camera", holder.transform.position).AddComponent<Camera>().tag = "MainCamera";
+		CameraHolder cameraHolder = holder.AddComponent<CameraHolder>();
+		Set(cameraHolder, "path", new[] { new Vector3(150, 150, -250), new Vector3(550, 150, 100), new Vector3(150, 150, 450), new Vector3(-250, 150, 100) }
+			.Select(p => Child(root, "rail", p)).ToList());
+		Set(cameraHolder, "lookPath", new List<GameObject> { Child(Child(root, "LookAt", new Vector3(150, 0, 100)), "look", new Vector3(150, 0, 100)) });
+
+		Area(root, "a1", new Vector3(150, 0, 0), new Vector3(400, 10, 100), "s1", "s2", "s3", "s4");
+		Area(root, "a2", new Vector3(0, 0, 200), new Vector3(100, 10, 100), "s5");
+		Obstacle(root, "o1", new Vector3(300, 0, 40), 2);
+		Obstacle(root, "o2", new Vector3(100, 0, 60), 1);
+		Obstacle(root, "o3", new Vector3(0, 0, 60), 1);
+		Child(root, "d1", new Vector3(0, 0, -60)).AddComponent<Decoration>().id = "d1";
+		GameObject exit = Child(root, "e1", new Vector3(-80, 0, 0));
+		exit.AddComponent<BoxCollider>().size = new Vector3(10, 10, 10);
+		exit.AddComponent<IslandExit>().id = "e1";
+
+		GameObject ground = Child(root, "ActivityArea", new Vector3(150, 0, 100));
+		ground.AddComponent<BoxCollider>().size = new Vector3(500, 1, 400);
+		ground.AddComponent<ActivityArea>();
+		Mesh(Child(ground, "IslandMesh", Vector3.zero), new Vector3(-100, 0, -100), new Vector3(400, 0, 300)).AddComponent<IslandMesh>();
+		Mesh(Child(ground, "NoBuildMesh", Vector3.zero), NoBuild - new Vector3(30, 0, 30), NoBuild + new Vector3(30, 0, 30)).AddComponent<NoBuildMesh>();
+
+		GameObject roads = Child(root, "roads", Vector3.zero);
+		GameObject[] waypoints = new[] { new Vector3(200, 0, 20), new Vector3(240, 0, 50), new Vector3(160, 0, 50) }
+			.Select((p, i) => Child(roads, "w" + i, p)).ToArray();
+		for (int i = 0; i < 3; i++)
+		{
+			WayPoint waypoint = waypoints[i].AddComponent<WayPoint>();
+			waypoint.id = "w" + i;
+			waypoint.connections = waypoints.Where(w => w != waypoints[i]).ToArray();
+		}
+		roads.AddComponent<RoadNetwork>().id = "roads";
+		root.SetActive(true);
+	}
+
+	static GameObject Child(GameObject parent, string name, Vector3 position)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.position = position;
+		return go;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+	}
+
+	static void Area(GameObject root, string id, Vector3 center, Vector3 size, params string[] slots)
+	{
+		GameObject area = Child(root, id, center);
+		area.AddComponent<BoxCollider>().size = size;
+		area.AddComponent<IslandArea>().id = id;
+		foreach (string slot in slots)
+			Child(area, slot, World.SlotPosition(slot)).AddComponent<BuildSlot>().id = slot;
+	}
+
+	/// <summary>An obstacle whose parts sink one after another.</summary>
+	static void Obstacle(GameObject root, string id, Vector3 position, int parts)
+	{
+		GameObject obstacle = Child(root, id, position);
+		obstacle.AddComponent<Obstacle>().id = id;
+		ObstacleAnimation animation = Child(obstacle, "animation", position).AddComponent<ObstacleAnimation>();
+		animation.targets = Enumerable.Range(0, parts).Select(i => Child(obstacle, "part" + i, position + Vector3.right * i).transform).ToArray();
+		animation.nonAnimationYOffset = -2;
+	}
+
+	/// <summary>A flat quad from min to max (x and z).</summary>
+	static GameObject Mesh(GameObject go, Vector3 min, Vector3 max)
+	{
+		Mesh mesh = new Mesh();
+		mesh.vertices = new[] { min, new Vector3(max.x, 0, min.z), max, new Vector3(min.x, 0, max.z) };
+		mesh.triangles = new[] { 0, 2, 1, 0, 3, 2 };
+		go.AddComponent<MeshCollider>().sharedMesh = mesh;
+		return go;
+	}
+}
+
+/// <summary>
+/// The game from its start, its world and the island scene, and a player's mouse.
+/// </summary>
+public static class World
+{
+	public static readonly List<IslandModeVO> Modes = new List<IslandModeVO>();
+
+	class GuiSpy : Mediator
+	{
+		public GuiSpy() : base("IslandTestsGui", null) { }
+		public override IList<string> ListNotificationInterests() { return new List<string> { "changeIslandMode" }; }
+		public override void HandleNotification(INotification note) { Modes.Add((IslandModeVO)note.Body); }
+	}
+
+	public static IFacade Start(params string[] models)
+	{
+		IFacade game = Play.Start();
+		Modes.Clear();
+		game.RegisterMediator(new GuiSpy());
+		Host.RegisterScene("HomeIsland", IslandScene.Build);
+		foreach (string model in models)
+			game.RetrieveProxy<PlayerProxy>().AwardModel(model);
+		return game;
+	}
+
+	public static IslandData Home { get { return ApplicationFacade.Instance.RetrieveProxy<WorldProxy>().getIsland("HomeIsland"); } }
+	public static Island Island { get { return UnityEngine.Object.FindObjectOfType<Island>(); } }
+
+	public static Vector3 SlotPosition(string id) { return Home.GetBuildSlotData(id).position; }
+
+	public static void Build(string slotId, string modelId)
+	{
+		Home.SetModelBuild(slotId, ApplicationFacade.Instance.RetrieveProxy<LegoModelProxy>().GetLegoModelGameData(modelId), false);
+	}
+
+	public static void Gui(GuiVO.GUI_TYPE type, string id, string model = null)
+	{
+		ApplicationFacade.Instance.SendNotification("guiEvent", new GuiVO { type = type, buildSlotId = id, obstacleId = id, microbuildId = id, legoModelId = model });
+	}
+
+	public static void Frames(int n) { for (int i = 0; i < n; i++) Host.Step(); }
+
+	public static void Until(Func<bool> done, int max = 2000)
+	{
+		for (int i = 0; i < max && !done(); i++) Host.Step();
+		Assert.True(done());
+	}
+
+	public static Vector2 OnScreen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
+
+	/// <summary>Presses the left button at a screen point, moves it in steps to another and lets go.</summary>
+	public static void Drag(Vector2 from, Vector2 to, int steps = 10)
+	{
+		Host.MousePosition = from;
+		Host.SetMouseButton(0, true);
+		Host.Step();
+		for (int i = 1; i <= steps; i++)
+		{
+			Host.MousePosition = Vector2.Lerp(from, to, (float)i / steps);
+			Host.Step();
+		}
+		Host.SetMouseButton(0, false);
+		Host.Step();
+	}
+
+	public static void Tap(Vector3 world) { Vector2 p = OnScreen(world); Drag(p, p, 0); }
+}
+
+public class IslandTests
+{
+	[Fact]
+	public void EnteringAnIslandShowsItsStateFromTheDataAndTheSaveWithTheModelsBuilt()
+	{
+		IFacade game = World.Start();
+		Play.Go("HomeIsland");
+		World.Build("s1", "House");
+		game.RetrieveProxy<SaveLoadProxy>().Save();
+		string saved = PlayerPrefs.GetString("savegame");
+
+		World.Start();
+		PlayerPrefs.SetString("savegame", saved);
+		ApplicationFacade.Instance.RetrieveProxy<SaveLoadProxy>().Load();
+		World.Until(() => World.Modes.Count > 0);
+
+		Island island = World.Island;
+		BuildSlot house = island.GetBuildSlot("s1"), lighthouse = island.GetBuildSlot("s5");
+		Assert.StartsWith("House_", house.model.name);
+		Assert.Same(house.transform, house.model.transform.parent);
+		Assert.StartsWith("Lighthouse_", lighthouse.model.name);
+		Assert.True(house.isActive && lighthouse.isActive && !island.GetBuildSlot("s2").HasModel());
+		Assert.True(island.GetObstacle("o1").gameObject.activeSelf && island.GetObstacle("o1").isActive);
+		Assert.False(UnityEngine.Object.FindObjectsOfType<Decoration>().Any());
+		Assert.False(UnityEngine.Object.FindObjectOfType<IslandExit>().isActive);
+		IslandModeVO mode = World.Modes.Last();
+		Assert.Equal(IslandEnum.MODE.OVERVIEW, mode.mode);
+		Assert.Equal(5, mode.buildslots.Length);
+		Assert.Equal(3, mode.obstacles.Count);
+	}
+
+	[Fact]
+	public void TheCreatureWalksToTheObstacleSmashesItStepByStepAndTheAcceptClearsIt()
+	{
+		World.Start("31021_Bunny");
+		Play.Go("HomeIsland");
+		World.Build("s4", "31021_Bunny");
+		Play.Go("HomeIsland");
+		Creature bunny = World.Island.GetBuildSlot("s4").model.GetComponent<Creature>();
+		Transform[] parts = UnityEngine.Object.FindObjectsOfType<ObstacleAnimation>().Single(a => a.transform.parent.name == "o1").targets;
+
+		World.Gui(GuiVO.GUI_TYPE.CLEAR_OBSTACLE, "o1");
+		World.Until(() => bunny.state == Creature.CreatureState.SMASHING);
+		Assert.True(Vector3.Distance(bunny.transform.position, new Vector3(300, 0, 40)) < 2);
+		World.Until(() => parts[0].position.y < -1.9f);
+		Assert.Equal(0, parts[1].position.y);
+		World.Until(() => World.Home.GetObstacleData("o1").isReadyToBeCleared);
+		Assert.True(parts[1].position.y < -1.9f);
+
+		World.Gui(GuiVO.GUI_TYPE.CLEAR_OBSTACLE_ACCEPT, "o1");
+
+		Assert.True(World.Home.GetObstacleData("o1").isCleared);
+		Assert.False(World.Island.GetObstacle("o1").gameObject.activeSelf);
+		Assert.Equal(World.SlotPosition("s4"), bunny.GetCurrentTargetDestination());
+		Assert.True(World.Home.GetAllMissions().Single(m => m.id == "grass").isCompleted);
+		Assert.True(World.Island.GetComponentsInChildren<IslandExit>().Single().isActive);
+		Assert.Contains("o1", PlayerPrefs.GetString("savegame"));
+	}
+
+	[Fact]
+	public void AVehicleDrivesHomeStartEndHomeKeepsItsProgressAndYieldsAtTheEnd()
+	{
+		World.Start("Car");
+		Play.Go("HomeIsland");
+		World.Build("s3", "Car");
+		Play.Go("HomeIsland");
+		BuildslotData slot = World.Home.GetBuildSlotData("s3");
+
+		World.Gui(GuiVO.GUI_TYPE.START_MOVE, "s3");
+		Vehicle car = World.Island.GetBuildSlot("s3").model.GetComponent<Vehicle>();
+		Assert.Equal(Creature.CreatureState.PATROL, car.state);
+		World.Until(() => car.currentSubRouteIndex == 1 && car.state == Creature.CreatureState.PATROL);
+		World.Frames(30);
+		Vector3 left = car.transform.position;
+
+		Play.Go("HomeIsland");
+		car = World.Island.GetBuildSlot("s3").model.GetComponent<Vehicle>();
+		Assert.Equal(1, car.currentSubRouteIndex);
+		Assert.True(Vector3.Distance(left, car.transform.position) < 3);
+		Vector3 end = GameObject.Find(World.Home.GetActivityData("drive").GetRoute(slot.currentModelRoute).end).transform.position;
+		float nearEnd = float.MaxValue;
+		World.Until(() => { nearEnd = Mathf.Min(nearEnd, Vector3.Distance(car.transform.position, end)); return slot.hasReward; });
+
+		Assert.True(nearEnd < 2);
+		Assert.Equal(World.SlotPosition("s3"), car.transform.position);
+		Assert.False(slot.isMoving);
+	}
+
+	[Fact]
+	public void ALockedObstacleIsNotClearedAndASmashedOneKeepsItsCreatureUntilAccepted()
+	{
+		World.Start("31021_Bunny", "31014_PowerDigger");
+		Play.Go("HomeIsland");
+		World.Build("s4", "31021_Bunny");
+		World.Home.CheckObstacleStatus(new List<string> { "31021_Bunny", "31014_PowerDigger" });
+		Play.Go("HomeIsland");
+
+		World.Gui(GuiVO.GUI_TYPE.CLEAR_OBSTACLE, "o2");
+		World.Gui(GuiVO.GUI_TYPE.CLEAR_OBSTACLE, "o1");
+		World.Until(() => World.Home.GetObstacleData("o1").isReadyToBeCleared);
+		Play.Go("HomeIsland");
+
+		Assert.False(World.Island.GetObstacle("o2").HasModel());
+		Assert.Same(World.Island.GetBuildSlot("s4").model, World.Island.GetObstacle("o1").model);
+	}
+
+	[Fact]
+	public void ClearingABuildSlotTakesItsModelDownAndSavesTheEmptySlot()
+	{
+		World.Start();
+		Play.Go("HomeIsland");
+		World.Build("s2", "House");
+		Play.Go("HomeIsland");
+
+		World.Gui(GuiVO.GUI_TYPE.CLEAR, "s2");
+		World.Frames(2);
+
+		Assert.False(World.Island.GetBuildSlot("s2").HasModel());
+		Assert.False(World.Home.GetBuildSlotData("s2").isBuildOn);
+		Assert.Equal(new[] { "MODEL:s2" }, World.Modes.Skip(World.Modes.Count - 1).Select(m => m.mode + ":" + m.id));
+		Assert.DoesNotContain("mi=\"House\"", PlayerPrefs.GetString("savegame"));
+	}
+
+}
