@@ -10,6 +10,7 @@ using PureMVC.Interfaces;
 using PureMVC.Patterns;
 using UnityEngine;
 using view;
+using view.components.build;
 using view.components.gui;
 using view.components.island;
 using view.components.sound;
@@ -53,7 +54,7 @@ public class GuiTests
 
 	#region Scene building
 	/// <summary>
-	/// The GUI root with the given panels; the game starts on it and runs to the front page.
+	/// The GUI root with the given panels; the game starts on it (Main) and runs to the front page.
 	/// </summary>
 	void Start(params Action<GameObject>[] panels)
 	{
@@ -65,8 +66,7 @@ public class GuiTests
 		gui.AddComponent<SoundManager>();
 		gui.AddComponent<MainGui>().nessecaryEnabledObjects = new GameObject[0];
 		gui.SetActive(true);
-		Object.DontDestroyOnLoad(gui);
-		((ApplicationFacade)facade).Startup(gui);
+		Main.startup();
 		facade.RegisterMediator(heard);
 		mediator = facade.RetrieveMediator<MainGuiMediator>();
 		RunUntilShown("Frontpage");
@@ -306,6 +306,19 @@ public class GuiTests
 			(objects[exit.id] = Child(scene, exit.id)).AddComponent<IslandExit>().id = exit.id;
 		ChangeIslandMode(IslandEnum.MODE.OVERVIEW, null);
 		return objects;
+	}
+
+	/// <summary>The builder scene: the builder with its camera holder and ghost cameras.</summary>
+	static void BuilderScene(GameObject root)
+	{
+		ModelBuilder builder = root.AddComponent<ModelBuilder>();
+		Add<Camera>(Child(root, "CameraHolder"), "Camera").gameObject.AddComponent<CameraHolder>();
+		builder.cameraGhost = Add<Camera>(root, "Ghost").gameObject.AddComponent<GhostModelCamera>();
+		builder.cameraGhostSel = Add<Camera>(root, "GhostSelected").gameObject.AddComponent<GhostModelCamera>();
+		builder.renderTargetPlane = Add<MeshRenderer>(root, "Shapes").transform;
+		builder.renderTargetPlaneTargetObj = Add<MeshRenderer>(root, "SelectedShape").transform;
+		foreach (MeshRenderer renderer in root.GetComponentsInChildren<MeshRenderer>())
+			renderer.sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 	}
 
 	/// <summary>A model stands on the slot, in the data and in the scene.</summary>
@@ -622,6 +635,7 @@ public class GuiTests
 	public void InTheBuilderTheKnobsStartTheBuildBackGivesItUpAndExitContinuesOnceTheModelIsComplete()
 	{
 		Start(Back);
+		Host.RegisterScene("ModelBuilder", BuilderScene);
 		EnterIsland(50, "House");
 		Facade.RetrieveProxy<BuildStateProxy>().currentModelId = "House";
 		Facade.RetrieveProxy<BuildStateProxy>().currentBuildSlotId = "s1";
