@@ -288,7 +288,7 @@ public class GuiTests
 	/// The home island entered with the player's models; its slots, obstacles and exits stand in
 	/// the island scene, and the island mediator reports them ("changeIslandMode").
 	/// </summary>
-	Dictionary<string, GameObject> EnterIsland(int bricks, params string[] models)
+	void EnterIsland(int bricks, params string[] models)
 	{
 		foreach (string id in models) Player.AwardModel(id);
 		World.SetCurrentIsland("HomeIsland");
@@ -297,15 +297,11 @@ public class GuiTests
 		Camera camera = Add<Camera>(scene, "Camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 50, -100);
-		Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
-		foreach (BuildslotData slot in World.currentIsland.GetAllBuildSlotData())
-			(objects[slot.id] = Child(scene, slot.id)).AddComponent<BuildSlot>().id = slot.id;
-		foreach (ObstacleData obstacle in World.currentIsland.GetAllObstacleData())
-			(objects[obstacle.id] = Child(scene, obstacle.id)).AddComponent<Obstacle>().id = obstacle.id;
-		foreach (ExitData exit in World.currentIsland.GetAllExitData())
-			(objects[exit.id] = Child(scene, exit.id)).AddComponent<IslandExit>().id = exit.id;
+		IslandData island = World.currentIsland;
+		foreach (string id in island.GetAllBuildSlotData().Select(d => d.id)) Add<BuildSlot>(scene, id).id = id;
+		foreach (string id in island.GetAllObstacleData().Select(d => d.id)) Add<Obstacle>(scene, id).id = id;
+		foreach (string id in island.GetAllExitData().Select(d => d.id)) Add<IslandExit>(scene, id).id = id;
 		ChangeIslandMode(IslandEnum.MODE.OVERVIEW, null);
-		return objects;
 	}
 
 	/// <summary>The builder scene: the builder with its camera holder and ghost cameras.</summary>
@@ -500,7 +496,7 @@ public class GuiTests
 	public void IslandBubblesShowTheMissionsObstaclesYieldsAndRepairsAndEachTapSendsItsEvent()
 	{
 		Start(Island);
-		Dictionary<string, GameObject> objects = EnterIsland(0, "31021_Bunny");
+		EnterIsland(0, "31021_Bunny");
 		IslandData island = World.currentIsland;
 		Build("s2", "House", true);
 		island.GetBuildSlotData("s2").nextYieldTime = DateTime.Now.AddSeconds(-1);
@@ -521,8 +517,8 @@ public class GuiTests
 		GameObject bunny = new GameObject("Bunny_1");
 		Creature creature = bunny.AddComponent<Creature>();
 		creature.enabled = false;
-		creature.parentBuildSlot = objects["s4"].GetComponent<BuildSlot>();
-		objects["o1"].GetComponent<Obstacle>().model = bunny;
+		creature.parentBuildSlot = GameObject.Find("s4").GetComponent<BuildSlot>();
+		GameObject.Find("o1").GetComponent<Obstacle>().model = bunny;
 		island.GetObstacleData("o1").isReadyToBeCleared = true;
 		Run(1);
 		Tap(Bubble("RewardBubble", "o1"));
@@ -591,8 +587,8 @@ public class GuiTests
 		EnterIsland(10, "House", "Flowerbed", "MailBox");
 		Show(Panel<MicroBuildPanel>());
 		Tap(Find("switchButton"));
-		Assert.Equal(new[] { "Flowerbed", "MailBox" }, Find("Grid").GetComponentsInChildren<BuildButton>(true).Select(b => b.id).OrderBy(id => id));
-		Tap(Find("Grid").GetComponentsInChildren<BuildButton>(true).First(b => b.id == "Flowerbed").gameObject);
+		Assert.Equal(new[] { "Flowerbed", "MailBox" }, Prints().Select(b => b.id).OrderBy(id => id));
+		Tap(Prints().First(b => b.id == "Flowerbed").gameObject);
 		Assert.False(Panel<BlueprintPanel>().gameObject.activeSelf);
 		Assert.Equal("Flowerbed", heard.Last(GuiVO.GUI_TYPE.PLACE_MICRO_BUILD).legoModelId);
 
