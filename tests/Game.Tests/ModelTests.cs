@@ -32,9 +32,10 @@ public class ModelTests
 	LegoModelProxy Start()
 	{
 		TestGame.Reset();
+		IFacade facade = ApplicationFacade.Instance;
 		LegoModelProxy proxy = new LegoModelProxy();
-		Facade.Instance.RegisterProxy(proxy);
-		Facade.Instance.RegisterMediator(listener);
+		facade.RegisterProxy(proxy);
+		facade.RegisterMediator(listener);
 		XDocument sitemap = TestGame.Sitemap();
 		proxy.SetModelSettings(sitemap.Descendants("models").First());
 		proxy.SetBrickPackages(sitemap.Descendants("brickpackages").First());
