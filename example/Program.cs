@@ -26,6 +26,11 @@ class Program
 		Host.EchoLog = true;
 		Host.RegisterScene("Bootstrap", root =>
 		{
+			// The account objects, each its own persistent root, made before the GUI root so the
+			// GUI mediator finds the external load interface when the game starts.
+			GameObject external = new GameObject("ExternalLoadInterface", typeof(ExternalLoadInterface));
+			new GameObject("CapeEndpointConfiguration").AddComponent<CapeEndpointConfiguration>().externalLoadInterface = external;
+			new GameObject("CapeLegoID", typeof(CapeLegoID));
 			GameObject gui = new GameObject("GUI");
 			gui.SetActive(false);
 			gui.AddComponent<SoundManager>();

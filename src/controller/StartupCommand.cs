@@ -35,7 +35,11 @@ namespace controller
 				Facade.RegisterMediator(new MainGuiMediator(gui));
 			}
 
-			Facade.RetrieveProxy<SitemapAndLoginProxy>().LoadSitemapData();
+			// Online on a device the sitemap waits for the endpoint settings (MainGuiMediator).
+			if (gui == null || !MainGuiMediator.SitemapWaitsForEndpointSettings)
+			{
+				Facade.RetrieveProxy<SitemapAndLoginProxy>().LoadSitemapData();
+			}
 		}
 	}
 }

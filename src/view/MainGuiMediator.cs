@@ -816,7 +816,6 @@ namespace view
 		#endregion
 
 		#region Account
-		private FrontpagePanel accountFrontpage;
 		private ParentsPanel parentsPanel;
 
 		/// <summary>
@@ -824,9 +823,7 @@ namespace view
 		/// without a null check, so all six are subscribed here, before CapeLegoID sends anything.
 		/// </summary>
 		private void RegisterAccount() {
-			GameObject root = ViewComponent as GameObject;
-			accountFrontpage = root.GetComponentInChildren<FrontpagePanel>(true);
-			parentsPanel = root.GetComponentInChildren<ParentsPanel>(true);
+			parentsPanel = GetPanel<ParentsPanel>();
 
 			ExternalLoadInterface external = Object.FindObjectOfType<ExternalLoadInterface>();
 			if (external != null) {
@@ -839,9 +836,23 @@ namespace view
 			}
 			if (parentsPanel != null) {
 				parentsPanel.OnEnableFrontPagePanel += HandleOnEnableFrontPagePanel;
+				parentsPanel.OnNewGame += NewGame;
 			}
-			if (accountFrontpage != null) {
-				accountFrontpage.OnEnableParentsButton += HandleOnEnableParentsButton;
+			if (frontpagePanel != null) {
+				frontpagePanel.OnEnableParentsButton += HandleOnEnableParentsButton;
+			}
+		}
+
+		/// <summary>
+		/// Online on a device the sitemap's external copy lies under the asset base that the
+		/// endpoint configuration names, so its load waits for the settings (ExternalLoadInterface
+		/// reports them); elsewhere it starts with the game.
+		/// </summary>
+		public static bool SitemapWaitsForEndpointSettings {
+			get {
+				return !Application.isEditor && !Application.isWebPlayer &&
+					Application.internetReachability != NetworkReachability.NotReachable &&
+					Object.FindObjectOfType<ExternalLoadInterface>() != null;
 			}
 		}
 
@@ -850,33 +861,37 @@ namespace view
 		/// panel that never woke is left alone.
 		/// </summary>
 		private bool FrontpageShown {
-			get { return accountFrontpage != null && accountFrontpage.gameObject.activeInHierarchy; }
+			get { return frontpagePanel != null && frontpagePanel.gameObject.activeInHierarchy; }
 		}
 
 		private void HandleOnExternalLoadDone() {
+			Facade.RetrieveProxy<SaveLoadProxy>().LoadGameExternalDone();
 		}
 
 		private void HandleOnLoggedIn() {
-			if (FrontpageShown) accountFrontpage.LoggedIn();
+			if (FrontpageShown) frontpagePanel.LoggedIn();
 		}
 
 		private void HandleOnLoggedOut() {
-			if (FrontpageShown) accountFrontpage.LoggedOut();
+			if (FrontpageShown) frontpagePanel.LoggedOut();
 		}
 
 		private void HandleOnLogInCanceled() {
-			if (FrontpageShown) accountFrontpage.CancelLogIn();
+			if (FrontpageShown) frontpagePanel.CancelLogIn();
 		}
 
 		private void HandleOnEnableFrontpageButtons() {
-			if (FrontpageShown) accountFrontpage.enableButtons(true);
+			if (FrontpageShown) frontpagePanel.enableButtons(true);
 		}
 
 		private void HandleOnEndpointSettingsReady() {
+			if (SitemapWaitsForEndpointSettings) {
+				Facade.RetrieveProxy<SitemapAndLoginProxy>().LoadSitemapData();
+			}
 		}
 
 		private void HandleOnEnableFrontPagePanel(bool enable) {
-			if (FrontpageShown) accountFrontpage.enableButtons(enable);
+			if (FrontpageShown) frontpagePanel.enableButtons(enable);
 		}
 
 		private void HandleOnEnableParentsButton(bool enable) {

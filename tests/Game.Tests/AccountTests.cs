@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,20 +8,24 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
+using model;
 using UnityEngine;
 using view.components.gui;
+using view.components.sound;
 using Xunit;
 
 /// <summary>
-/// Account jobs: the endpoint configuration, sign in and out, the account's save and the parents'
-/// area. Online runs talk to a local HTTP listener that the test points the game at through
-/// CapeEndpointSettings' public fields.
+/// Account jobs on a game started as the host starts it: the endpoint configuration, sign in and
+/// out, the account's save and the parents' area, and the gates. Online runs talk to an HTTP
+/// listener on this machine that the test points the game at through CapeEndpointSettings.
 /// </summary>
 public class AccountTests : IDisposable
 {
 	readonly bool overrideUrls = CapeEndpointSettings.DEBUG_OVERRIDE_URLS;
 	readonly string configUrl = CapeEndpointSettings.DEBUG_CONFIG_URL;
 	LocalServer server;
+	FrontpagePanel front;
+	ParentsPanel parents;
 
 	public AccountTests()
 	{
@@ -36,12 +41,19 @@ public class AccountTests : IDisposable
 	}
 
 	#region Helpers
-	/// <summary>Serves the game's own config, changed by edit, at a URL on this machine; the game goes online.</summary>
+	/// <summary>
+	/// The server's config is the game's own, changed by edit, with its asset base on the same
+	/// server, which also holds the sitemap; the game goes online.
+	/// </summary>
 	void Online(Action<XElement> edit)
 	{
 		XDocument config = XDocument.Parse(((TextAsset)Resources.Load("config")).text);
 		edit(config.Root);
-		server = new LocalServer(config.ToString());
+		if (server != null) server.Dispose();
+		server = new LocalServer();
+		config.Descendants("assetsbasepath").Single().Value = server.Url;
+		server.Files["/config.xml"] = config.ToString();
+		server.Files["/android/sitemap.xml"] = TestGame.Sitemap().ToString();
 		CapeEndpointSettings.DEBUG_OVERRIDE_URLS = true;
 		CapeEndpointSettings.DEBUG_CONFIG_URL = server.Url + "config.xml";
 		Host.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -49,7 +61,7 @@ public class AccountTests : IDisposable
 
 	static void Set(object target, string field, object value)
 	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	static GameObject Child(GameObject parent, string name, params Type[] components)
@@ -59,21 +71,18 @@ public class AccountTests : IDisposable
 		return go;
 	}
 
-	static GameObject Button(GameObject parent, string name)
+	static void Button(GameObject parent, string name, params Type[] components)
 	{
-		GameObject go = Child(parent, name, typeof(UIEventTrigger));
-		Child(go, "Label", typeof(UILabel));
-		return go;
+		Child(Child(parent, name, components), "Label", typeof(UILabel));
 	}
 
 	/// <summary>The parents' panel as its prefab holds it, fields set as the inspector sets them.</summary>
-	static ParentsPanel Parents(GameObject parent)
+	static ParentsPanel Parents(GameObject gui)
 	{
-		GameObject go = Child(parent, "ParentsPanel");
-		go.SetActive(false);
+		GameObject go = Child(gui, "ParentsPanel");
 		foreach (string name in new[] { "CookieButton", "PrivacyButton", "TermsButton", "SupportButton", "NewGameButton", "CancelButton",
 			"OKButton", "SwitchButton", "ParentsLock", "WarningBox", "TabletButtonClose", "SaveLego", "LoadLego" })
-			Button(go, name);
+			Button(go, name, typeof(UIEventTrigger));
 		GameObject terms = Child(go, "termswindow");
 		Child(Child(terms, "ScrollView", typeof(UIScrollView)), "TermsText", typeof(UILabel));
 		ParentsPanel panel = go.AddComponent<ParentsPanel>();
@@ -81,26 +90,13 @@ public class AccountTests : IDisposable
 		Set(panel, "background", Child(go, "Background", typeof(UISprite)));
 		Set(panel, "backdrop", Child(go, "Backdrop"));
 		Set(panel, "buttonCloseWindow", Child(go, "ButtonCloseWindow"));
-		go.SetActive(true);
 		return panel;
 	}
 
-	/// <summary>What the Bootstrap scene holds for the account: the three persistent objects.</summary>
-	static void AccountObjects(GameObject parentsPanel)
-	{
-		GameObject external = new GameObject("ExternalLoadInterface", typeof(ExternalLoadInterface));
-		GameObject endpoint = new GameObject("CapeEndpointConfiguration");
-		endpoint.SetActive(false);
-		endpoint.AddComponent<CapeEndpointConfiguration>().externalLoadInterface = external;
-		endpoint.SetActive(true);
-		new GameObject("CapeLegoID").AddComponent<CapeLegoID>().parentsPanel = parentsPanel;
-	}
-
 	/// <summary>The front page panel as its prefab holds it.</summary>
-	static FrontpagePanel Frontpage(GameObject parent)
+	static FrontpagePanel Frontpage(GameObject gui)
 	{
-		GameObject go = Child(parent, "FrontpagePanel");
-		go.SetActive(false);
+		GameObject go = Child(gui, "FrontpagePanel");
 		Child(go, "Continue", typeof(UIWidget), typeof(UIEventTrigger));
 		GameObject account = Child(go, "LegoLogIn", typeof(UIWidget));
 		Child(account, "Label", typeof(UILabel));
@@ -111,36 +107,29 @@ public class AccountTests : IDisposable
 		Child(go, "ButtonConfirm", typeof(UIWidget));
 		FrontpagePanel panel = go.AddComponent<FrontpagePanel>();
 		Set(panel, "versionLabel", Child(go, "VersionLabel"));
-		go.SetActive(true);
 		return panel;
 	}
 
-	static ParentsPanel Start(int seconds)
+	/// <summary>
+	/// Bootstrap as the host builds it: the account objects, each its own persistent root, then
+	/// the GUI root, whose MainGui starts the game; then the given seconds of play.
+	/// </summary>
+	void Start(float seconds)
 	{
-		ParentsPanel panel = null;
 		Host.RegisterScene("Bootstrap", root => {
-			panel = Parents(root);
-			AccountObjects(panel.gameObject);
-		});
-		Application.LoadLevel("Bootstrap");
-		Run(seconds);
-		return panel;
-	}
-
-	static GameObject gui;
-
-	static FrontpagePanel StartGame(int seconds)
-	{
-		FrontpagePanel front = null;
-		Host.RegisterScene("Bootstrap", root => {
-			gui = new GameObject("GUI");
-			AccountObjects(Parents(gui).gameObject);
+			GameObject gui = new GameObject("GUI");
+			gui.SetActive(false);
+			parents = Parents(gui);
 			front = Frontpage(gui);
-			PureMVC.Patterns.Facade.Instance.RegisterMediator(new view.MainGuiMediator(gui));
+			GameObject external = new GameObject("ExternalLoadInterface", typeof(ExternalLoadInterface));
+			new GameObject("CapeEndpointConfiguration").AddComponent<CapeEndpointConfiguration>().externalLoadInterface = external;
+			new GameObject("CapeLegoID").AddComponent<CapeLegoID>().parentsPanel = parents.gameObject;
+			gui.AddComponent<SoundManager>();
+			gui.AddComponent<MainGui>().nessecaryEnabledObjects = new GameObject[0];
+			gui.SetActive(true);
 		});
 		Application.LoadLevel("Bootstrap");
 		Run(seconds);
-		return front;
 	}
 
 	static void Run(float seconds)
@@ -148,9 +137,29 @@ public class AccountTests : IDisposable
 		Host.Run((int)Math.Ceiling(seconds / Host.TimeStep));
 	}
 
-	static string Label(Component panel, string button)
+	static CapeEndpointConfiguration Config { get { return CapeEndpointConfiguration.Instance; } }
+
+	static T Proxy<T>() where T : PureMVC.Patterns.Proxy { return ApplicationFacade.Instance.RetrieveProxy<T>(); }
+
+	static string Label(Component panel, string child)
 	{
-		return panel.transform.FindChild(button).FindChild("Label").GetComponent<UILabel>().text;
+		return panel.transform.FindChild(child).FindChild("Label").GetComponent<UILabel>().text;
+	}
+
+	static bool Shown(Component panel, string child)
+	{
+		return panel.transform.FindChild(child).gameObject.activeSelf;
+	}
+
+	bool FrontpageLocked
+	{
+		get { return !front.transform.FindChild("Continue").GetComponent<UIEventTrigger>().enabled && !Shown(front, "Quit"); }
+	}
+
+	void LogIn()
+	{
+		front.OnLegoLogInButtonRelease();
+		Run(0.2f);
 	}
 	#endregion
 
@@ -158,35 +167,35 @@ public class AccountTests : IDisposable
 	[Fact]
 	public void OfflineTheGameReadsItsOwnConfigurationLocaleAndTerms()
 	{
-		ParentsPanel panel = Start(1);
+		Start(3);
 
-		CapeEndpointConfiguration config = CapeEndpointConfiguration.Instance;
-		Assert.True(config.endpointConfigurationDone);
-		Assert.Equal(CapeEndpointConfiguration.eEndPointConfigResult.offline, config.endPointConfigResult);
-		Assert.Equal("http://clients.studio.example/creatorworld/state/", config.stateURL);
-		Assert.Equal("http://clients.studio.example/creatorworld/android/", config.assetBundlesURL);
-		Assert.Equal("Log in", config.locLogIn);
-		Assert.Equal("Support", Label(panel, "SupportButton"));
-		Assert.StartsWith("Terms of use:", config.currentTerms);
-		Assert.Equal(config.currentTerms, panel.transform.FindChild("termswindow").GetComponentInChildren<UILabel>(true).text);
-		Assert.False(panel.transform.FindChild("WarningBox").gameObject.activeSelf);
+		Assert.True(Config.endpointConfigurationDone);
+		Assert.Equal(CapeEndpointConfiguration.eEndPointConfigResult.offline, Config.endPointConfigResult);
+		Assert.Equal("http://clients.studio.example/creatorworld/state/", Config.stateURL);
+		Assert.Equal("http://clients.studio.example/creatorworld/android/", Config.assetBundlesURL);
+		Assert.Equal("Support", Label(parents, "SupportButton"));
+		Assert.StartsWith("Terms of use:", Config.currentTerms);
+		Assert.False(Shown(parents, "WarningBox"));
+		Assert.False(FrontpageLocked);
+		Assert.Equal("Frontpage", Application.loadedLevelName);
 	}
 
 	[Fact]
-	public void OnlineTheConfigurationComesFromTheUrlAndIsKeptForTheNextRunOffline()
+	public void OnlineTheConfigurationAndSitemapComeFromTheUrlAndTheConfigIsKeptForTheNextRunOffline()
 	{
 		Online(c => c.Descendants("endpoints").Elements("support").Single().Value = "http://support.studio.example/");
-		Start(1);
-		Assert.Equal("http://support.studio.example/", CapeEndpointConfiguration.Instance.supportURL);
-		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "config.xml")));
+		Start(3);
+		Assert.Equal("http://support.studio.example/", Config.supportURL);
+		Assert.Equal("Frontpage", Application.loadedLevelName);
+		Assert.Contains("GET /android/sitemap.xml", server.Requests);
 
 		server.Dispose();
 		Host.InternetReachability = NetworkReachability.NotReachable;
 		TestGame.Reset(Application.persistentDataPath);
-		Start(1);
+		Start(3);
 
-		Assert.True(CapeEndpointConfiguration.Instance.endpointConfigurationDone);
-		Assert.Equal("http://support.studio.example/", CapeEndpointConfiguration.Instance.supportURL);
+		Assert.True(Config.endpointConfigurationDone);
+		Assert.Equal("http://support.studio.example/", Config.supportURL);
 	}
 	#endregion
 
@@ -195,114 +204,168 @@ public class AccountTests : IDisposable
 	public void TheAccountButtonLogsInAndOutThroughTheSdk()
 	{
 		Online(c => { });
-		FrontpagePanel front = StartGame(3);
+		Start(4);
 		Assert.Equal("Log in", Label(front, "LegoLogIn"));
-		Assert.True(front.transform.FindChild("Continue").GetComponent<UIEventTrigger>().enabled);
+		Assert.False(FrontpageLocked);
 
 		front.OnLegoLogInButtonRelease();
-		Assert.False(Shown(front, "Quit"));
-		Run(0.1f);
+		Assert.True(FrontpageLocked);
+		Run(0.2f);
 		Assert.True(CapeLegoID.Instance.Authenticated);
 		Assert.Equal("Log out", Label(front, "LegoLogIn"));
 		Assert.Equal(LEGOSDKFacade.LocalPlayerName, front.transform.FindChild("LegoLogIn/LabelName").GetComponent<UILabel>().text);
-		Assert.True(Shown(front, "Quit"));
+		Assert.False(FrontpageLocked);
 
-		front.OnLegoLogInButtonRelease();
-		Run(0.1f);
+		LogIn();
 		Assert.False(CapeLegoID.Instance.Authenticated);
 		Assert.Equal("Log in", Label(front, "LegoLogIn"));
-		Assert.True(Shown(front, "Quit"));
+		Assert.False(FrontpageLocked);
+	}
+	#endregion
+
+	#region Remote save
+	[Fact]
+	public void ASignedInSaveGoesToTheAccountAndContinueChoosesItOverAnOlderLocalSave()
+	{
+		Online(c => { });
+		Start(4);
+		LogIn();
+		front.OnContinueButton();
+		Run(1);
+		Proxy<EconomyProxy>().SetBricks(123);
+		Proxy<SaveLoadProxy>().Save();
+		Run(0.2f);
+
+		// The next run, on a device whose own save is an older guest game.
+		XElement local = XElement.Parse(PlayerPrefs.GetString("savegame"));
+		local.SetAttributeValue("savedAt", 1);
+		local.SetAttributeValue("legoID", "guest");
+		local.Element("economy").SetAttributeValue("bricks", 5);
+		string folder = Application.persistentDataPath;
+		TestGame.Reset(folder);
+		PlayerPrefs.SetString("savegame", local.ToString());
+		Online(c => { });
+		Start(4);
+		Assert.True(CapeLegoID.Instance.Authenticated);
+		front.OnContinueButton();
+		Run(1);
+
+		Assert.Equal(123, Proxy<EconomyProxy>().currentBricks);
+		Assert.Equal("HomeIsland", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AnAccountSaveWhoseHashDoesNotMatchIsNotLoaded()
+	{
+		Online(c => { });
+		Start(4);
+		LogIn();
+		string forged = "<game savedAt=\"9\" legoID=\"LocalPlayer\"><world /><player unlocked-models=\"\" /><economy bricks=\"999\" />"
+			+ "<achivements bricks=\"0\" /></game>";
+		LEGOSDKFacade.Instance.GenericPostRequest(Config.stateURL, Encoding.UTF8.GetBytes("data=" + WWW.EscapeURL(forged) + "&hash=forged"), "");
+		Run(0.1f);
+		front.OnContinueButton();
+		Run(1);
+
+		Assert.NotEqual(999, Proxy<EconomyProxy>().currentBricks);
+		Assert.Equal("HomeIsland", Application.loadedLevelName);
 	}
 	#endregion
 
 	#region Parents' area
-	static bool Shown(Component panel, string child)
-	{
-		return panel.transform.FindChild(child).gameObject.activeSelf;
-	}
-
 	[Fact]
-	public void TheParentsAreaOpensAfterTheLockIsHeldForTwoSecondsAndItsButtonsWork()
+	public void TheParentsAreaOpensAfterTheLockIsHeldForTwoSecondsItsLinksTermsAndNewGameWork()
 	{
-		ParentsPanel panel = Start(1);
-		CapeEndpointConfiguration config = CapeEndpointConfiguration.Instance;
-		panel.OnSwitchButtonRelease();
-		panel.OnParentsLockPress();
+		Start(3);
+		parents.OnSwitchButtonRelease();
+		parents.OnParentsLockPress();
 		Run(1.9f);
-		Assert.False(Shown(panel, "CookieButton"));
+		Assert.False(Shown(parents, "CookieButton"));
 		Run(0.2f);
-		Assert.True(Shown(panel, "CookieButton"));
+		Assert.True(Shown(parents, "CookieButton"));
+		Assert.True(FrontpageLocked);
 
-		panel.OnCookieButtonPress();
-		panel.OnPrivacyButtonPress();
-		panel.OnSupportButtonPress();
-		foreach (string url in new[] { config.cookieURL, config.privacyURL, config.supportURL })
+		parents.OnCookieButtonPress();
+		parents.OnPrivacyButtonPress();
+		parents.OnSupportButtonPress();
+		foreach (string url in new[] { Config.cookieURL, Config.privacyURL, Config.supportURL })
 			Assert.Contains(Host.Log, line => line.EndsWith("OpenURL: " + url));
-		panel.OnTermsButtonPress();
-		Assert.True(Shown(panel, "termswindow"));
-		Assert.Equal(config.currentTerms, panel.transform.FindChild("termswindow").GetComponentInChildren<UILabel>(true).text);
-		panel.OnClose();
+		parents.OnTermsButtonPress();
+		Assert.True(Shown(parents, "termswindow"));
+		Assert.Equal(Config.currentTerms, parents.GetComponentsInChildren<UILabel>(true).Single(l => l.name == "TermsText").text);
+		parents.OnClose();
 
-		panel.OnNewGameButtonPress();
-		Assert.Equal(config.locParentsConfirmation, Label(panel, "WarningBox"));
-		Assert.Equal("Yes", Label(panel, "OKButton"));
+		Proxy<EconomyProxy>().SetBricks(777);
+		parents.OnNewGameButtonPress();
+		Assert.Equal(Config.locParentsConfirmation, Label(parents, "WarningBox"));
+		Assert.Equal("Yes", Label(parents, "OKButton"));
+		parents.OnOKButtonPress();
+		Run(1);
+		Assert.NotEqual(777, Proxy<EconomyProxy>().currentBricks);
+		Assert.Equal("HomeIsland", Application.loadedLevelName);
 	}
 
 	[Fact]
 	public void ALockReleasedBeforeTwoSecondsStaysLocked()
 	{
-		ParentsPanel panel = Start(1);
-		panel.OnSwitchButtonRelease();
-		panel.OnParentsLockPress();
+		Start(3);
+		parents.OnSwitchButtonRelease();
+		parents.OnParentsLockPress();
 		Run(1.5f);
-		panel.OnParentsLockRelease();
+		parents.OnParentsLockRelease();
 		Run(1);
 
-		Assert.False(Shown(panel, "CookieButton"));
-		Assert.False(Shown(panel, "ParentsLock"));
-		Assert.True(Shown(panel, "SwitchButton"));
+		Assert.False(Shown(parents, "CookieButton"));
+		Assert.False(Shown(parents, "ParentsLock"));
+		Assert.False(FrontpageLocked);
 	}
 	#endregion
 
 	#region Gates
 	[Fact]
-	public void TheKillSwitchShowsItsTextAndClosingQuits()
+	public void TheKillSwitchLocksTheFrontPageShowsItsTextAndClosingQuits()
 	{
 		Online(c => c.Element("killswitch").Value = "true");
-		ParentsPanel panel = Start(1);
+		Start(6);
 
-		Assert.Equal(CapeEndpointConfiguration.eEndPointConfigResult.killApp, CapeEndpointConfiguration.Instance.endPointConfigResult);
-		Assert.True(Shown(panel, "WarningBox"));
-		Assert.Equal(CapeEndpointConfiguration.Instance.killText, Label(panel, "WarningBox"));
-		Assert.False(Shown(panel, "OKButton"));
-		panel.OnSwitchButtonRelease();
-		Assert.False(Shown(panel, "ParentsLock"));
-		panel.OnClose();
+		Assert.Equal(CapeEndpointConfiguration.eEndPointConfigResult.killApp, Config.endPointConfigResult);
+		Assert.True(FrontpageLocked);
+		Assert.True(Shown(parents, "WarningBox"));
+		Assert.Equal(Config.killText, Label(parents, "WarningBox"));
+		Assert.False(Shown(parents, "OKButton"));
+		parents.OnSwitchButtonRelease();
+		Assert.False(Shown(parents, "ParentsLock"));
+		parents.OnClose();
 		Assert.True(Host.QuitRequested);
 	}
 
 	[Fact]
-	public void AMinimumVersionAboveTheGamesStaysInForceAfterClosing()
+	public void AMinimumVersionAboveTheGamesLocksTheFrontPageAndStaysInForceAfterClosing()
 	{
 		Online(c => c.Element("minimumversion").Value = "1.0.1");
-		ParentsPanel panel = Start(1);
+		Start(6);
 
-		Assert.Equal(CapeEndpointConfiguration.eEndPointConfigResult.versionOld, CapeEndpointConfiguration.Instance.endPointConfigResult);
-		Assert.Equal("A newer version of the game is needed. Please update it.", Label(panel, "WarningBox"));
-		panel.OnClose();
+		Assert.Equal(CapeEndpointConfiguration.eEndPointConfigResult.versionOld, Config.endPointConfigResult);
+		Assert.True(FrontpageLocked);
+		Assert.Equal("A newer version of the game is needed. Please update it.", Label(parents, "WarningBox"));
+		parents.OnClose();
 		Assert.True(Host.QuitRequested);
-		panel.OnSwitchButtonRelease();
-		Assert.False(Shown(panel, "ParentsLock"));
+		Host.Step();
+		Assert.True(FrontpageLocked);
+		parents.OnSwitchButtonRelease();
+		Assert.False(Shown(parents, "ParentsLock"));
 	}
 	#endregion
 
-	/// <summary>A bounded HTTP server on this machine: answers every GET with one body until disposed.</summary>
+	/// <summary>A bounded HTTP server on this machine: its files by path, 404 otherwise, until disposed.</summary>
 	sealed class LocalServer : IDisposable
 	{
 		readonly HttpListener listener = new HttpListener();
 		public readonly string Url;
+		public readonly Dictionary<string, string> Files = new Dictionary<string, string>();
+		public readonly List<string> Requests = new List<string>();
 
-		public LocalServer(string body)
+		public LocalServer()
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
@@ -311,15 +374,21 @@ public class AccountTests : IDisposable
 			Url = "http://127.0.0.1:" + port + "/";
 			listener.Prefixes.Add(Url);
 			listener.Start();
-			byte[] bytes = Encoding.UTF8.GetBytes(body);
 			new Thread(() => {
-				for (int n = 0; n < 50 && listener.IsListening; n++)
+				for (int n = 0; n < 100 && listener.IsListening; n++)
 				{
 					HttpListenerContext context;
 					try { context = listener.GetContext(); }
 					catch (Exception) { return; }
-					context.Response.ContentType = "text/xml";
-					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					string path = context.Request.Url.AbsolutePath, body;
+					lock (Requests) Requests.Add(context.Request.HttpMethod + " " + path);
+					if (Files.TryGetValue(path, out body))
+					{
+						byte[] bytes = Encoding.UTF8.GetBytes(body);
+						context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					}
+					else
+						context.Response.StatusCode = 404;
 					context.Response.Close();
 				}
 			}) { IsBackground = true }.Start();
