@@ -822,11 +822,13 @@ namespace view
 		/// Joins the account objects to the GUI. ExternalLoadInterface raises five of its events
 		/// without a null check, so all six are subscribed here, before CapeLegoID sends anything.
 		/// </summary>
-		private void RegisterAccount() {
+		private void RegisterAccount()
+		{
 			parentsPanel = GetPanel<ParentsPanel>();
 
 			ExternalLoadInterface external = Object.FindObjectOfType<ExternalLoadInterface>();
-			if (external != null) {
+			if (external != null)
+			{
 				external.OnExternalLoadDone += HandleOnExternalLoadDone;
 				external.OnLoggedIn += HandleOnLoggedIn;
 				external.OnLoggedOut += HandleOnLoggedOut;
@@ -834,11 +836,13 @@ namespace view
 				external.OnEndpointSettingsReady += HandleOnEndpointSettingsReady;
 				external.OnEnableFrontpageButtons += HandleOnEnableFrontpageButtons;
 			}
-			if (parentsPanel != null) {
+			if (parentsPanel != null)
+			{
 				parentsPanel.OnEnableFrontPagePanel += HandleOnEnableFrontPagePanel;
 				parentsPanel.OnNewGame += NewGame;
 			}
-			if (frontpagePanel != null) {
+			if (frontpagePanel != null)
+			{
 				frontpagePanel.OnEnableParentsButton += HandleOnEnableParentsButton;
 			}
 		}
@@ -848,8 +852,10 @@ namespace view
 		/// endpoint configuration names, so its load waits for the settings (ExternalLoadInterface
 		/// reports them); elsewhere it starts with the game.
 		/// </summary>
-		public static bool SitemapWaitsForEndpointSettings {
-			get {
+		public static bool SitemapWaitsForEndpointSettings
+		{
+			get
+			{
 				return !Application.isEditor && !Application.isWebPlayer &&
 					Application.internetReachability != NetworkReachability.NotReachable &&
 					Object.FindObjectOfType<ExternalLoadInterface>() != null;
@@ -860,42 +866,70 @@ namespace view
 		/// True when the front page is showing; its fields are filled in its Awake, so a hidden
 		/// panel that never woke is left alone.
 		/// </summary>
-		private bool FrontpageShown {
+		private bool FrontpageShown
+		{
 			get { return frontpagePanel != null && frontpagePanel.gameObject.activeInHierarchy; }
 		}
 
-		private void HandleOnExternalLoadDone() {
+		private void HandleOnExternalLoadDone()
+		{
 			Facade.RetrieveProxy<SaveLoadProxy>().LoadGameExternalDone();
 		}
 
-		private void HandleOnLoggedIn() {
-			if (FrontpageShown) frontpagePanel.LoggedIn();
+		private void HandleOnLoggedIn()
+		{
+			if (FrontpageShown)
+			{
+				frontpagePanel.LoggedIn();
+			}
 		}
 
-		private void HandleOnLoggedOut() {
-			if (FrontpageShown) frontpagePanel.LoggedOut();
+		private void HandleOnLoggedOut()
+		{
+			if (FrontpageShown)
+			{
+				frontpagePanel.LoggedOut();
+			}
 		}
 
-		private void HandleOnLogInCanceled() {
-			if (FrontpageShown) frontpagePanel.CancelLogIn();
+		private void HandleOnLogInCanceled()
+		{
+			if (FrontpageShown)
+			{
+				frontpagePanel.CancelLogIn();
+			}
 		}
 
-		private void HandleOnEnableFrontpageButtons() {
-			if (FrontpageShown) frontpagePanel.enableButtons(true);
+		private void HandleOnEnableFrontpageButtons()
+		{
+			if (FrontpageShown)
+			{
+				frontpagePanel.enableButtons(true);
+			}
 		}
 
-		private void HandleOnEndpointSettingsReady() {
-			if (SitemapWaitsForEndpointSettings) {
+		private void HandleOnEndpointSettingsReady()
+		{
+			if (SitemapWaitsForEndpointSettings)
+			{
 				Facade.RetrieveProxy<SitemapAndLoginProxy>().LoadSitemapData();
 			}
 		}
 
-		private void HandleOnEnableFrontPagePanel(bool enable) {
-			if (FrontpageShown) frontpagePanel.enableButtons(enable);
+		private void HandleOnEnableFrontPagePanel(bool enable)
+		{
+			if (FrontpageShown)
+			{
+				frontpagePanel.enableButtons(enable);
+			}
 		}
 
-		private void HandleOnEnableParentsButton(bool enable) {
-			if (parentsPanel != null && parentsPanel.gameObject.activeInHierarchy) parentsPanel.enableParentsButton(enable);
+		private void HandleOnEnableParentsButton(bool enable)
+		{
+			if (parentsPanel != null && parentsPanel.gameObject.activeInHierarchy)
+			{
+				parentsPanel.enableParentsButton(enable);
+			}
 		}
 		#endregion
 	}
