@@ -121,8 +121,9 @@ namespace model
 					Facade.RetrieveProxy<PlayerProxy>().AwardModel(modelId);
 				}
 				// Obstacles are rechecked on the current island, not on the island that sent the
-				// reward.
-				currentIsland.CheckObstacleStatus(Facade.RetrieveProxy<PlayerProxy>().GetUnlockedModelIds());
+				// reward; before any island is entered, entering one checks them.
+				if (currentIsland != null)
+					currentIsland.CheckObstacleStatus(Facade.RetrieveProxy<PlayerProxy>().GetUnlockedModelIds());
 				break;
 			case RewardEnum.REWARDTYPE.BRICKS:
 				// Bricks are credited only when the reward is flagged as awarded. The unawarded

@@ -82,6 +82,8 @@ public class WorldTests
 	{
 		Start();
 		Assert.Equal(50, economy.currentBricks);
+		// the opening mission's blueprints reach the player before any island is entered
+		Assert.True(player.HasModel("House") && player.HasModel("Car"));
 
 		Build("s1", "House");
 
@@ -95,8 +97,8 @@ public class WorldTests
 		Assert.Equal("Lighthouse", Home.GetBuildSlotData("s5").modelGameData.id);
 		Assert.Equal(2, Home.GetBuildSlotData("s5").brokenModules);
 		Assert.True(Mission("repair").isActive);
-		// the built model itself, shown as a reward
-		Assert.Equal("House", world.GetUnawardedMission("Unawarded_0").rewards[0].modelId[0]);
+		// the player owns House from the start, so its auto-give list is shown as rewards
+		Assert.Equal("Flowerbed", world.GetUnawardedMission("Unawarded_0").rewards[0].modelId[0]);
 	}
 
 	[Fact]
@@ -110,6 +112,7 @@ public class WorldTests
 		Assert.True(Home.AddNewClearActivity("Grass", "31021_Bunny", ""));
 		System.DateTime yieldReset = Home.GetBuildSlotData("s1").lastYieldReset;
 		string savedAchivements = achivements.GetState().ToString();
+		List<string> savedModels = new List<string>(player.GetUnlockedModelIds());
 
 		saveLoad.Save();
 		Assert.NotEqual(string.Empty, PlayerPrefs.GetString("savegame", string.Empty));
@@ -137,7 +140,7 @@ public class WorldTests
 		Assert.Equal(grass.id, dynamic[1].goals[0].obstacleId);
 		Assert.True(Mission("house").isCompleted);
 		Assert.True(Mission("repair").isActive);
-		Assert.Equal(new[] { "31021_Bunny", "House", "Windmill", "Flowerbed" }, player.GetUnlockedModelIds());
+		Assert.Equal(savedModels, player.GetUnlockedModelIds());
 		Assert.Equal(80, economy.currentBricks);
 		Assert.Equal(savedAchivements, achivements.GetState().ToString());
 		Assert.Equal("HomeIsland", listener.Bodies<ChangeSceneVO>("changeScene").Single().SceneId);
@@ -212,10 +215,11 @@ public class WorldTests
 	{
 		Start();
 		Assert.False(player.HasModel("Lighthouse"));
+		List<string> owned = new List<string>(player.GetUnlockedModelIds());
 		foreach (string code in new[] { "LIGHTHOUSE1", "NOTACODE", "" })
 			if (codes.HasCode(code))
 				player.AwardModel(codes.GetModelId(code));
-		Assert.Equal(new[] { "Lighthouse" }, player.GetUnlockedModelIds());
+		Assert.Equal(owned.Concat(new[] { "Lighthouse" }), player.GetUnlockedModelIds());
 	}
 	#endregion
 
