@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using input;
 
-[StructLayout(LayoutKind.Sequential, Pack = 1)]
 [ExecuteInEditMode]
 public class WinTouch : MonoBehaviour {
 	public string windowName;

@@ -34,6 +34,7 @@ namespace controller
 			{
 				Facade.RegisterMediator(new MainGuiMediator(gui));
 			}
+			Object.DontDestroyOnLoad(new GameObject("TouchInput", typeof(input.TouchInput)));
 
 			Facade.RetrieveProxy<SitemapAndLoginProxy>().LoadSitemapData();
 		}
