@@ -106,18 +106,18 @@ public static class Builder
 
 	/// <summary>
 	/// Presses on the group, pulls it up and steers it, watching it on the screen, over a spot in the
-	/// world, and lets go there.
+	/// world (or that many pixels above it), and lets go there.
 	/// </summary>
-	public static void Drag(BrickGroup group, Vector3 spot)
+	public static void Drag(BrickGroup group, Vector3 spot, float above = 0)
 	{
 		Host.MousePosition = World.OnScreen(group.transform.position);
 		Host.SetMouseButton(0, true);
 		Host.Step();
 		Host.MousePosition += new Vector3(0, 20, 0);
 		Host.Step();
-		for (int i = 0; i < 20; i++)
+		for (int i = 0; i < 30; i++)
 		{
-			Host.MousePosition += (Vector3)(World.OnScreen(spot) - World.OnScreen(group.transform.position));
+			Host.MousePosition += (Vector3)(World.OnScreen(spot) + new Vector2(0, above) - World.OnScreen(group.transform.position)) / 2;
 			Host.Step();
 		}
 		Host.SetMouseButton(0, false);
@@ -141,8 +141,7 @@ public class BuilderTests
 		int bricks = economy.currentBricks;
 		World.Tap(World.SlotPosition("s1"));
 		World.Frames(40);
-		CameraHolder island = Object.FindObjectOfType<CameraHolder>();
-		Vector3 islandCamera = island.transform.position;
+		Vector3 islandCamera = Object.FindObjectOfType<CameraHolder>().transform.position;
 
 		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
 		Builder.Opens();
@@ -172,7 +171,170 @@ public class BuilderTests
 		Assert.Equal("House", World.Home.GetBuildSlotData("s1").modelGameData.id);
 		Assert.Contains("House", PlayerPrefs.GetString("savegame"));
 		World.Frames(40);
-		island = Object.FindObjectOfType<CameraHolder>();
-		Assert.True(Vector3.Distance(islandCamera, island.transform.position) < 1);
+		Assert.True(Vector3.Distance(islandCamera, Object.FindObjectOfType<CameraHolder>().transform.position) < 1);
+	}
+
+	[Fact]
+	public void BackLeavesTheBuilderAndRefundsThePrice()
+	{
+		IFacade game = Builder.Start();
+		int bricks = game.RetrieveProxy<EconomyProxy>().currentBricks;
+		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
+		Builder.Opens();
+
+		Builder.Gui(GuiVO.GUI_TYPE.BACK);
+		World.Until(() => World.Island != null);
+
+		Assert.Equal(bricks, game.RetrieveProxy<EconomyProxy>().currentBricks);
+		Assert.False(World.Home.GetBuildSlotData("s1").isBuildOn);
+	}
+
+	[Fact]
+	public void ARepairScattersOnlyTheBrokenModulesAndContinueRepairsTheSlot()
+	{
+		IFacade game = Builder.Start();
+		World.Build("s5", "Lighthouse");
+		World.Home.GetBuildSlotData("s5").brokenModules = 2;
+
+		World.Gui(GuiVO.GUI_TYPE.REPAIR, "s5");
+		Builder.Opens();
+
+		Assert.Equal(2, game.RetrieveProxy<BuildStateProxy>().repairCount);
+		Assert.Equal(new[] { "gallery", "lamp" }, ModelBuilder.instance.GetComponentsInChildren<BrickGroup>().Where(g => !g.isPlacedCorrect).Select(g => g.id).OrderBy(id => id));
+		Builder.Drag(Builder.Group("gallery"), Builder.Place("gallery"));
+		Builder.Drag(Builder.Group("lamp"), Builder.Place("lamp"));
+		Assert.Single(Builder.Done);
+
+		Builder.Gui(GuiVO.GUI_TYPE.CONTINUE);
+		World.Until(() => World.Island != null);
+		Assert.False(World.Home.GetBuildSlotData("s5").isBroken);
+	}
+
+	[Fact]
+	public void AMicroBuildOnceBuiltStandsOnTheIslandWhereItWasAskedFor()
+	{
+		Builder.Start();
+		World.Gui(GuiVO.GUI_TYPE.PLACE_MICRO_BUILD, null, "Flowerbed");
+		World.Until(() => Object.FindObjectOfType<view.components.island.MicroBuildSlot>() != null);
+		Vector3 spot = Object.FindObjectOfType<view.components.island.MicroBuildSlot>().transform.position;
+
+		World.Gui(GuiVO.GUI_TYPE.BUILD_MICRO_BUILD, null);
+		Builder.Opens();
+		Builder.Drag(Builder.Group("bed"), Builder.Place("bed"));
+		Builder.Drag(Builder.Group("flowers"), Builder.Place("flowers"));
+		Builder.Gui(GuiVO.GUI_TYPE.CONTINUE);
+		World.Until(() => World.Island != null && Object.FindObjectOfType<view.components.island.MicroBuildSlot>() != null);
+
+		Assert.Equal(spot, World.Home.GetAllMicrobuildData().Single(m => m.modelGameData.id == "Flowerbed").position);
+		Assert.Equal(spot, Object.FindObjectOfType<view.components.island.MicroBuildSlot>().transform.position);
+	}
+
+	[Fact]
+	public void TheRotateSliderTurnsTheBuildersCamera()
+	{
+		Builder.Start();
+		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
+		Builder.Opens();
+		CameraHolder rail = ModelBuilder.instance.GetComponentInChildren<CameraHolder>();
+		float at = rail.GetRailPos();
+		Vector3 seen = rail.transform.position;
+
+		// The slider held half way to the right, as MainGuiMediator passes it on each frame.
+		Builder.Gui(GuiVO.GUI_TYPE.ROTATE, 0.5f);
+		World.Frames(1);
+
+		Assert.Equal(at + 0.005f, rail.GetRailPos(), 3);
+		Assert.NotEqual(seen, rail.transform.position);
+	}
+
+	[Fact]
+	public void TheWheelZoomsTheBuildersCamera()
+	{
+		Builder.Start();
+		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
+		Builder.Opens();
+		CameraHolder rail = ModelBuilder.instance.GetComponentInChildren<CameraHolder>();
+
+		Host.MouseScrollWheel = 2f;
+		World.Frames(1);
+		Host.MouseScrollWheel = 0;
+		World.Frames(30);
+
+		Assert.Equal(0.9f, rail.GetZoomLevel(), 2);
+	}
+
+	[Fact]
+	public void APressOnAWidgetIsLeftOut()
+	{
+		Builder.Start();
+		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
+		Builder.Opens();
+		BrickGroup walls = Builder.Group("walls");
+
+		// NGUI hands the press to a widget, so nothing falls through to MainGui.
+		UICamera.fallThrough = null;
+		Builder.Click(walls);
+		World.Frames(60);
+		Assert.False(walls.isAssembled);
+
+		UICamera.fallThrough = view.components.gui.MainGui.instance.gameObject;
+		Builder.Assemble("walls");
+	}
+
+	[Fact]
+	public void AGroupDroppedOnItsTwinsPlaceTakesItAndTheTwinGoesLoose()
+	{
+		Builder.Start();
+		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "Lighthouse");
+		Builder.Opens();
+		BrickGroup tower1 = Builder.Group("tower1"), tower2 = Builder.Group("tower2");
+		Assert.Same(tower1.similarGroupIds, tower2.similarGroupIds);
+		Vector3 loose = tower1.transform.position;
+
+		Builder.Assemble("tower2");
+		Builder.Drag(tower2, Builder.Place("tower1"));
+
+		Assert.True(tower1.isPlacedCorrect && tower1.isAssembled);
+		Assert.True(Vector3.Distance(tower1.transform.position, Builder.Place("tower1")) < 0.01f);
+		Assert.False(tower2.isPlacedCorrect || tower2.isAssembled);
+		Assert.True(Vector3.Distance(tower2.transform.position, loose) < 0.01f);
+		Assert.Equal(new[] { "tower2" }, tower2.similarGroupIds);
+	}
+
+	[Fact]
+	public void AGroupWhoseDependenciesAreLooseDoesNotSnapAndGoesBack()
+	{
+		Builder.Start();
+		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
+		Builder.Opens();
+		BrickGroup roof = Builder.Group("roof");
+		Vector3 loose = roof.transform.position;
+
+		Builder.Assemble("roof");
+		Builder.Drag(roof, Builder.Place("roof"));
+
+		Assert.False(roof.isPlacedCorrect);
+		Assert.True(Vector3.Distance(roof.transform.position, loose) < 0.01f);
+	}
+
+	[Fact]
+	public void ADropNearItsPlaceGoesBackAndADropOnFreeGroundAmongTheKitStays()
+	{
+		Builder.Start();
+		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
+		Builder.Opens();
+		BrickGroup walls = Builder.Group("walls");
+		Vector3 loose = walls.transform.position;
+		Builder.Assemble("walls");
+
+		// The snap range is a quarter inch (24 px); a drop closer than one and a half of it goes back.
+		Builder.Drag(walls, Builder.Place("walls"), 30);
+		Assert.True(Vector3.Distance(walls.transform.position, loose) < 0.01f);
+
+		Builder.Drag(walls, new Vector3(-5, 0, -5));
+		Assert.False(walls.isPlacedCorrect);
+		Assert.Equal(0, walls.transform.position.y, 3);
+		Assert.True(Vector3.Distance(walls.transform.position, loose) > 2);
+		Assert.Equal(walls.lastPlacedPos, walls.transform.position);
 	}
 }
