@@ -248,7 +248,7 @@ public class BuilderTests
 	}
 
 	[Fact]
-	public void TheWheelZoomsTheBuildersCamera()
+	public void TheWheelAndAPinchZoomTheBuildersCamera()
 	{
 		Builder.Start();
 		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
@@ -259,8 +259,23 @@ public class BuilderTests
 		World.Frames(1);
 		Host.MouseScrollWheel = 0;
 		World.Frames(30);
-
 		Assert.Equal(0.9f, rail.GetZoomLevel(), 2);
+
+		// Two fingers move one inch (96 px) further apart.
+		Host.SetTouches(Finger(0, 400, TouchPhase.Began), Finger(1, 600, TouchPhase.Began));
+		World.Frames(1);
+		Host.SetTouches(Finger(0, 352, TouchPhase.Moved), Finger(1, 648, TouchPhase.Moved));
+		World.Frames(1);
+		Host.SetTouches(Finger(0, 352, TouchPhase.Ended), Finger(1, 648, TouchPhase.Ended));
+		World.Frames(1);
+		Host.SetTouches();
+		World.Frames(30);
+		Assert.Equal(0.85f, rail.GetZoomLevel(), 2);
+	}
+
+	static Touch Finger(int id, float x, TouchPhase phase)
+	{
+		return new Touch { fingerId = id, position = new Vector2(x, 60), phase = phase };
 	}
 
 	[Fact]
