@@ -44,6 +44,8 @@ namespace view {
 		private LegoModelProxy legoModelProxy;
 
 		private MicrobuildData placedMicroBuild;
+		// The micro build the GUI was last told about; its delete removes this one.
+		private MicrobuildData shownMicroBuild;
 		private string loadingMicroBuildId;
 
 		/// <summary>
@@ -161,7 +163,7 @@ namespace view {
 					}
 					break;
 				case GuiVO.GUI_TYPE.REMOVE_MICRO_BUILD:
-					RemoveMicroBuild(data, guiVO.microbuildId);
+					RemoveMicroBuild(data);
 					break;
 				case GuiVO.GUI_TYPE.BACK:
 					RemovePlacedMicroBuild();
@@ -317,9 +319,17 @@ namespace view {
 			microBuildData.position = position;
 			microBuildData.connectedBuildSlotIds = worldProxy.currentIsland.GetAllBuildSlotData()
 				.Where(b => Vector3.Distance(b.position, position) <= Config.MICROBUILDSLOT_CONNECTION_DISTANCE).Select(b => b.id).ToList();
+			SendMoveMicroBuild(microBuildData);
+		}
+
+		/// <summary>
+		/// The GUI shows the accept and delete of this micro build; none when it is null.
+		/// </summary>
+		private void SendMoveMicroBuild(MicrobuildData microBuildData) {
+			shownMicroBuild = microBuildData;
 			MoveMicrobuildVO vo = new MoveMicrobuildVO();
 			vo.microBuildData = microBuildData;
-			vo.lastPosition = position;
+			vo.lastPosition = microBuildData != null ? microBuildData.position : Vector3.zero;
 			SendNotification("moveMicroBuild", vo);
 		}
 
@@ -327,21 +337,26 @@ namespace view {
 			if (placedMicroBuild != null) {
 				island.RemoveMicroBuild(NEW_MICRO_BUILD);
 				placedMicroBuild = null;
+				SendMoveMicroBuild(null);
 			}
 		}
 
 		/// <summary>
-		/// The placed micro build goes, or else the built one with this id.
+		/// The micro build the GUI shows goes: a placed one, or a built one from the island.
 		/// </summary>
-		private void RemoveMicroBuild(IslandData data, string microBuildId) {
-			MicrobuildData microBuildData = data.GetAllMicrobuildData().Find(m => m.id == microBuildId);
-			if (microBuildData == null) {
-				RemovePlacedMicroBuild();
+		private void RemoveMicroBuild(IslandData data) {
+			if (shownMicroBuild == null) {
 				return;
 			}
-			data.GetAllMicrobuildData().Remove(microBuildData);
-			island.RemoveMicroBuild(microBuildData.id);
-			Save();
+			if (shownMicroBuild == placedMicroBuild) {
+				RemovePlacedMicroBuild();
+			}
+			else {
+				data.GetAllMicrobuildData().Remove(shownMicroBuild);
+				island.RemoveMicroBuild(shownMicroBuild.id);
+				SendMoveMicroBuild(null);
+				Save();
+			}
 		}
 		#endregion
 	}

@@ -122,6 +122,8 @@ public static class World
 		IFacade game = Play.Start();
 		Modes.Clear();
 		game.RegisterMediator(new GuiSpy());
+		// The GUI root's camera passes the presses that hit no widget to MainGui.
+		view.components.gui.MainGui.instance.gameObject.AddComponent<UICamera>();
 		Host.RegisterScene("HomeIsland", IslandScene.Build);
 		foreach (string model in models)
 			game.RetrieveProxy<PlayerProxy>().AwardModel(model);
@@ -203,6 +205,23 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void TappingABuildSlotSelectsItAndTheGuiGetsIt()
+	{
+		World.Start();
+		Play.Go("HomeIsland");
+
+		World.Tap(World.SlotPosition("s2"));
+
+		IslandModeVO mode = World.Modes.Last();
+		Assert.Equal(IslandEnum.MODE.MODEL, mode.mode);
+		Assert.Equal("s2", mode.id);
+		World.Frames(40);
+		CameraHolder camera = UnityEngine.Object.FindObjectOfType<CameraHolder>();
+		Assert.Equal(CameraHolder.CAMERA_STATE.RESTRICTED, camera.state);
+		Assert.Equal("a1", camera.transform.parent.name);
+	}
+
+	[Fact]
 	public void TheCreatureWalksToTheObstacleSmashesItStepByStepAndTheAcceptClearsIt()
 	{
 		World.Start("31021_Bunny");
@@ -228,6 +247,49 @@ public class IslandTests
 		Assert.True(World.Home.GetAllMissions().Single(m => m.id == "grass").isCompleted);
 		Assert.True(World.Island.GetComponentsInChildren<IslandExit>().Single().isActive);
 		Assert.Contains("o1", PlayerPrefs.GetString("savegame"));
+	}
+
+	[Fact]
+	public void ARewardBrickPopsUpOverTheSlotAndATapCollectsIt()
+	{
+		World.Start();
+		Play.Go("HomeIsland");
+
+		ApplicationFacade.Instance.SendNotification("brick_reward", new RewardVO { type = RewardVO.SPAWN_TYPE.BUILDSLOT, id = "s1", amount = 10 });
+		World.Frames(40);
+
+		RewardBrick brick = UnityEngine.Object.FindObjectOfType<RewardBrick>();
+		Assert.True(Vector3.Distance(brick.transform.position, World.SlotPosition("s1")) < 5);
+		World.Tap(brick.transform.position);
+		Assert.True(brick.hasBeenCollected);
+		World.Frames(20);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<RewardBrick>());
+	}
+
+	[Fact]
+	public void AMovedMicroBuildFollowsTheDragOnTheGroundStaysOffTheNoBuildGroundAndKeepsItsPlace()
+	{
+		World.Start("Flowerbed");
+		Play.Go("HomeIsland");
+		World.Home.AddMicroBuild(ApplicationFacade.Instance.RetrieveProxy<LegoModelProxy>().GetLegoModelGameData("Flowerbed"), new Vector3(100, 0, 100));
+		Play.Go("HomeIsland");
+		MicroBuildSlot flowers = UnityEngine.Object.FindObjectOfType<MicroBuildSlot>();
+
+		World.Gui(GuiVO.GUI_TYPE.START_MOVE, flowers.id);
+		World.Drag(World.OnScreen(flowers.transform.position), World.OnScreen(new Vector3(60, 0, 120)));
+
+		Assert.True(Vector3.Distance(flowers.transform.position, new Vector3(60, 0, 120)) < 1);
+		MicrobuildData data = World.Home.GetAllMicrobuildData().Single();
+		Assert.Equal(flowers.transform.position, data.position);
+		Assert.Contains(Separator.Separate(data.position), PlayerPrefs.GetString("savegame"));
+
+		World.Gui(GuiVO.GUI_TYPE.START_MOVE, flowers.id);
+		World.Drag(World.OnScreen(flowers.transform.position), World.OnScreen(IslandScene.NoBuild));
+
+		Vector3 fromPatch = flowers.transform.position - IslandScene.NoBuild;
+		Assert.True(Mathf.Max(Mathf.Abs(fromPatch.x), Mathf.Abs(fromPatch.z)) >= 30);
+		Assert.True(Vector3.Distance(flowers.transform.position, new Vector3(60, 0, 120)) > 20);
+		Assert.Equal(flowers.transform.position, data.position);
 	}
 
 	[Fact]
@@ -257,6 +319,56 @@ public class IslandTests
 		Assert.True(nearEnd < 2);
 		Assert.Equal(World.SlotPosition("s3"), car.transform.position);
 		Assert.False(slot.isMoving);
+	}
+
+	[Fact]
+	public void TheCameraSpinsOnItsRailZoomsFliesIntoAnAreaPansAndFliesBack()
+	{
+		World.Start();
+		Play.Go("HomeIsland");
+		CameraHolder camera = UnityEngine.Object.FindObjectOfType<CameraHolder>();
+		float rail = camera.GetRailPos();
+
+		World.Drag(new Vector2(700, 300), new Vector2(400, 300));
+		World.Frames(10);
+		Assert.NotEqual(rail, camera.GetRailPos());
+		Host.MouseScrollWheel = 0.5f;
+		Host.Step();
+		Host.MouseScrollWheel = 0;
+		World.Frames(30);
+		Assert.True(camera.GetZoomLevel() < 0.6f);
+
+		World.Tap(new Vector3(30, 0, 220));
+		World.Frames(40);
+		Assert.Equal(CameraHolder.CAMERA_STATE.RESTRICTED, camera.state);
+		Assert.Equal("a2", camera.transform.parent.name);
+		Vector3 offset = camera.roamingPlaneOffset;
+		World.Drag(new Vector2(512, 384), new Vector2(540, 384));
+		Assert.NotEqual(offset, camera.roamingPlaneOffset);
+
+		World.Gui(GuiVO.GUI_TYPE.BACK, null);
+		World.Frames(40);
+		Assert.Equal(CameraHolder.CAMERA_STATE.RAIL, camera.state);
+		Assert.Equal(IslandEnum.MODE.OVERVIEW, World.Modes.Last().mode);
+	}
+
+	[Fact]
+	public void AnExitLeadsToItsIslandOnlyWhenThatIslandIsOpen()
+	{
+		World.Start();
+		Play.Go("HomeIsland");
+		World.Home.GetAllExitData().Single().isLocked = false;
+		Play.Go("HomeIsland");
+		Vector3 exit = UnityEngine.Object.FindObjectOfType<IslandExit>().transform.position;
+
+		World.Tap(exit);
+		World.Frames(10);
+		Assert.Equal("HomeIsland", Application.loadedLevelName);
+
+		ApplicationFacade.Instance.RetrieveProxy<WorldProxy>().getIsland("DesertIsland").isLocked = false;
+		World.Tap(exit);
+		World.Until(() => Application.loadedLevelName == "DesertIsland");
+		Assert.Equal("DesertIsland", ApplicationFacade.Instance.RetrieveProxy<WorldProxy>().currentIslandId);
 	}
 
 	[Fact]
@@ -294,4 +406,28 @@ public class IslandTests
 		Assert.DoesNotContain("mi=\"House\"", PlayerPrefs.GetString("savegame"));
 	}
 
+	[Fact]
+	public void APlacedMicroBuildIsBuiltWhereItWasLetGoOrRemoved()
+	{
+		World.Start("Flowerbed");
+		Play.Go("HomeIsland");
+
+		World.Gui(GuiVO.GUI_TYPE.PLACE_MICRO_BUILD, null, "Flowerbed");
+		World.Until(() => UnityEngine.Object.FindObjectOfType<MicroBuildSlot>() != null);
+		World.Gui(GuiVO.GUI_TYPE.REMOVE_MICRO_BUILD, "new");
+		World.Frames(2);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<MicroBuildSlot>());
+
+		World.Gui(GuiVO.GUI_TYPE.PLACE_MICRO_BUILD, null, "Flowerbed");
+		World.Until(() => UnityEngine.Object.FindObjectOfType<MicroBuildSlot>() != null);
+		MicroBuildSlot placed = UnityEngine.Object.FindObjectOfType<MicroBuildSlot>();
+		World.Drag(World.OnScreen(placed.transform.position), World.OnScreen(new Vector3(20, 0, 30)));
+		World.Gui(GuiVO.GUI_TYPE.BUILD_MICRO_BUILD, null);
+		World.Until(() => Application.loadedLevelName == "ModelBuilder");
+
+		BuildStateProxy build = ApplicationFacade.Instance.RetrieveProxy<BuildStateProxy>();
+		Assert.True(build.isMicroBuild);
+		Assert.Equal("s1", build.currentConnectedBuildSlotId);
+		Assert.True(Vector3.Distance(new Vector3(20, 0, 30), build.buildWorldPosition) < 1);
+	}
 }
