@@ -34,6 +34,7 @@ namespace controller
 			{
 				Facade.RegisterMediator(new MainGuiMediator(gui));
 			}
+			Object.DontDestroyOnLoad(new GameObject("TouchInput", typeof(input.TouchInput)));
 
 			// Online on a device the sitemap waits for the endpoint settings (MainGuiMediator).
 			if (gui == null || !MainGuiMediator.SitemapWaitsForEndpointSettings)
