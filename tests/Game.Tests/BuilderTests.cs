@@ -73,8 +73,6 @@ public static class Builder
 	public static IFacade Start()
 	{
 		IFacade game = World.Start();
-		// The GUI root's camera passes the presses that hit no widget to MainGui.
-		view.components.gui.MainGui.instance.gameObject.AddComponent<UICamera>();
 		Done.Clear();
 		game.RegisterMediator(new Spy());
 		Host.RegisterScene("ModelBuilder", BuilderScene.Build);
