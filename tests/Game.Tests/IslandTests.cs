@@ -250,7 +250,7 @@ public class IslandTests
 	}
 
 	[Fact]
-	public void ARewardBrickPopsUpOverTheSlotAndATapCollectsIt()
+	public void TheBricksOfACollectedYieldPopUpOverTheSlotAndATapTakesThem()
 	{
 		World.Start();
 		Play.Go("HomeIsland");
@@ -429,5 +429,42 @@ public class IslandTests
 		Assert.True(build.isMicroBuild);
 		Assert.Equal("s1", build.currentConnectedBuildSlotId);
 		Assert.True(Vector3.Distance(new Vector3(20, 0, 30), build.buildWorldPosition) < 1);
+	}
+
+	[Fact]
+	public void DraggingPastAnAreasEdgeMovesOnToTheAreaThatWayOrBackToTheRail()
+	{
+		World.Start();
+		Play.Go("HomeIsland");
+		CameraHolder camera = UnityEngine.Object.FindObjectOfType<CameraHolder>();
+		World.Tap(new Vector3(30, 0, 220));
+		World.Frames(40);
+
+		World.Drag(new Vector2(812, 384), new Vector2(212, 384));
+		World.Frames(40);
+		Assert.Equal("AREA:a1", World.Modes.Last().mode + ":" + World.Modes.Last().id);
+		Assert.Equal("a1", camera.transform.parent.name);
+
+		World.Drag(new Vector2(512, 234), new Vector2(512, 534));
+		World.Frames(40);
+		Assert.Equal(IslandEnum.MODE.OVERVIEW, World.Modes.Last().mode);
+		Assert.Equal(CameraHolder.CAMERA_STATE.RAIL, camera.state);
+	}
+
+	[Fact]
+	public void TheKeptCameraComesBackInItsAreaAndOnTheRailWhenTheAreaIsNotOnThisIsland()
+	{
+		World.Start();
+		BuildStateProxy build = ApplicationFacade.Instance.RetrieveProxy<BuildStateProxy>();
+		build.islandCameraPosition = new CameraPositionVO { state = CameraHolder.CAMERA_STATE.RESTRICTED, areaId = "a2", zoomLevel = 0.8f };
+		Play.Go("HomeIsland");
+		CameraHolder camera = UnityEngine.Object.FindObjectOfType<CameraHolder>();
+		Assert.Equal("a2", camera.transform.parent.name);
+		Assert.Equal("AREA:a2", World.Modes.Last().mode + ":" + World.Modes.Last().id);
+
+		build.islandCameraPosition = new CameraPositionVO { state = CameraHolder.CAMERA_STATE.RESTRICTED, areaId = "t-area", zoomLevel = 0.8f };
+		Play.Go("HomeIsland");
+		Assert.Equal(CameraHolder.CAMERA_STATE.RAIL, UnityEngine.Object.FindObjectOfType<CameraHolder>().state);
+		Assert.Equal(IslandEnum.MODE.OVERVIEW, World.Modes.Last().mode);
 	}
 }
