@@ -36,7 +36,11 @@ namespace controller
 			}
 			Object.DontDestroyOnLoad(new GameObject("TouchInput", typeof(input.TouchInput)));
 
-			Facade.RetrieveProxy<SitemapAndLoginProxy>().LoadSitemapData();
+			// Online on a device the sitemap waits for the endpoint settings (MainGuiMediator).
+			if (gui == null || !MainGuiMediator.SitemapWaitsForEndpointSettings)
+			{
+				Facade.RetrieveProxy<SitemapAndLoginProxy>().LoadSitemapData();
+			}
 		}
 	}
 }
