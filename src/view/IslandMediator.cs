@@ -40,6 +40,8 @@ namespace view {
 		private const string NEW_MICRO_BUILD = "new";
 
 		private Island island;
+		// The island the scene shows; the current island changes before the scene is left.
+		private IslandData islandData;
 		private WorldProxy worldProxy;
 		private LegoModelProxy legoModelProxy;
 
@@ -86,11 +88,12 @@ namespace view {
 					island.InitializeScene();
 					break;
 				case "onSceneModelsLoaded":
-					island.SetupIsland(worldProxy.currentIsland, legoModelProxy.GetAllLegoModelVOs());
+					islandData = worldProxy.currentIsland;
+					island.SetupIsland(islandData, legoModelProxy.GetAllLegoModelVOs());
 					island.SetCameraPosition(Facade.RetrieveProxy<BuildStateProxy>().islandCameraPosition);
 					break;
 				case "onSceneLoadComplete":
-					string islandId = worldProxy.currentIslandId;
+					string islandId = islandData.id;
 					island.PlaySound(SoundNames.GetIslandMusicName(islandId), 1f, true);
 					island.PlaySound(SoundNames.GetIslandAmbienceName(islandId), 1f, true);
 					// The builder turns the ambience down.
@@ -118,7 +121,7 @@ namespace view {
 		}
 
 		private void HandleGuiEvent(GuiVO guiVO) {
-			IslandData data = worldProxy.currentIsland;
+			IslandData data = islandData;
 			switch (guiVO.type) {
 				case GuiVO.GUI_TYPE.SELECT_BUILDSLOT:
 					island.SelectBuildSlot(guiVO.buildSlotId);
@@ -193,7 +196,10 @@ namespace view {
 		}
 
 		private void StoreRouteProgress() {
-			foreach (BuildslotData slotData in worldProxy.currentIsland.GetAllBuildSlotData()) {
+			if (islandData == null) {
+				return;
+			}
+			foreach (BuildslotData slotData in islandData.GetAllBuildSlotData()) {
 				island.StoreRouteProgress(slotData);
 			}
 		}
@@ -237,7 +243,7 @@ namespace view {
 		/// A finished trip yields.
 		/// </summary>
 		private void HandleOnRouteComplete(string slotId) {
-			BuildslotData slotData = worldProxy.currentIsland.GetBuildSlotData(slotId);
+			BuildslotData slotData = islandData.GetBuildSlotData(slotId);
 			slotData.isMoving = false;
 			slotData.moveMissionComplete = true;
 			slotData.currentRouteProgress = 1f;
@@ -248,7 +254,7 @@ namespace view {
 
 		#region Obstacles
 		private void HandleOnObstacleSmashed(string obstacleId) {
-			worldProxy.currentIsland.GetObstacleData(obstacleId).isReadyToBeCleared = true;
+			islandData.GetObstacleData(obstacleId).isReadyToBeCleared = true;
 			Save();
 		}
 
@@ -262,8 +268,8 @@ namespace view {
 			obstacle.isReadyToBeCleared = false;
 			obstacle.isCleared = true;
 			island.FinishClearing(obstacle.id);
-			worldProxy.currentIsland.CheckMissionStatus();
-			island.UpdateIsland(worldProxy.currentIsland);
+			islandData.CheckMissionStatus();
+			island.UpdateIsland(islandData);
 			Save();
 		}
 		#endregion
@@ -273,7 +279,7 @@ namespace view {
 		/// An open exit leads to its island once that island is open too.
 		/// </summary>
 		private void HandleOnExit(string exitId) {
-			ExitData exit = worldProxy.currentIsland.GetAllExitData().Find(e => e.id == exitId);
+			ExitData exit = islandData.GetAllExitData().Find(e => e.id == exitId);
 			IslandData target = worldProxy.getIsland(exit.islandId);
 			if (target == null || target.isLocked) {
 				return;
@@ -305,7 +311,7 @@ namespace view {
 		/// its new place; a placed one waits for the build.
 		/// </summary>
 		private void HandleOnMicroBuildMoved(MicroBuildSlot slot) {
-			IslandData data = worldProxy.currentIsland;
+			IslandData data = islandData;
 			MicrobuildData microBuildData = slot.id == NEW_MICRO_BUILD ? placedMicroBuild : data.GetAllMicrobuildData().Find(m => m.id == slot.id);
 			SendMoveMicroBuild(microBuildData, slot.transform.position);
 			if (microBuildData != placedMicroBuild) {
@@ -317,7 +323,7 @@ namespace view {
 
 		private void SendMoveMicroBuild(MicrobuildData microBuildData, Vector3 position) {
 			microBuildData.position = position;
-			microBuildData.connectedBuildSlotIds = worldProxy.currentIsland.GetAllBuildSlotData()
+			microBuildData.connectedBuildSlotIds = islandData.GetAllBuildSlotData()
 				.Where(b => Vector3.Distance(b.position, position) <= Config.MICROBUILDSLOT_CONNECTION_DISTANCE).Select(b => b.id).ToList();
 			SendMoveMicroBuild(microBuildData);
 		}
