@@ -547,8 +547,8 @@ namespace view.components.island
 		}
 
 		/// <summary>
-		/// Keeps how far the slot's vehicle has come, so the trip goes on after the scene is left
-		/// and after a load.
+		/// Keeps in the slot's data how far its vehicle has come, so the trip goes on when the
+		/// island is entered again.
 		/// </summary>
 		public void StoreRouteProgress (BuildslotData slotData)
 		{
