@@ -3,6 +3,7 @@ using PureMVC.Interfaces;
 using UnityEngine;
 using Xunit;
 using model;
+using model.vo;
 using view.components.gui;
 using view.components.sound;
 
@@ -25,6 +26,26 @@ public class SoundTests
 		Assert.True(Looping("music_DesertIsland") && Looping("ambience_DesertIsland"));
 		Assert.False(SoundManager.instance.HasSound("music_HomeIsland") || SoundManager.instance.HasSound("ambience_HomeIsland"));
 		Assert.False(Looping("music_HomeIsland") || Looping("ambience_HomeIsland"));
+	}
+
+	[Fact]
+	public void TheBuilderTurnsTheAmbienceDownPlaysItsLoopAndAFinishedBuildItsSound()
+	{
+		Builder.Start();
+		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
+		Builder.Opens();
+
+		Assert.True(Looping("music_build_mode_loop") && Looping("ambience_HomeIsland"));
+		Assert.Equal(0.1f, SoundManager.instance.GetComponentsInChildren<AudioSource>().Single(a => a.isPlaying && a.clip.name == "ambience_HomeIsland").volume, 3);
+
+		foreach (string id in new[] { "walls", "roof", "window" })
+		{
+			if (id != "window") Builder.Assemble(id);
+			Builder.Drag(Builder.Group(id), Builder.Place(id));
+		}
+
+		Assert.Single(Builder.Done);
+		Assert.Contains(SoundManager.instance.GetComponentsInChildren<AudioSource>(), a => a.clip != null && a.clip.name == "music_build_mode_success");
 	}
 
 	[Fact]
