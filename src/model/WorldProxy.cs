@@ -122,7 +122,7 @@ namespace model
 				}
 				// Obstacles are rechecked on the current island, not on the island that sent the
 				// reward; before any island is entered, entering one checks them.
-				if (currentIsland != null)
+				if (currentIslandId != string.Empty)
 					currentIsland.CheckObstacleStatus(Facade.RetrieveProxy<PlayerProxy>().GetUnlockedModelIds());
 				break;
 			case RewardEnum.REWARDTYPE.BRICKS:
