@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using PureMVC.Patterns;
+using controller;
 using helpers;
 using model.vo.legomodel;
 using model.vo.state;
