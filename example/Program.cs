@@ -34,6 +34,7 @@ class Program
 			GameObject gui = new GameObject("GUI");
 			gui.SetActive(false);
 			gui.AddComponent<SoundManager>();
+			gui.AddComponent<UICamera>();
 			gui.AddComponent<MainGui>().nessecaryEnabledObjects = new GameObject[0];
 			gui.AddComponent<LevelLog>();
 			gui.SetActive(true);
