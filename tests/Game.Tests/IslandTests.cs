@@ -145,6 +145,17 @@ public static class World
 		ApplicationFacade.Instance.SendNotification("guiEvent", new GuiVO { type = type, buildSlotId = id, obstacleId = id, microbuildId = id, legoModelId = model });
 	}
 
+	/// <summary>Saves, starts a new run with that save and loads it, which enters the saved island.</summary>
+	public static void SaveRestartAndLoad()
+	{
+		ApplicationFacade.Instance.RetrieveProxy<SaveLoadProxy>().Save();
+		string saved = PlayerPrefs.GetString("savegame");
+		Start();
+		PlayerPrefs.SetString("savegame", saved);
+		ApplicationFacade.Instance.RetrieveProxy<SaveLoadProxy>().Load();
+		Until(() => Modes.Count > 0);
+	}
+
 	public static void Frames(int n) { for (int i = 0; i < n; i++) Host.Step(); }
 
 	public static void Until(Func<bool> done, int max = 2000)
@@ -178,16 +189,10 @@ public class IslandTests
 	[Fact]
 	public void EnteringAnIslandShowsItsStateFromTheDataAndTheSaveWithTheModelsBuilt()
 	{
-		IFacade game = World.Start();
+		World.Start();
 		Play.Go("HomeIsland");
 		World.Build("s1", "House");
-		game.RetrieveProxy<SaveLoadProxy>().Save();
-		string saved = PlayerPrefs.GetString("savegame");
-
-		World.Start();
-		PlayerPrefs.SetString("savegame", saved);
-		ApplicationFacade.Instance.RetrieveProxy<SaveLoadProxy>().Load();
-		World.Until(() => World.Modes.Count > 0);
+		World.SaveRestartAndLoad();
 
 		Island island = World.Island;
 		BuildSlot house = island.GetBuildSlot("s1"), lighthouse = island.GetBuildSlot("s5");
@@ -309,6 +314,14 @@ public class IslandTests
 		Vector3 left = car.transform.position;
 
 		Play.Go("HomeIsland");
+		car = World.Island.GetBuildSlot("s3").model.GetComponent<Vehicle>();
+		Assert.Equal(1, car.currentSubRouteIndex);
+		Assert.True(Vector3.Distance(left, car.transform.position) < 3);
+		World.Frames(20);
+		left = car.transform.position;
+
+		World.SaveRestartAndLoad();
+		slot = World.Home.GetBuildSlotData("s3");
 		car = World.Island.GetBuildSlot("s3").model.GetComponent<Vehicle>();
 		Assert.Equal(1, car.currentSubRouteIndex);
 		Assert.True(Vector3.Distance(left, car.transform.position) < 3);

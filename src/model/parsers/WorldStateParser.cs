@@ -62,6 +62,14 @@ namespace model.parsers
         private const string isLocked             = "il";
         private const string wasLocked            = "wl";
         private const string lastYieldReset       = "ly";
+        private const string isMoving             = "mv";
+        private const string moveMissionComplete  = "mc";
+        private const string currentModelRoute    = "cr";
+        private const string currentRouteSubRoute = "sr";
+        private const string currentRouteWaypoint = "rw";
+        private const string currentRouteTimeElapsed = "rt";
+        private const string currentModelPosition = "cp";
+        private const string currentRouteProgress = "rp";
 
         private const string obstacles            = "os";
         private const string obstacle             = "o";
@@ -165,6 +173,14 @@ namespace model.parsers
                     // loader must keep using FromBinary to match.
                     elemBuildslot.SetAttributeValue(lastYieldReset, buildslotState.lastYieldReset.ToBinary());
                     elemBuildslot.SetAttributeValue(modelId, buildslotState.modelId);
+                    elemBuildslot.SetAttributeValue(isMoving, buildslotState.isMoving);
+                    elemBuildslot.SetAttributeValue(moveMissionComplete, buildslotState.moveMissionComplete);
+                    elemBuildslot.SetAttributeValue(currentModelRoute, buildslotState.currentModelRoute);
+                    elemBuildslot.SetAttributeValue(currentRouteSubRoute, buildslotState.currentRouteSubRoute);
+                    elemBuildslot.SetAttributeValue(currentRouteWaypoint, buildslotState.currentRouteWaypoint);
+                    elemBuildslot.SetAttributeValue(currentRouteTimeElapsed, buildslotState.currentRouteTimeElapsed);
+                    elemBuildslot.SetAttributeValue(currentModelPosition, Separator.Separate(buildslotState.currentModelPosition));
+                    elemBuildslot.SetAttributeValue(currentRouteProgress, buildslotState.currentRouteProgress);
                     elemBuildslots.Add(elemBuildslot);
                 }
 
@@ -298,6 +314,15 @@ namespace model.parsers
                     // A missing yield reset decodes from 0 to DateTime.MinValue.
                     buildslotState.lastYieldReset = System.DateTime.FromBinary(long.Parse (elemBuildslot.AttributeValueOrDefault(lastYieldReset, "0")));
                     buildslotState.modelId = elemBuildslot.AttributeValueOrDefault(WorldStateParser.modelId);
+                    // Saves from before trips were kept read as a slot with no trip.
+                    buildslotState.isMoving = elemBuildslot.AttributeValueAsBoolean(isMoving);
+                    buildslotState.moveMissionComplete = elemBuildslot.AttributeValueAsBoolean(moveMissionComplete);
+                    buildslotState.currentModelRoute = elemBuildslot.AttributeValueOrDefault(currentModelRoute);
+                    buildslotState.currentRouteSubRoute = int.Parse (elemBuildslot.AttributeValueOrDefault(currentRouteSubRoute, "-1"));
+                    buildslotState.currentRouteWaypoint = int.Parse (elemBuildslot.AttributeValueOrDefault(currentRouteWaypoint, "-1"));
+                    buildslotState.currentRouteTimeElapsed = float.Parse (elemBuildslot.AttributeValueOrDefault(currentRouteTimeElapsed, "0"));
+                    buildslotState.currentModelPosition = elemBuildslot.AttributeValueOrDefault(currentModelPosition, "0,0,0").AsVector3();
+                    buildslotState.currentRouteProgress = float.Parse (elemBuildslot.AttributeValueOrDefault(currentRouteProgress, "0"));
                     islandState.buildSlotStates.Add(buildslotState);
                 }
 

@@ -41,18 +41,35 @@ namespace model.vo.island {
 			state.isLocked = isLocked;
             state.wasLocked = wasLocked;
 			state.lastYieldReset = lastYieldReset;
+			state.isMoving = isMoving;
+			state.moveMissionComplete = moveMissionComplete;
+			state.currentModelRoute = currentModelRoute;
+			state.currentRouteSubRoute = currentRouteSubRoute;
+			state.currentRouteWaypoint = currentRouteWaypoint;
+			state.currentRouteTimeElapsed = Time.time - currentRouteTime;
+			state.currentModelPosition = currentModelPosition;
+			state.currentRouteProgress = currentRouteProgress;
             return state;
 		}
 		
 		/// <summary>
-		/// Only lock flags, broken modules and last yield reset are restored; the model is not, so
-		/// isBuildOn stays as it was.
+		/// Lock flags, broken modules, last yield reset and the vehicle's trip are restored; the model
+		/// is not, so isBuildOn stays as it was. Time starts anew in a new run, so the trip's kept
+		/// time is set back by the seconds that had passed at the save.
 		/// </summary>
 		public void SetState(BuildslotState state) {
 			brokenModules = state.brokenModules;
 			isLocked = state.isLocked;
             wasLocked = state.wasLocked;
 			lastYieldReset = state.lastYieldReset;
+			isMoving = state.isMoving;
+			moveMissionComplete = state.moveMissionComplete;
+			currentModelRoute = state.currentModelRoute;
+			currentRouteSubRoute = state.currentRouteSubRoute;
+			currentRouteWaypoint = state.currentRouteWaypoint;
+			currentRouteTime = Time.time - state.currentRouteTimeElapsed;
+			currentModelPosition = state.currentModelPosition;
+			currentRouteProgress = state.currentRouteProgress;
 		}
 
 		public void Reset() {
