@@ -61,20 +61,13 @@ public static class BuilderScene
 /// </summary>
 public static class Builder
 {
-	public static readonly List<BuildModeVO> Done = new List<BuildModeVO>();
-
-	class Spy : Mediator
-	{
-		public Spy() : base("BuilderTestsSpy", null) { }
-		public override IList<string> ListNotificationInterests() { return new List<string> { "buildModeEvent" }; }
-		public override void HandleNotification(INotification note) { Done.Add((BuildModeVO)note.Body); }
-	}
+	static Listener heard;
+	public static List<BuildModeVO> Done { get { return heard.Bodies<BuildModeVO>("buildModeEvent").ToList(); } }
 
 	public static IFacade Start()
 	{
 		IFacade game = World.Start();
-		Done.Clear();
-		game.RegisterMediator(new Spy());
+		game.RegisterMediator(heard = new Listener("buildModeEvent"));
 		Host.RegisterScene("ModelBuilder", BuilderScene.Build);
 		Play.Go("HomeIsland");
 		return game;

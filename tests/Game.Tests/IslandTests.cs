@@ -108,20 +108,13 @@ public static class IslandScene
 /// </summary>
 public static class World
 {
-	public static readonly List<IslandModeVO> Modes = new List<IslandModeVO>();
-
-	class GuiSpy : Mediator
-	{
-		public GuiSpy() : base("IslandTestsGui", null) { }
-		public override IList<string> ListNotificationInterests() { return new List<string> { "changeIslandMode" }; }
-		public override void HandleNotification(INotification note) { Modes.Add((IslandModeVO)note.Body); }
-	}
+	static Listener heard;
+	public static List<IslandModeVO> Modes { get { return heard.Bodies<IslandModeVO>("changeIslandMode").ToList(); } }
 
 	public static IFacade Start(params string[] models)
 	{
 		IFacade game = Play.Start();
-		Modes.Clear();
-		game.RegisterMediator(new GuiSpy());
+		game.RegisterMediator(heard = new Listener("changeIslandMode"));
 		// The GUI root's camera passes the presses that hit no widget to MainGui.
 		view.components.gui.MainGui.instance.gameObject.AddComponent<UICamera>();
 		Host.RegisterScene("HomeIsland", IslandScene.Build);

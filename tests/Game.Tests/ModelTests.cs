@@ -17,16 +17,8 @@ using Xunit;
 public class ModelTests
 {
 	/// <summary>Hears the model notifications, as SoundMediator does.</summary>
-	class Listener : Mediator
-	{
-		public List<INotification> heard = new List<INotification>();
-		public Listener() : base("ModelTestsListener", null) { }
-		public override IList<string> ListNotificationInterests() { return new List<string> { "onLegoModelLoaded", "onLegoModelUnLoaded" }; }
-		public override void HandleNotification(INotification note) { heard.Add(note); }
-		public string[] Ids(string name) { return heard.Where(n => n.Name == name).Select(n => ((LegoModelVO)n.Body).id).ToArray(); }
-	}
-
-	Listener listener = new Listener();
+	Listener listener;
+	string[] Ids(string name) { return listener.Bodies<LegoModelVO>(name).Select(vo => vo.id).ToArray(); }
 
 	/// <summary>The proxy registered and fed the sitemap's sections, as the sitemap load does.</summary>
 	LegoModelProxy Start()
@@ -35,7 +27,7 @@ public class ModelTests
 		IFacade facade = ApplicationFacade.Instance;
 		LegoModelProxy proxy = new LegoModelProxy();
 		facade.RegisterProxy(proxy);
-		facade.RegisterMediator(listener);
+		facade.RegisterMediator(listener = new Listener("onLegoModelLoaded", "onLegoModelUnLoaded"));
 		XDocument sitemap = TestGame.Sitemap();
 		proxy.SetModelSettings(sitemap.Descendants("models").First());
 		proxy.SetBrickPackages(sitemap.Descendants("brickpackages").First());
@@ -61,7 +53,7 @@ public class ModelTests
 
 		Assert.True(proxy.HasModels(new[] { "BasicBricks", "House", "Car" }));
 		Assert.Equal(new[] { 0f, 1 / 3f, 2 / 3f, 1f }, progress);
-		Assert.Equal(new[] { "House", "Car" }, listener.Ids("onLegoModelLoaded"));
+		Assert.Equal(new[] { "House", "Car" }, Ids("onLegoModelLoaded"));
 		LegoModelVO house = proxy.GetLegoModelVO("House");
 		Assert.Equal(20, house.modelGameData.price);
 		Assert.Equal(new[] { "base", "walls", "window", "roof" }, house.modelBuildData.modules.Select(m => m.id));
@@ -103,7 +95,7 @@ public class ModelTests
 
 		proxy.RemoveLegoModelVOs(new List<string> { "House", "Grass" });
 
-		Assert.Equal(new[] { "BasicBricks", "Car" }, listener.Ids("onLegoModelUnLoaded"));
+		Assert.Equal(new[] { "BasicBricks", "Car" }, Ids("onLegoModelUnLoaded"));
 		Assert.True(proxy.HasModels(new[] { "House", "Grass", "Rubble", "Rock" }));
 		Assert.False(proxy.HasModel("Car") || proxy.HasModel("BasicBricks"));
 		LegoModelVO car = proxy.GetLegoModelVO("Car");

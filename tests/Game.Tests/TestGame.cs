@@ -1,6 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using PureMVC.Interfaces;
+using PureMVC.Patterns;
 using UnityEngine;
 using Xunit;
 
@@ -30,4 +34,18 @@ public static class TestGame
 	{
 		return XDocument.Load(Path.Combine(Application.streamingAssetsPath, "sitemap.xml"));
 	}
+}
+
+/// <summary>
+/// Hears the notifications a test names, as a mediator of the game would.
+/// </summary>
+public class Listener : Mediator
+{
+	readonly string[] interests;
+	public readonly List<INotification> heard = new List<INotification>();
+
+	public Listener(params string[] interests) : base("Listener:" + string.Join(",", interests), null) { this.interests = interests; }
+	public override IList<string> ListNotificationInterests() { return interests; }
+	public override void HandleNotification(INotification note) { heard.Add(note); }
+	public IEnumerable<T> Bodies<T>(string name) { return heard.Where(n => n.Name == name).Select(n => (T)n.Body); }
 }

@@ -19,15 +19,6 @@ using Xunit;
 public class WorldTests
 {
 	/// <summary>Hears what the rules tell the rest of the game.</summary>
-	class Listener : Mediator
-	{
-		public List<INotification> heard = new List<INotification>();
-		public Listener() : base("WorldTestsListener", null) { }
-		public override IList<string> ListNotificationInterests() { return new List<string> { "achivement", "changeScene", "start_new_game" }; }
-		public override void HandleNotification(INotification note) { heard.Add(note); }
-		public IEnumerable<T> Bodies<T>(string name) { return heard.Where(n => n.Name == name).Select(n => (T)n.Body); }
-	}
-
 	Listener listener;
 	LegoModelProxy models;
 	WorldProxy world;
@@ -58,7 +49,7 @@ public class WorldTests
 		gui.AddComponent<MainGui>().nessecaryEnabledObjects = new GameObject[0];
 		gui.SetActive(true);
 		facade.RegisterMediator(new MainGuiMediator(gui));
-		facade.RegisterMediator(listener = new Listener());
+		facade.RegisterMediator(listener = new Listener("achivement", "changeScene", "start_new_game"));
 		XDocument sitemap = TestGame.Sitemap();
 		facade.RetrieveProxy<NavigationProxy>().SetNavigationData(sitemap);
 		models.SetModelSettings(sitemap.Descendants("models").First());
