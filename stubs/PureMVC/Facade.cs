@@ -85,17 +85,6 @@ namespace PureMVC.Patterns
 			return RetrieveProxy(proxyName) as T;
 		}
 
-		public virtual IProxy RemoveProxy(string proxyName)
-		{
-			IProxy proxy = RetrieveProxy(proxyName);
-			if (proxy != null)
-			{
-				m_proxies.Remove(proxyName);
-				proxy.OnRemove();
-			}
-			return proxy;
-		}
-
 		public virtual bool HasProxy(string proxyName)
 		{
 			return m_proxies.ContainsKey(proxyName);
@@ -110,17 +99,6 @@ namespace PureMVC.Patterns
 			if (!m_commands.ContainsKey(notificationName))
 				AddObserver(notificationName, m_commands, ExecuteCommand);
 			m_commands[notificationName] = commandType;
-		}
-
-		public virtual void RemoveCommand(string notificationName)
-		{
-			if (m_commands.Remove(notificationName))
-				RemoveObserver(notificationName, m_commands);
-		}
-
-		public virtual bool HasCommand(string notificationName)
-		{
-			return m_commands.ContainsKey(notificationName);
 		}
 
 		// A new command instance per notification, as the command map holds types only.

@@ -47,12 +47,9 @@ namespace PureMVC.Interfaces
 		IProxy RetrieveProxy(string proxyName);
 		T RetrieveProxy<T>() where T : class, IProxy;
 		T RetrieveProxy<T>(string proxyName) where T : class, IProxy;
-		IProxy RemoveProxy(string proxyName);
 		bool HasProxy(string proxyName);
 
 		void RegisterCommand(string notificationName, System.Type commandType);
-		void RemoveCommand(string notificationName);
-		bool HasCommand(string notificationName);
 
 		void RegisterMediator(IMediator mediator);
 		IMediator RetrieveMediator(string mediatorName);
