@@ -438,6 +438,33 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void ANewMicroBuildIsPlacedOnAFreeSpotOfTheIslandGround()
+	{
+		World.Start("Flowerbed", "MailBox");
+		World.Build("s1", "House");
+		Play.Go("HomeIsland");
+		int logged = Host.Log.Count;
+		List<Vector3> spots = new List<Vector3>();
+
+		foreach (string micro in new[] { "Flowerbed", "MailBox" })
+		{
+			World.Gui(GuiVO.GUI_TYPE.PLACE_MICRO_BUILD, null, micro);
+			World.Until(() => UnityEngine.Object.FindObjectsOfType<MicroBuildSlot>().Any(m => m.model.name.StartsWith(micro)));
+			spots.Add(UnityEngine.Object.FindObjectOfType<MicroBuildSlot>().transform.position);
+		}
+
+		Assert.DoesNotContain(Host.Log.Skip(logged), l => l.StartsWith("Error"));
+		Assert.NotEqual(spots[0], spots[1]);
+		foreach (Vector3 spot in spots)
+		{
+			Vector3 fromPatch = spot - IslandScene.NoBuild;
+			Assert.True(Mathf.Max(Mathf.Abs(fromPatch.x), Mathf.Abs(fromPatch.z)) > 30);
+			Assert.True(spot.x > -100 && spot.x < 400 && spot.z > -100 && spot.z < 300);
+			Assert.All(World.Home.GetAllBuildSlotData(), slot => Assert.True(Vector3.Distance(slot.position, spot) > 10));
+		}
+	}
+
+	[Fact]
 	public void DraggingPastAnAreasEdgeMovesOnToTheAreaThatWayOrBackToTheRail()
 	{
 		World.Start();

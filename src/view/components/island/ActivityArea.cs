@@ -142,11 +142,9 @@ namespace view.components.island
 				if(!insideBuildSlot)
 				{
 					// Get the random point on the island mesh.
-					RaycastHit hit;
-					// Both casts write to the same hit. The second cast has to miss for the branch
-					// to run, so hit.point still comes from the island mesh cast.
+					RaycastHit hit, noBuildHit;
 					if(islandMeshCollider.Raycast(new Ray(pos, Vector3.down), out hit, Mathf.Infinity) 
-						&& !noBuildMeshCollider.Raycast(new Ray(pos, Vector3.down), out hit, Mathf.Infinity))
+						&& !noBuildMeshCollider.Raycast(new Ray(pos, Vector3.down), out noBuildHit, Mathf.Infinity))
 					{
 						return hit.point;
 					}
