@@ -107,7 +107,7 @@ namespace view
 				islandPanel.OnAttention += HandleOnAttention;
 				islandPanel.OnCollectYield += CollectYield;
 				islandPanel.OnCollectReward += HandleOnCollectReward;
-				islandPanel.OnExit += TravelTo;
+				islandPanel.OnExit += HandleOnExit;
 			}
 			if (mapPanel != null)
 			{
@@ -187,6 +187,9 @@ namespace view
 			switch (note.Name)
 			{
 				case "onInitializeComplete":
+					// Every panel of the GUI root has woken by now.
+					parentsPanelAwake = true;
+					HandleOnEnableParentsButton(parentsButtonEnabled);
 					LegoModelProxy legoModelProxy = Facade.RetrieveProxy<LegoModelProxy>();
 					if (islandPanel != null)
 					{
@@ -554,12 +557,25 @@ namespace view
 
 		/// <summary>
 		/// A building yields its yieldMax, a vehicle back from its move the rewards of the slot's
-		/// activities; the bricks fly from the slot ("brick_reward").
+		/// activities; the bricks fly from the slot ("brick_reward"). Either panel's bubble
+		/// collects it once, and the other's goes.
 		/// </summary>
 		private void CollectYield(string slotId)
 		{
 			IslandData island = Facade.RetrieveProxy<WorldProxy>().currentIsland;
 			BuildslotData slot = island.GetBuildSlotData(slotId);
+			if (modelInfoPanel != null)
+			{
+				modelInfoPanel.UpdateButtons(false);
+			}
+			if (islandPanel != null)
+			{
+				islandPanel.Clear();
+			}
+			if (!slot.hasReward)
+			{
+				return;
+			}
 			int amount = slot.modelGameData.canMove ? slot.activityIds.Select(a => island.GetActivityData(a)).Where(a => a != null).Sum(a => a.reward) : slot.modelGameData.yieldMax;
 			slot.ResetYield();
 			Facade.RetrieveProxy<EconomyProxy>().AddBricks(amount);
@@ -598,16 +614,37 @@ namespace view
 		}
 
 		/// <summary>
-		/// Only an unlocked island other than the current one is travelled to.
+		/// The map has closed; where it does not travel, the island buttons come back as closing
+		/// it brings them.
 		/// </summary>
 		private void HandleOnIslandClicked(string islandId)
 		{
-			WorldProxy worldProxy = Facade.RetrieveProxy<WorldProxy>();
-			bool unlocked;
-			if (worldProxy.GetIslandUnlockState().TryGetValue(islandId, out unlocked) && unlocked && islandId != worldProxy.currentIslandId)
+			if (CanTravelTo(islandId))
 			{
 				TravelTo(islandId);
 			}
+			else
+			{
+				HandleOnShowMapClicked(false);
+			}
+		}
+
+		private void HandleOnExit(string islandId)
+		{
+			if (CanTravelTo(islandId))
+			{
+				TravelTo(islandId);
+			}
+		}
+
+		/// <summary>
+		/// Only an unlocked island other than the current one is travelled to.
+		/// </summary>
+		private bool CanTravelTo(string islandId)
+		{
+			WorldProxy worldProxy = Facade.RetrieveProxy<WorldProxy>();
+			bool unlocked;
+			return worldProxy.GetIslandUnlockState().TryGetValue(islandId, out unlocked) && unlocked && islandId != worldProxy.currentIslandId;
 		}
 
 		private void HandleOnClear(BuildslotData data)
@@ -817,6 +854,11 @@ namespace view
 
 		#region Account
 		private ParentsPanel parentsPanel;
+		// The front page may ask for the parents' button before the parents' panel has woken (the
+		// engine fixes no order of Awake); the last state asked for waits until the game is
+		// initialized.
+		private bool parentsPanelAwake;
+		private bool parentsButtonEnabled = true;
 
 		/// <summary>
 		/// Joins the account objects to the GUI. ExternalLoadInterface raises five of its events
@@ -926,7 +968,8 @@ namespace view
 
 		private void HandleOnEnableParentsButton(bool enable)
 		{
-			if (parentsPanel != null && parentsPanel.gameObject.activeInHierarchy)
+			parentsButtonEnabled = enable;
+			if (parentsPanelAwake && parentsPanel != null && parentsPanel.gameObject.activeInHierarchy)
 			{
 				parentsPanel.enableParentsButton(enable);
 			}

@@ -112,15 +112,17 @@ public class AccountTests : IDisposable
 
 	/// <summary>
 	/// Bootstrap as the host builds it: the account objects, each its own persistent root, then
-	/// the GUI root, whose MainGui starts the game; then the given seconds of play.
+	/// the GUI root, whose MainGui starts the game; then the given seconds of play. The GUI root's
+	/// panels wake in the order of its children.
 	/// </summary>
-	void Start(float seconds)
+	void Start(float seconds, bool frontpageFirst = false)
 	{
 		Host.RegisterScene("Bootstrap", root => {
 			GameObject gui = new GameObject("GUI");
 			gui.SetActive(false);
+			if (frontpageFirst) front = Frontpage(gui);
 			parents = Parents(gui);
-			front = Frontpage(gui);
+			if (!frontpageFirst) front = Frontpage(gui);
 			GameObject external = new GameObject("ExternalLoadInterface", typeof(ExternalLoadInterface));
 			new GameObject("CapeEndpointConfiguration").AddComponent<CapeEndpointConfiguration>().externalLoadInterface = external;
 			new GameObject("CapeLegoID").AddComponent<CapeLegoID>().parentsPanel = parents.gameObject;
@@ -178,6 +180,16 @@ public class AccountTests : IDisposable
 		Assert.False(Shown(parents, "WarningBox"));
 		Assert.False(FrontpageLocked);
 		Assert.Equal("Frontpage", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TheGameStartsWhicheverOfTheFrontPageAndTheParentsPanelWakesFirst()
+	{
+		Start(3, frontpageFirst: true);
+
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+		Assert.False(FrontpageLocked);
+		Assert.True(Shown(parents, "SwitchButton"));
 	}
 
 	[Fact]

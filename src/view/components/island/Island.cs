@@ -43,6 +43,8 @@ namespace view.components.island
 		// A horizontal drag under this many pixels brakes the rail instead of spinning it.
 		private const float MIN_SPIN_DRAG = 0.2f;
 		private const float SPIN_FORCE = 100f;
+		// The rail speed that goes with SPIN_FORCE, as the builder sets it.
+		private const float SPIN_SPEED = 0.0015f;
 		// Clearing creatures get this speed when their model has no agent of its own, as MiniFig.
 		private const float CREATURE_SPEED = 9f;
 		private const float REACHED_DISTANCE = 2f;
@@ -84,6 +86,7 @@ namespace view.components.island
 			cameraHolder = GetComponentInChildren<CameraHolder> ();
 			// An island scene may hold no camera holder; it then has no camera jobs.
 			if (cameraHolder != null) {
+				cameraHolder.speed = SPIN_SPEED;
 				cameraHolder.OnDragOutArea += HandleOnDragOutArea;
 			}
 			areas = GetComponentsInChildren<IslandArea> ();
@@ -257,7 +260,7 @@ namespace view.components.island
 			IslandExit exit = GetHit<IslandExit> (ray);
 			if (brick != null) {
 				CollectRewardBrick (brick);
-			} else if (slot != null) {
+			} else if (slot != null && slot.isActive) {
 				SelectBuildSlot (slot.id);
 			} else if (exit != null) {
 				if (exit.isActive && OnExit != null) {
