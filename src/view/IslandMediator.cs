@@ -91,6 +91,7 @@ namespace view {
 					islandData = worldProxy.currentIsland;
 					island.SetupIsland(islandData, legoModelProxy.GetAllLegoModelVOs());
 					island.SetCameraPosition(Facade.RetrieveProxy<BuildStateProxy>().islandCameraPosition);
+					CollectDecorationRewards();
 					break;
 				case "onSceneLoadComplete":
 					string islandId = islandData.id;
@@ -270,7 +271,22 @@ namespace view {
 			island.FinishClearing(obstacle.id);
 			islandData.CheckMissionStatus();
 			island.UpdateIsland(islandData);
+			CollectDecorationRewards();
 			Save();
+		}
+		#endregion
+
+		#region Decorations
+		/// <summary>
+		/// The decorations that completed missions have won show on the island once it is updated;
+		/// their rewards then count as collected, which lets the GUI's popups go on.
+		/// </summary>
+		private void CollectDecorationRewards() {
+			foreach (RewardData reward in islandData.GetAllMissions().Where(m => m.isCompleted).SelectMany(m => m.rewards)
+				.Where(r => r.type == RewardEnum.REWARDTYPE.DECORATION && !r.hasBeenAwarded)) {
+				reward.hasBeenAwarded = true;
+				Save();
+			}
 		}
 		#endregion
 

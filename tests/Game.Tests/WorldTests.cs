@@ -80,6 +80,8 @@ public class WorldTests
 
 		Assert.True(Mission("house").isCompleted);
 		Assert.True(player.HasModel("Windmill"));
+		// each clearing creature is won while its obstacle is open
+		Assert.True(player.HasModel("31021_Bunny") && Home.GetObstacleData("o1").playerCanClear);
 		Assert.False(Mission("house").rewards[0].hasBeenAwarded);
 		Assert.Equal(80, economy.currentBricks);
 		Assert.True(world.GetIslandUnlockState()["DesertIsland"]);
@@ -250,6 +252,7 @@ public class WorldTests
 		Home.CheckMissionStatus();
 		Assert.True(Mission("grass").isCompleted);
 		Assert.False(Home.GetObstacleData("o2").isLocked);
+		Assert.True(player.HasModel("31014_PowerDigger") && Home.GetObstacleData("o2").playerCanClear);
 		Assert.False(Home.GetAllExitData().Single().isLocked);
 		Assert.True(Home.GetObstacleData("o3").isLocked);
 	}
@@ -267,6 +270,7 @@ public class WorldTests
 		Assert.True(Mission("repair").isCompleted);
 		Assert.False(Home.GetAllDecorationData().Single().isLocked);
 		Assert.False(Home.GetObstacleData("o3").isLocked);
+		Assert.True(player.HasModel("31008_Mech") && Home.GetObstacleData("o3").playerCanClear);
 	}
 
 	[Fact]
