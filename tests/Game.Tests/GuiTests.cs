@@ -470,11 +470,18 @@ public class GuiTests
 	[Fact]
 	public void MapOpensWithTheLockStatesTravelsToAnUnlockedIslandAndNotToALockedOne()
 	{
-		Start(Map);
+		Start(Map, Back);
 		World.SetCurrentIsland("HomeIsland");
 		Panel<MapPanel>().gameObject.SetActive(true);
+		Panel<BackPanel>().gameObject.SetActive(true);
 		Tap(Find("SwitchButton"));
 		Assert.True(Panel<MapPanel>().mapVisible);
+		Assert.True(Find("Back").activeSelf);
+		Tap(Find("HomeIsland_button"));
+		Run(20);
+		Assert.False(Panel<MapPanel>().mapVisible);
+		Assert.True(Find("Exit").activeSelf && !Find("Back").activeSelf);
+		Tap(Find("SwitchButton"));
 		Assert.True(Find("HomeIsland_button").activeSelf);
 		Assert.False(Find("DesertIsland_button").activeSelf);
 		Assert.True(Find("DesertIsland_cloud").activeSelf);
@@ -504,6 +511,8 @@ public class GuiTests
 		Show(Panel<IslandPanel>());
 		Run(1);
 		Assert.False(Find("ExitBubble").activeSelf);
+		Tap(Bubble("ExitBubble", "DesertIsland"));
+		Assert.DoesNotContain("DesertIsland", heard.scenes);
 
 		Tap(Bubble("BuildHereBubble", "s1"));
 		Assert.Equal("s1", heard.Last(GuiVO.GUI_TYPE.SELECT_BUILDSLOT).buildSlotId);
@@ -581,6 +590,24 @@ public class GuiTests
 	}
 
 	[Fact]
+	public void AYieldIsPaidOnceWhicheverBubbleCollectsItAndTheOtherBubbleGoes()
+	{
+		Start(Island, ModelInfo);
+		EnterIsland(0);
+		Build("s2", "House", true);
+		World.currentIsland.GetBuildSlotData("s2").nextYieldTime = DateTime.Now.AddSeconds(-1);
+		Show(Panel<IslandPanel>());
+		ChangeIslandMode(IslandEnum.MODE.MODEL, "s2");
+		Run(1);
+		Assert.Equal(2, gui.GetComponentsInChildren<BuildButton>().Count(b => b.name.StartsWith("RewardBubble") && b.id == "s2"));
+
+		Tap(Bubble("RewardBubble", "s2"));
+		Run(1);
+		Assert.Equal(10, Economy.currentBricks);
+		Assert.Null(Bubble("RewardBubble", "s2"));
+	}
+
+	[Fact]
 	public void MicroBuildsListThePlayersMicroBuildsAndPlaceOneAndAPlacedOneIsAccepted()
 	{
 		Start(Blueprints, MicroBuild);
@@ -610,6 +637,19 @@ public class GuiTests
 		Assert.True(Find("bricks").activeSelf);
 		Assert.False(Find("buildings").activeSelf);
 		Assert.Equal("100", Panel<AchivementPanel>().GetComponentInChildren<UILabel>().text);
+	}
+
+	[Fact]
+	public void BuildingTheThreeModelsOfOneSetShowsTheSetToast()
+	{
+		Start(Achivements);
+		EnterIsland(0);
+		Panel<AchivementPanel>().gameObject.SetActive(true);
+		Find("3in1").SetActive(false);
+		foreach (string model in new[] { "Windmill", "Lighthouse", "House" })
+			Build("s1", model, false);
+		for (int i = 0; i < 600 && !Find("3in1").activeSelf; i++) Run(1);
+		Assert.True(Find("3in1").activeSelf);
 	}
 
 	[Fact]

@@ -220,6 +220,34 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void ALockedSlotIsNotSelectedUntilItsRewardUnlocksIt()
+	{
+		World.Start();
+		Play.Go("HomeIsland");
+		World.Tap(World.SlotPosition("s5"));
+		Assert.DoesNotContain(World.Modes, m => m.id == "s5");
+
+		// The house mission unlocks s5.
+		World.Build("s1", "House");
+		Play.Go("HomeIsland");
+		World.Tap(World.SlotPosition("s5"));
+		Assert.Equal("MODEL:s5", World.Modes.Last().mode + ":" + World.Modes.Last().id);
+	}
+
+	[Fact]
+	public void TheDecorationThatAMissionWinsShowsAndItsRewardIsCollectedAndSaved()
+	{
+		World.Start();
+		World.Build("s1", "House");
+		World.Home.SetModelRepaired("s5");
+		Play.Go("HomeIsland");
+
+		Assert.True(UnityEngine.Object.FindObjectOfType<Decoration>().isActive);
+		World.SaveRestartAndLoad();
+		Assert.True(World.Home.GetAllMissions().Single(m => m.id == "repair").rewards.Single(r => r.type == RewardEnum.REWARDTYPE.DECORATION).hasBeenAwarded);
+	}
+
+	[Fact]
 	public void TheCreatureWalksToTheObstacleSmashesItStepByStepAndTheAcceptClearsIt()
 	{
 		World.Start("31021_Bunny");
@@ -333,11 +361,19 @@ public class IslandTests
 		World.Start();
 		Play.Go("HomeIsland");
 		CameraHolder camera = UnityEngine.Object.FindObjectOfType<CameraHolder>();
-		float rail = camera.GetRailPos();
 
-		World.Drag(new Vector2(700, 300), new Vector2(400, 300));
-		World.Frames(10);
-		Assert.NotEqual(rail, camera.GetRailPos());
+		// A 300 px drag turns the camera by part of its rail, counted frame by frame as it coasts.
+		float turned = 0, last = camera.GetRailPos();
+		Host.MousePosition = new Vector2(700, 300);
+		for (int i = 0; i < 60; i++)
+		{
+			Host.MousePosition = new Vector2(700 - 30 * Mathf.Min(i, 10), 300);
+			Host.SetMouseButton(0, i <= 10);
+			Host.Step();
+			turned += Mathf.Abs(Mathf.Repeat(camera.GetRailPos() - last + 0.5f, 1f) - 0.5f);
+			last = camera.GetRailPos();
+		}
+		Assert.InRange(turned, 0.001f, 0.5f);
 		Host.MouseScrollWheel = 0.5f;
 		Host.Step();
 		Host.MouseScrollWheel = 0;
