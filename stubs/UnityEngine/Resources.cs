@@ -2,6 +2,8 @@
 // Assets/Resources/<path>.<ext> (names match without regard to case). A text file is a TextAsset;
 // any other file is a blank placeholder of the asked type (without one, of the type its extension
 // names: .prefab GameObject, .png Texture2D, .mat Material, .wav AudioClip, ...) named after the file.
+// A .prefab file's lines name the components its root carries (by class name, from any loaded
+// assembly, so the game's own too); an empty .prefab is a bare GameObject.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -144,7 +146,13 @@ namespace UnityEngine
 			if (type == typeof(TextAsset))
 				asset = new TextAsset { m_name = name, m_bytes = File.ReadAllBytes(file) };
 			else if (type == typeof(GameObject))
-				asset = new GameObject(name, false);
+			{
+				GameObject prefab = new GameObject(name, false);
+				if (string.Equals(Path.GetExtension(file), ".prefab", StringComparison.OrdinalIgnoreCase))
+					foreach (string line in File.ReadAllLines(file))
+						if (line.Trim().Length > 0) prefab.AddComponent(line.Trim());
+				asset = prefab;
+			}
 			else if (typeof(Component).IsAssignableFrom(type))
 				asset = new GameObject(name, false).AddComponent(type);
 			else
