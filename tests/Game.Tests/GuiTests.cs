@@ -167,6 +167,8 @@ public class GuiTests
 		foreach (string field in new[] { "waterAndSky", "planeDummy", "boatDummy", "defaultDummy" })
 			Set(loader3D, field, Child(panel3D, field));
 		Set(loader3D, "modelAnimIn", new AnimationCurve());
+		Set(loader3D, "boatPrefab", "Prefabs/Loader/Boat");
+		Set(loader3D, "planePrefab", "Prefabs/Loader/Plane");
 	}
 
 	static void Blueprints(GameObject gui)
@@ -235,9 +237,11 @@ public class GuiTests
 		UIWidget window = Add<UIWidget>(panel, "RewardWindow");
 		window.gameObject.AddComponent<DepthSort>();
 		GameObject rewardPanel = Child(panel, "IslandRewardPanel");
-		IslandRewardDisplay display = Add<IslandRewardDisplay>(rewardPanel, "IslandReward3D");
-		Set(display, "guiCamera3D", Add<Camera>(rewardPanel, "GuiCamera3D"));
-		Set(display, "islandHolder", Child(rewardPanel, "IslandHolder").transform);
+		// The 3D reward stands beside the 2D panel, not in it: the accept hides the panel and the
+		// display's coroutine then hides the display and destroys the preview.
+		IslandRewardDisplay display = Add<IslandRewardDisplay>(panel, "IslandReward3D");
+		Set(display, "guiCamera3D", Add<Camera>(display.gameObject, "GuiCamera3D"));
+		Set(display, "islandHolder", Child(display.gameObject, "IslandHolder").transform);
 		IslandPanel islandPanel = panel.AddComponent<IslandPanel>();
 		Set(islandPanel, "islandRewardPanel", rewardPanel.transform);
 		Set(islandPanel, "islandRewardPanel3D", display);
@@ -403,6 +407,15 @@ public class GuiTests
 		Assert.False(loader.gameObject.activeSelf);
 		Assert.True(Panel<FrontpagePanel>().gameObject.activeSelf);
 		Assert.Equal(1f, bar.value, 2);
+
+		// To an island the loader shows its preview under the boat dummy and the boat by the water.
+		int logged = Host.Log.Count;
+		Facade.SendNotification("changeScene", new ChangeSceneVO { SceneId = "HomeIsland" });
+		Assert.True(loader.gameObject.activeSelf);
+		Assert.NotNull(Find("boatDummy").GetComponentInChildren<IslandPreview>());
+		Assert.StartsWith("Boat", Find("waterAndSky").transform.GetChild(0).name);
+		RunUntilShown("HomeIsland");
+		Assert.DoesNotContain(Host.Log.Skip(logged), l => l.StartsWith("Error") || l.StartsWith("Exception"));
 	}
 
 	[Fact]
@@ -500,7 +513,6 @@ public class GuiTests
 		IslandData island = World.currentIsland;
 		Build("s2", "House", true);
 		island.GetBuildSlotData("s2").nextYieldTime = DateTime.Now.AddSeconds(-1);
-		island.GetAllExitData()[0].isLocked = false;
 		Show(Panel<IslandPanel>());
 		Run(1);
 		Assert.False(Find("ExitBubble").activeSelf);
@@ -539,6 +551,33 @@ public class GuiTests
 		Assert.False(Find("RewardWindow").activeSelf);
 		Assert.True(island.GetAllMissions().First(m => m.id == "house").rewards.First(r => r.type == RewardEnum.REWARDTYPE.BLUEPRINT).hasBeenAwarded);
 		Assert.Contains("Windmill", PlayerPrefs.GetString("savegame", ""));
+
+		// Then its DesertIsland reward shows the island's preview spinning and holds back the exit
+		// bubble; after its accept the later blueprint popups (the house's micro builds) show, then
+		// the exit.
+		int logged = Host.Log.Count;
+		island.GetAllExitData()[0].isLocked = false;
+		Run(1);
+		IslandPreview preview = Find("IslandHolder").GetComponentInChildren<IslandPreview>();
+		Assert.StartsWith("preview_DesertIsland", preview.name);
+		float turn = preview.transform.localEulerAngles.y;
+		Run(2);
+		Assert.NotEqual(turn, preview.transform.localEulerAngles.y);
+		Assert.False(Find("RewardWindow").activeSelf);
+		Assert.Null(Bubble("ExitBubble", "DesertIsland"));
+		Tap(Find("AcceptRewardIslandButton"));
+		Run(2);
+		Assert.False(Find("IslandReward3D").activeSelf);
+		Assert.True(preview == null);
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.True(Find("RewardWindow").activeSelf);
+			Assert.Null(Bubble("ExitBubble", "DesertIsland"));
+			Tap(Find("AcceptRewardButton"));
+			Run(30);
+		}
+		Assert.NotNull(Bubble("ExitBubble", "DesertIsland"));
+		Assert.DoesNotContain(Host.Log.Skip(logged), l => l.StartsWith("Error") || l.StartsWith("Exception"));
 
 		Tap(Bubble("ExitBubble", "DesertIsland"));
 		Assert.Equal("DesertIsland", Navigation.GetCurrentScene());
