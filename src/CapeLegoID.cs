@@ -252,6 +252,7 @@ public class CapeLegoID : LEGOIDCallbackHandler {
 			// StopCoroutine(string).
 			StartCoroutine("loginTimeOut");
 			showingLogin = true;
+			if (parentsPanel != null) parentsPanel.SendMessage("enableLegoIDTabletButtonClose");
 			LEGOSDKFacade.Instance.LogIn();
 		}else{
 			Debug.Log("CapeLegoID LogIn called, when plugin is not ready!");

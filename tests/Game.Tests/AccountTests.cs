@@ -205,11 +205,21 @@ public class AccountTests : IDisposable
 	{
 		Online(c => { });
 		Start(4);
+		int logged = Host.Log.Count;
 		Assert.Equal("Log in", Label(front, "LegoLogIn"));
+		Assert.False(FrontpageLocked);
+
+		// The close button over the login view cancels the log in and hides itself. The stand-in
+		// still answers the cancelled request, on the same frame as the next one.
+		front.OnLegoLogInButtonRelease();
+		Assert.True(Shown(parents, "TabletButtonClose"));
+		parents.OnLegoIDTabletButtonClosePress();
+		Assert.False(Shown(parents, "TabletButtonClose"));
 		Assert.False(FrontpageLocked);
 
 		front.OnLegoLogInButtonRelease();
 		Assert.True(FrontpageLocked);
+		Assert.True(Shown(parents, "TabletButtonClose"));
 		Run(0.2f);
 		Assert.True(CapeLegoID.Instance.Authenticated);
 		Assert.Equal("Log out", Label(front, "LegoLogIn"));
@@ -220,6 +230,7 @@ public class AccountTests : IDisposable
 		Assert.False(CapeLegoID.Instance.Authenticated);
 		Assert.Equal("Log in", Label(front, "LegoLogIn"));
 		Assert.False(FrontpageLocked);
+		Assert.DoesNotContain(Host.Log.Skip(logged), l => l.StartsWith("Error"));
 	}
 	#endregion
 
