@@ -1,5 +1,6 @@
 // Stand-in for NGUI (controls and input): written for this game, not the library. Controls hold
-// their values; UICamera sends mouse presses to fallThrough, as nothing here has a widget to hit.
+// their values; UICamera sends mouse presses and one-finger touches to fallThrough, as nothing here
+// has a widget to hit.
 using System;
 using UnityEngine;
 
@@ -83,7 +84,9 @@ public class UICamera : MonoBehaviour
 	void Update()
 	{
 		if (fallThrough == null) return;
-		if (Input.GetMouseButtonDown(0)) fallThrough.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		if (Input.GetMouseButtonUp(0)) fallThrough.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		// A one-finger touch is pressed and let go as the left button is.
+		TouchPhase finger = Input.touchCount == 1 ? Input.GetTouch(0).phase : TouchPhase.Stationary;
+		if (Input.GetMouseButtonDown(0) || finger == TouchPhase.Began) fallThrough.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		if (Input.GetMouseButtonUp(0) || finger == TouchPhase.Ended || finger == TouchPhase.Canceled) fallThrough.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -175,6 +175,18 @@ public static class World
 	}
 
 	public static void Tap(Vector3 world) { Vector2 p = OnScreen(world); Drag(p, p, 0); }
+
+	/// <summary>One finger touches a screen point, moves in steps to another and lifts.</summary>
+	public static void Swipe(Vector2 from, Vector2 to, int steps = 10)
+	{
+		for (int i = 0; i <= steps + 1; i++)
+		{
+			TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+			Host.SetTouches(new Touch { position = Vector2.Lerp(from, to, steps == 0 ? 1 : (float)i / steps), phase = phase });
+			Host.Step();
+		}
+		Host.SetTouches();
+	}
 }
 
 public class IslandTests
@@ -499,5 +511,24 @@ public class IslandTests
 		Play.Go("HomeIsland");
 		Assert.Equal(CameraHolder.CAMERA_STATE.RAIL, UnityEngine.Object.FindObjectOfType<CameraHolder>().state);
 		Assert.Equal(IslandEnum.MODE.OVERVIEW, World.Modes.Last().mode);
+	}
+
+	[Fact]
+	public void AOneFingerTouchTapsASlotAndTurnsTheCameraAsTheMouseDoes()
+	{
+		World.Start();
+		Play.Go("HomeIsland");
+		CameraHolder camera = UnityEngine.Object.FindObjectOfType<CameraHolder>();
+
+		Vector2 slot = World.OnScreen(World.SlotPosition("s2"));
+		World.Swipe(slot, slot, 0);
+		Assert.Equal("MODEL:s2", World.Modes.Last().mode + ":" + World.Modes.Last().id);
+
+		World.Gui(GuiVO.GUI_TYPE.BACK, null);
+		World.Frames(40);
+		float rail = camera.GetRailPos();
+		World.Swipe(new Vector2(700, 300), new Vector2(400, 300));
+		World.Frames(10);
+		Assert.NotEqual(rail, camera.GetRailPos());
 	}
 }
