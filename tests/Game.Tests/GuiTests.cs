@@ -523,8 +523,6 @@ public class GuiTests
 		Show(Panel<IslandPanel>());
 		Run(1);
 		Assert.False(Find("ExitBubble").activeSelf);
-		Tap(Bubble("ExitBubble", "DesertIsland"));
-		Assert.DoesNotContain("DesertIsland", heard.scenes);
 
 		Tap(Bubble("BuildHereBubble", "s1"));
 		Assert.Equal("s1", heard.Last(GuiVO.GUI_TYPE.SELECT_BUILDSLOT).buildSlotId);
@@ -562,8 +560,9 @@ public class GuiTests
 		Assert.Contains("Windmill", PlayerPrefs.GetString("savegame", ""));
 
 		// Then its DesertIsland reward shows the island's preview spinning and holds back the exit
-		// bubble; after its accept the later blueprint popups (the house's micro builds) show, then
-		// the exit.
+		// bubble; after its accept the later blueprint popups (the bunny, the digger of the grass
+		// mission, the house's micro builds) show, then the exit, which leads to its island only
+		// while that island is open.
 		int logged = Host.Log.Count;
 		island.GetAllExitData()[0].isLocked = false;
 		Run(1);
@@ -578,7 +577,7 @@ public class GuiTests
 		Run(2);
 		Assert.False(Find("IslandReward3D").activeSelf);
 		Assert.True(preview == null);
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < 4; i++)
 		{
 			Assert.True(Find("RewardWindow").activeSelf);
 			Assert.Null(Bubble("ExitBubble", "DesertIsland"));
@@ -588,6 +587,10 @@ public class GuiTests
 		Assert.NotNull(Bubble("ExitBubble", "DesertIsland"));
 		Assert.DoesNotContain(Host.Log.Skip(logged), l => l.StartsWith("Error") || l.StartsWith("Exception"));
 
+		World.getIsland("DesertIsland").isLocked = true;
+		Tap(Bubble("ExitBubble", "DesertIsland"));
+		Assert.DoesNotContain("DesertIsland", heard.scenes);
+		World.getIsland("DesertIsland").isLocked = false;
 		Tap(Bubble("ExitBubble", "DesertIsland"));
 		Assert.Equal("DesertIsland", Navigation.GetCurrentScene());
 	}
