@@ -91,7 +91,9 @@ namespace view {
 					islandData = worldProxy.currentIsland;
 					island.SetupIsland(islandData, legoModelProxy.GetAllLegoModelVOs());
 					island.SetCameraPosition(Facade.RetrieveProxy<BuildStateProxy>().islandCameraPosition);
-					CollectDecorationRewards();
+					if (CollectDecorationRewards()) {
+						Save();
+					}
 					break;
 				case "onSceneLoadComplete":
 					string islandId = islandData.id;
@@ -279,14 +281,14 @@ namespace view {
 		#region Decorations
 		/// <summary>
 		/// The decorations that completed missions have won show on the island once it is updated;
-		/// their rewards then count as collected, which lets the GUI's popups go on.
+		/// their rewards then count as collected, which lets the GUI's popups go on. True when any
+		/// was collected, for the caller to save.
 		/// </summary>
-		private void CollectDecorationRewards() {
-			foreach (RewardData reward in islandData.GetAllMissions().Where(m => m.isCompleted).SelectMany(m => m.rewards)
-				.Where(r => r.type == RewardEnum.REWARDTYPE.DECORATION && !r.hasBeenAwarded)) {
-				reward.hasBeenAwarded = true;
-				Save();
-			}
+		private bool CollectDecorationRewards() {
+			List<RewardData> won = islandData.GetAllMissions().Where(m => m.isCompleted).SelectMany(m => m.rewards)
+				.Where(r => r.type == RewardEnum.REWARDTYPE.DECORATION && !r.hasBeenAwarded).ToList();
+			won.ForEach(r => r.hasBeenAwarded = true);
+			return won.Count > 0;
 		}
 		#endregion
 

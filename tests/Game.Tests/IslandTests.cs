@@ -376,7 +376,6 @@ public class IslandTests
 
 		// A 300 px drag turns the camera by part of its rail, counted frame by frame as it coasts.
 		float turned = 0, last = camera.GetRailPos();
-		Host.MousePosition = new Vector2(700, 300);
 		for (int i = 0; i < 60; i++)
 		{
 			Host.MousePosition = new Vector2(700 - 30 * Mathf.Min(i, 10), 300);
