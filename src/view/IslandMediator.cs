@@ -49,6 +49,8 @@ namespace view {
 		// The micro build the GUI was last told about; its delete removes this one.
 		private MicrobuildData shownMicroBuild;
 		private string loadingMicroBuildId;
+		// The obstacle that waits for its creature's model to load.
+		private string loadingClearObstacleId;
 
 		/// <summary>
 		/// viewComponent is the scene root carrying the Island.
@@ -120,6 +122,7 @@ namespace view {
 
 		public override void OnRemove() {
 			legoModelProxy.OnAssetLoaded -= HandleOnAssetLoaded;
+			legoModelProxy.OnAssetLoaded -= HandleOnClearerLoaded;
 			this.ViewComponent = null;
 		}
 
@@ -142,7 +145,15 @@ namespace view {
 					ObstacleData obstacle = data.GetObstacleData(guiVO.obstacleId);
 					// The creature must be the player's and the obstacle open.
 					if (!obstacle.isLocked && obstacle.playerCanClear && !obstacle.isCleared) {
-						island.ClearObstacle(obstacle.id, obstacle.modelRequired);
+						if (legoModelProxy.HasModel(obstacle.modelRequired)) {
+							island.ClearObstacle(obstacle.id, obstacle.modelRequired);
+						}
+						else {
+							loadingClearObstacleId = obstacle.id;
+							legoModelProxy.OnAssetLoaded -= HandleOnClearerLoaded;
+							legoModelProxy.OnAssetLoaded += HandleOnClearerLoaded;
+							legoModelProxy.LoadModel(obstacle.modelRequired);
+						}
 					}
 					break;
 				case GuiVO.GUI_TYPE.CLEAR_OBSTACLE_ACCEPT:
@@ -259,6 +270,19 @@ namespace view {
 		private void HandleOnObstacleSmashed(string obstacleId) {
 			islandData.GetObstacleData(obstacleId).isReadyToBeCleared = true;
 			Save();
+		}
+
+		/// <summary>
+		/// A creature won during the visit is loaded first, then clears as one loaded on entry.
+		/// </summary>
+		private void HandleOnClearerLoaded(string id, LegoModelVO model) {
+			ObstacleData obstacle = islandData.GetObstacleData(loadingClearObstacleId);
+			if (id != obstacle.modelRequired) {
+				return;
+			}
+			legoModelProxy.OnAssetLoaded -= HandleOnClearerLoaded;
+			loadingClearObstacleId = null;
+			island.ClearObstacle(obstacle.id, id);
 		}
 
 		/// <summary>

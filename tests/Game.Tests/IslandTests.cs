@@ -443,6 +443,26 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void ACreatureWonDuringTheVisitIsLoadedAndClearsItsObstacle()
+	{
+		World.Start("31021_Bunny");
+		Play.Go("HomeIsland");
+		World.Build("s4", "31021_Bunny");
+		Play.Go("HomeIsland");
+		World.Gui(GuiVO.GUI_TYPE.CLEAR_OBSTACLE, "o1");
+		World.Until(() => World.Home.GetObstacleData("o1").isReadyToBeCleared);
+		World.Gui(GuiVO.GUI_TYPE.CLEAR_OBSTACLE_ACCEPT, "o1");
+		Assert.False(ApplicationFacade.Instance.RetrieveProxy<LegoModelProxy>().HasModel("31014_PowerDigger"));
+
+		World.Gui(GuiVO.GUI_TYPE.CLEAR_OBSTACLE, "o2");
+		World.Until(() => World.Home.GetObstacleData("o2").isReadyToBeCleared);
+		World.Gui(GuiVO.GUI_TYPE.CLEAR_OBSTACLE_ACCEPT, "o2");
+
+		Assert.True(World.Home.GetObstacleData("o2").isCleared);
+		Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+	}
+
+	[Fact]
 	public void ClearingABuildSlotTakesItsModelDownAndSavesTheEmptySlot()
 	{
 		World.Start();
