@@ -1,6 +1,6 @@
 // Stand-in for the identity SDK's facade: a local stand-in, not the service. Each call is answered
-// on the next frame through the callback handler; log in always succeeds for LocalPlayerName; the
-// session and the posted save are kept in files under persistentDataPath, so both outlive a restart.
+// on the next frame through the callback handler; log in always succeeds for LocalPlayerName, and its
+// view then closes (dismissed); the session and the posted save are kept in files under persistentDataPath, so both outlive a restart.
 using System;
 using System.Collections;
 using System.IO;
@@ -45,6 +45,7 @@ public class LEGOSDKFacade
 		Answer(h => {
 			File.WriteAllText(FilePath(SESSION_FILE), LocalPlayerName);
 			h.LEGOIDLogInUpdateImplementation(Profile());
+			h.LEGOIDLogInDismissedImplementation();
 		});
 	}
 

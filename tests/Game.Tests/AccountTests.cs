@@ -234,6 +234,7 @@ public class AccountTests : IDisposable
 		Assert.True(Shown(parents, "TabletButtonClose"));
 		Run(0.2f);
 		Assert.True(CapeLegoID.Instance.Authenticated);
+		Assert.False(Shown(parents, "TabletButtonClose"));
 		Assert.Equal("Log out", Label(front, "LegoLogIn"));
 		Assert.Equal(LEGOSDKFacade.LocalPlayerName, front.transform.FindChild("LegoLogIn/LabelName").GetComponent<UILabel>().text);
 		Assert.False(FrontpageLocked);
@@ -242,6 +243,13 @@ public class AccountTests : IDisposable
 		Assert.False(CapeLegoID.Instance.Authenticated);
 		Assert.Equal("Log in", Label(front, "LegoLogIn"));
 		Assert.False(FrontpageLocked);
+
+		// After a log out the view shows the close button again and closes with it.
+		front.OnLegoLogInButtonRelease();
+		Assert.True(Shown(parents, "TabletButtonClose"));
+		Run(0.2f);
+		Assert.True(CapeLegoID.Instance.Authenticated);
+		Assert.False(Shown(parents, "TabletButtonClose"));
 		Assert.DoesNotContain(Host.Log.Skip(logged), l => l.StartsWith("Error"));
 	}
 	#endregion
