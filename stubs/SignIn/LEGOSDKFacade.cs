@@ -1,6 +1,7 @@
 // Stand-in for the identity SDK's facade: a local stand-in, not the service. Each call is answered
 // on the next frame through the callback handler; log in always succeeds for LocalPlayerName, and its
-// view then closes (dismissed); the session and the posted save are kept in files under persistentDataPath, so both outlive a restart.
+// view then closes (dismissed); the session and the posted save are kept in files under
+// persistentDataPath, so both outlive a restart.
 using System;
 using System.Collections;
 using System.IO;
