@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class CommaSeparator
@@ -84,9 +85,9 @@ public class CommaSeparator
 		if (floats.Length == 0)
 			return new float[] {};
 		
-		// Pieces are not trimmed, and float.Parse uses the current culture, as FloatToString does.
+		// Pieces are not trimmed, and float.Parse reads the invariant '.', as FloatToString writes it.
 		var floatStrings = floats.Split(seperator);
-		return floatStrings.Select(x => float.Parse(x)).ToArray();
+		return floatStrings.Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
 	}
 	
 	/// <summary>
@@ -140,10 +141,10 @@ public class CommaSeparator
 	}
 
 	/// <summary>
-	/// ToString without a culture argument uses the current culture's decimal separator.
+	/// The invariant culture writes '.' as the decimal mark, so it never collides with the separator.
 	/// </summary>
 	private static string FloatToString(float num)
 	{
-		return num.ToString(DEFAULT_FORMAT);
+		return num.ToString(DEFAULT_FORMAT, CultureInfo.InvariantCulture);
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 public class Separator {
@@ -57,7 +58,7 @@ public class Separator {
 		if(floats.Length == 0)
 			return new float[0];
 		string[] collection = floats.Split(seperator);
-		return collection.Select(x => float.Parse(x)).ToArray();
+		return collection.Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
 	}
 
 	public static string[] AsStringArray(string strings) {
@@ -86,6 +87,6 @@ public class Separator {
 	}
 
 	static string FloatToString(float num) {
-		return num.ToString(DEFAULT_FORMAT);
+		return num.ToString(DEFAULT_FORMAT, CultureInfo.InvariantCulture);
 	}
 }

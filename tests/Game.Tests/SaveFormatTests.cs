@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using model.parsers;
 using model.vo.state;
@@ -69,5 +70,27 @@ public class SaveFormatTests
 		Assert.Equal(vector, Separator.AsVector3(Separator.Separate(vector)));
 		Assert.Equal(rotation, Separator.AsQuaternion(Separator.Separate(rotation)));
 		Assert.Empty(string.Empty.AsStringArray());
+	}
+
+	[Fact]
+	public void ASaveMadeWhereTheDecimalMarkIsACommaReadsBackTheSamePositions()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			XElement saved = WorldStateParser.GetXmlDocument(OneIslandOfEveryKind());
+			IslandState island = WorldStateParser.GetWorldState(new XElement("world", saved)).islandStates[0];
+			Assert.Equal(new Vector3(1.5f, -2, 3.25f), island.obstacleStates[0].position);
+			Assert.Equal(new Quaternion(0, 0.7071f, 0, 0.7071f), island.microBuildStates[0].rotation);
+
+			Vector3 vector = new Vector3(-1.25f, 0, 1024.5f);
+			Assert.Equal("-1.25,0,1024.5", CommaSeparator.Separate(vector));
+			Assert.Equal(vector, CommaSeparator.AsVector3(CommaSeparator.Separate(vector)));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }
