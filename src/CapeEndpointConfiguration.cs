@@ -95,7 +95,7 @@ public class CapeEndpointConfiguration : MonoBehaviour
 		get
 		{
 			if (instance == null)
-				instance = new CapeEndpointConfiguration();
+				instance = new GameObject("CapeEndpointConfiguration").AddComponent<CapeEndpointConfiguration>();
 			return instance;
 		}
 	}
@@ -222,7 +222,7 @@ public class CapeEndpointConfiguration : MonoBehaviour
 		WWW wwwConfig = new WWW(configurationEndpointURL);
 		yield return wwwConfig;
 		
-		xmlUnparsedConfig = wwwConfig.text;
+		xmlUnparsedConfig = wwwConfig.error == null ? wwwConfig.text : string.Empty;
 
 		updateConfigFile = true;
 	}else {
@@ -259,7 +259,14 @@ public class CapeEndpointConfiguration : MonoBehaviour
 		}
 	}
 	
-	XDocument xmlDoc = XDocument.Parse(xmlUnparsedConfig);
+	XDocument xmlDoc = null;
+	try { xmlDoc = XDocument.Parse(xmlUnparsedConfig); } catch (XmlException) { }
+	// A failed download or an answer that is no configuration is read as offline: the saved or in-app file.
+	if (isOnline && (xmlDoc == null || xmlDoc.Element("configuration") == null)) {
+		isOnline = false;
+		yield return StartCoroutine(loadConfigFile());
+		yield break;
+	}
 		
 	if (updateConfigFile && isOnline) //need to be online in order to save the file also...
 	{
@@ -538,7 +545,7 @@ void executeUploadTablet(string _data) {
 
 		url = url.Trim ();
 
-		if(url[url.Length-1] == '\\' || url[url.Length-1] == '/')
+		if(url.EndsWith("\\") || url.EndsWith("/"))
 			url = url.Substring(0,url.Length-1);
 
 		var lastIndexOf = url.LastIndexOf('?');
@@ -558,7 +565,7 @@ void executeUploadTablet(string _data) {
 
 		string dataResult = string.Empty;
 		
-		if (data!=null) {
+		if (data!=null && data.Element("data") != null) {
 
 			dataResult = GetXElementValue(data.Element("data"));
 			var hash = GetXElementValue(data.Element("hash"));
