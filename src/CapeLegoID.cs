@@ -192,6 +192,7 @@ public class CapeLegoID : LEGOIDCallbackHandler {
 			yield return new WaitForSeconds(.5f);
 			sanity++;
 		}
+		startGettingProfile = false;
 		
 		Debug.Log("Profile received, user authenticated?: "+Authenticated);
 		Debug.Log("UserName: "+LogInName);
@@ -348,8 +349,8 @@ public class CapeLegoID : LEGOIDCallbackHandler {
 	}
 	
 	/// <summary>
-	/// isLoadingData stays true until loadCallback runs, which happens only on a successful
-	/// get-request update.
+	/// isLoadingData stays true until loadCallback runs, on the get request's update, failure or
+	/// cancel; a failed or canceled load passes empty data.
 	/// </summary>
 	IEnumerator loadWaitLogin(){
 		if(!Authenticated){
@@ -530,7 +531,8 @@ public class CapeLegoID : LEGOIDCallbackHandler {
 	}
 	
 	public override void LEGOIDSetupEndpointCompleteImplementation(){
-		legoIDSetupEndpointComplete = true;
+		// Also sets readiness, so an answer after waitForLegoIDReady's polls still enables login.
+		legoIDisReady = legoIDSetupEndpointComplete = true;
 		Debug.Log("LEGOIDSetupEndpointCompleteImplementation");
 	}
 	
@@ -619,6 +621,7 @@ public class CapeLegoID : LEGOIDCallbackHandler {
 	
 	public override void LEGOIDGetRequestFailedImplementation( string error ){
 		Debug.Log ("Get request failed with error: " + error);
+		loadCallback(string.Empty);
 	}
 	
 	public override void LEGOIDGetProgressUpdateImplementation( string progress ){
@@ -627,6 +630,7 @@ public class CapeLegoID : LEGOIDCallbackHandler {
 	
 	public override void LEGOIDGetRequestCanceledImplementation( string status ){
 		Debug.Log ("Get request canceled with status: " + status);
+		loadCallback(string.Empty);
 	}
 	
 	public override void LEGOIDPostRequestUpdateImplementation( Byte[] data ){

@@ -208,6 +208,14 @@ public class AccountTests : IDisposable
 
 		Assert.True(Config.endpointConfigurationDone);
 		Assert.Equal("http://support.studio.example/", Config.supportURL);
+
+		// Online again, but the answer is no configuration (here empty): it is read as offline.
+		TestGame.Reset(Application.persistentDataPath);
+		Online(c => { });
+		server.Files["/config.xml"] = string.Empty;
+		Start(3);
+		Assert.True(Config.endpointConfigurationDone);
+		Assert.Equal("http://support.studio.example/", Config.supportURL);
 	}
 	#endregion
 
@@ -300,6 +308,21 @@ public class AccountTests : IDisposable
 
 		Assert.NotEqual(999, Proxy<EconomyProxy>().currentBricks);
 		Assert.Equal("HomeIsland", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void AFailedAccountLoadEndsTheLoadAndTheGameGoesOn()
+	{
+		Online(c => { });
+		Start(4);
+		LogIn();
+		front.OnContinueButton();
+		Assert.True(CapeLegoID.Instance.isLoadingData);
+
+		// The SDK's answer when the connection drops during the request.
+		CapeLegoID.Instance.LEGOIDGetRequestFailedImplementation("The network connection was lost");
+		Assert.False(CapeLegoID.Instance.isLoadingData);
+		Assert.Contains(Host.Log, l => l.StartsWith("The savegame is"));
 	}
 	#endregion
 
