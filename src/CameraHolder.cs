@@ -168,8 +168,9 @@ public class CameraHolder : MonoBehaviour {
     }
     
     /// <summary>
-    /// After 2 s, the rail is eased 25% toward a look point over 8 s. Each frame interpolates from
-    /// the saved original, so steps do not compound. pathLength is left unchanged.
+    /// After 2 s, each rail point is eased 25% toward the look point at the same share of the
+    /// look path, over 8 s. Each frame interpolates from the saved original, so steps do not
+    /// compound. pathLength is left unchanged.
     /// </summary>
     private IEnumerator ShrinkPath() {
         yield return new WaitForSeconds(2.0f);
@@ -181,7 +182,7 @@ public class CameraHolder : MonoBehaviour {
         Vector3[] origPath = navigationPath.ToArray();
         Vector3[] destPath = navigationPath.ToArray();
         for (int i = 0; i < destPath.Length; i++) {
-            int navpidx = (int)(1.0f / destPath.Length * navigationLookPath.Length);
+            int navpidx = (int)((float)i / destPath.Length * navigationLookPath.Length);
             destPath[i] += (navigationLookPath[navpidx] - destPath[i]) * (1.0f - shrinkto);
         }
 
@@ -312,7 +313,7 @@ public class CameraHolder : MonoBehaviour {
                         // Vector3.zero means no target, and in that case the offset eases back to
                         // zero.
                         if (lookAtTarget != Vector3.zero)
-                            lookAtOffset = Vector3.Lerp(lookAtOffset, lookPosition - lookAtTarget, 2.0f * Time.deltaTime);
+                            lookAtOffset = Vector3.Lerp(lookAtOffset, lookAtTarget - lookPosition, 2.0f * Time.deltaTime);
                         else
                             lookAtOffset = Vector3.Lerp(lookAtOffset, lookAtTarget, 2.0f * Time.deltaTime);
 
@@ -419,6 +420,7 @@ public class CameraHolder : MonoBehaviour {
             "position", roamingPosition,
             "islocal", true,
             "time", time,
+            "delay", delay,
             "oncompletetarget", gameObject,
             "oncomplete", "SetState", 
             "oncompleteparams", CAMERA_STATE.RESTRICTED

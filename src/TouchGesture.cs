@@ -109,7 +109,7 @@ public class TouchGesture {
 	public void UpdateData(TouchData data) {
 		// A repeated timestamp is skipped, except for a release, so the end of a touch is never
 		// lost.
-		if(data.time == lastUpdateTime && data.touchState != TouchState.TOUCH_UP)
+		if(data.time == currentTime && data.touchState != TouchState.TOUCH_UP)
 			return;
 		updates++;
 
@@ -117,6 +117,8 @@ public class TouchGesture {
 		onEnd = false;
 		onGestureStart = false;
 		position = new Vector2(data.x, data.y);
+		// deltaTime is measured from the update before this one.
+		lastUpdateTime = currentTime;
 		currentTime = data.time;
 		if(data.touchState == TouchState.TOUCH_DOWN) {
 			onStart = true;

@@ -220,13 +220,19 @@ public class BuilderTests
 		Assert.Equal(spot, Object.FindObjectOfType<view.components.island.MicroBuildSlot>().transform.position);
 	}
 
-	[Fact]
-	public void TheRotateSliderTurnsTheBuildersCamera()
+	/// <summary>The builder open on the House, and its camera rail.</summary>
+	static CameraHolder HousesRail()
 	{
 		Builder.Start();
 		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
 		Builder.Opens();
-		CameraHolder rail = ModelBuilder.instance.GetComponentInChildren<CameraHolder>();
+		return ModelBuilder.instance.GetComponentInChildren<CameraHolder>();
+	}
+
+	[Fact]
+	public void TheRotateSliderTurnsTheBuildersCamera()
+	{
+		CameraHolder rail = HousesRail();
 		float at = rail.GetRailPos();
 		Vector3 seen = rail.transform.position;
 
@@ -241,10 +247,7 @@ public class BuilderTests
 	[Fact]
 	public void TheWheelAndAPinchZoomTheBuildersCamera()
 	{
-		Builder.Start();
-		World.Gui(GuiVO.GUI_TYPE.BUILD, "s1", "House");
-		Builder.Opens();
-		CameraHolder rail = ModelBuilder.instance.GetComponentInChildren<CameraHolder>();
+		CameraHolder rail = HousesRail();
 
 		Host.MouseScrollWheel = 2f;
 		World.Frames(1);
@@ -267,6 +270,36 @@ public class BuilderTests
 	static Touch Finger(int id, float x, TouchPhase phase)
 	{
 		return new Touch { fingerId = id, position = new Vector2(x, 60), phase = phase };
+	}
+
+	[Fact]
+	public void TheBuildersCameraTurnsToThePointItIsToldToLookAt()
+	{
+		CameraHolder rail = HousesRail();
+		Vector3 roof = Builder.Place("roof") + new Vector3(3, 0, 0);
+
+		rail.LookAt(roof);
+		World.Frames(120);
+
+		Assert.True(Vector3.Angle(rail.transform.forward, roof - rail.transform.position) < 1);
+	}
+
+	static input.TouchData Point(input.TouchState state, int x, uint time)
+	{
+		return new input.TouchData { x = x, y = 60, touchState = state, time = time };
+	}
+
+	[Fact]
+	public void ATouchsSpeedIsTakenFromTheUpdateBeforeAndARepeatedTimeIsSkipped()
+	{
+		TouchGesture touch = new TouchGesture(Point(input.TouchState.TOUCH_DOWN, 0, 100));
+		touch.UpdateData(Point(input.TouchState.TOUCH_MOVE, 10, 200));
+		touch.UpdateData(Point(input.TouchState.TOUCH_MOVE, 30, 300));
+		Assert.Equal(100u, touch.deltaTime);
+		Assert.Equal(0.2f, touch.currentSpeed, 3);
+
+		touch.UpdateData(Point(input.TouchState.TOUCH_MOVE, 30, 300));
+		Assert.Equal(new Vector2(20, 0), touch.currentDelta);
 	}
 
 	[Fact]
