@@ -8,6 +8,7 @@ public class Alert : MonoBehaviour {
 
 	public void DisplayMessage ( string msg ) {
 		message = msg;
+		enabled = true;
 	}
 	
 	void OnGUI () {
@@ -18,7 +19,8 @@ public class Alert : MonoBehaviour {
 	private void MyWindow (int id) {
     	GUILayout.TextArea(message);
     	GUILayout.Space(15);
-		GUILayout.Button("Ok");
+		// Ok closes the window until the next message.
+		if (GUILayout.Button("Ok")) enabled = false;
         GUI.DragWindow();
 	}
 }

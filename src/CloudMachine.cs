@@ -34,6 +34,8 @@ public class CloudMachine : MonoBehaviour
 			this.parts[num++] = particle;
 			component.particle = particle;
 		}
+		// The extra slot takes a particle like the others, so the last cloud is drawn too.
+		this.parts[num] = this.parts[0];
 		// Starting above numSubClouds makes the first cloud open a cluster; each cluster then
 		// takes numSubClouds + 1 clouds.
 		int num2 = this.numSubClouds + 1;
