@@ -183,8 +183,12 @@ namespace model
 			if(modelLoadId.ContainsKey(loadId))
 			{			
 				AssetBundle bundle = content as AssetBundle;
+				// A failed load leaves the model unloaded and goes on with the queue.
 				if(bundle == null)
+				{
+					LoadNextModel();
 					return;
+				}
 
 				//check if it was a brick bundle
 				string id = modelLoadId[loadId];

@@ -69,6 +69,18 @@ public class ModelTests
 	}
 
 	[Fact]
+	public void AModelWhoseBundleFailsToLoadLetsTheRestLoad()
+	{
+		LegoModelProxy proxy = Start();
+
+		Load(proxy, "Nope", "House", "Car");
+
+		Assert.True(proxy.HasModels(new[] { "House", "Car" }));
+		Assert.Equal(new[] { "House", "Car" }, Ids("onLegoModelLoaded"));
+		Assert.Equal(0f, proxy.GetLoadProgress());
+	}
+
+	[Fact]
 	public void CatalogueHasTheSitemapsCategoriesSlotsPricesYieldsAndAutoGive()
 	{
 		LegoModelProxy proxy = Start();
