@@ -203,7 +203,8 @@ namespace model
 
 		public void CheckDynamicMissions()
 		{
-			if (allIslands == null)
+			// Before any island is entered there is none to add missions to.
+			if (currentIslandId == string.Empty || currentIsland == null)
 				return;
 			
 			// how many missions does the player have?
@@ -337,7 +338,7 @@ namespace model
 			if (currentIsland.AddNewMicroBuildMission(randomSlotId, randomMicrobuildId, GetRandomMicrobuildId()))
 				return true;
 			else
-				return true;
+				return false;
 		}
 		
 		private bool AddNewClearMission()

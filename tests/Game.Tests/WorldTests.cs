@@ -306,6 +306,19 @@ public class WorldTests
 	}
 
 	[Fact]
+	public void AStateTakenBeforeAnyIslandIsEnteredRestoresWithNoIsland()
+	{
+		Start(enter: false);
+		Build("s1", "House");
+
+		world.SetState(world.GetWorldState());
+
+		Assert.Equal(string.Empty, world.currentIslandId);
+		Assert.Equal("House", Home.GetBuildSlotData("s1").modelGameData.id);
+		Assert.Empty(Home.GetDynamicMissions());
+	}
+
+	[Fact]
 	public void LoadingTwiceInARunKeepsTheSavedAchivements()
 	{
 		Start();
