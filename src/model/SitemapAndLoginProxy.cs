@@ -70,22 +70,28 @@ namespace model
 		
 		private void HandleOnFileLoaded(int id, object content) 
 		{
-			// A failed load leaves its document null, and HandleQueEmpty chooses a source based on
-			// that.
+			// A failed load, or content that is not XML, leaves its document null, and
+			// HandleQueEmpty chooses a source based on that.
 			if (content != null) 
 			{ 	// Handle loaded .xml files
-				if (id == mainSitemapLoadId) 
-				{	
-					mainSiteMap = XDocument.Parse((string)content);
-				}
-				if (id == externalSitemapLoadId) 
-				{	
-					externalSiteMapContent = (string)content;
-					externalSiteMap = XDocument.Parse((string)content);
-				}
-				if (id ==  prepackagedSitemapLoadId) 
+				try
 				{
-					prepackagedSitemap = XDocument.Parse((string)content);
+					if (id == mainSitemapLoadId) 
+					{	
+						mainSiteMap = XDocument.Parse((string)content);
+					}
+					if (id == externalSitemapLoadId) 
+					{	
+						externalSiteMapContent = (string)content;
+						externalSiteMap = XDocument.Parse((string)content);
+					}
+					if (id ==  prepackagedSitemapLoadId) 
+					{
+						prepackagedSitemap = XDocument.Parse((string)content);
+					}
+				}
+				catch (System.Xml.XmlException)
+				{
 				}
 			}
 		}

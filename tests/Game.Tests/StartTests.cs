@@ -32,9 +32,10 @@ public static class Play
 		}
 	}
 
-	public static IFacade Start()
+	/// <summary>Given the persistent folder of an earlier run, what that run left there stays.</summary>
+	public static IFacade Start(string persistentDataPath = null)
 	{
-		TestGame.Reset();
+		TestGame.Reset(persistentDataPath);
 		Levels.Clear();
 		Seen.Clear();
 		foreach (string scene in new[] { "EmptyScene", "Frontpage", "About", "HomeIsland", "DesertIsland", "ModelBuilder" })
@@ -93,6 +94,18 @@ public class StartTests
 		Assert.True(MainGui.instance);
 		Assert.Same(MainGui.instance.GetComponent<SoundManager>(), SoundManager.instance);
 		Assert.Single(Object.FindObjectsOfType<SoundManager>());
+	}
+
+	[Fact]
+	public void ALocalSitemapCopyThatIsNotXmlIsPassedOverAndTheStartGoesOn()
+	{
+		TestGame.Reset();
+		System.IO.File.WriteAllText(Config.localSitemapPath, "<?xml version=\"1.0\"?><sitemap><version version=\"2\"");
+
+		IFacade game = Play.Start(Application.persistentDataPath);
+
+		Assert.Equal("1", game.RetrieveProxy<SitemapAndLoginProxy>().GetSitemap().Descendants("version").First().Attribute("version").Value);
+		Assert.Equal(new[] { "EmptyScene", "Frontpage" }, Play.Levels);
 	}
 
 	[Fact]
