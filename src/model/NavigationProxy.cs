@@ -126,6 +126,11 @@ namespace model
 			
 			// The sitemap id is not the Unity scene name; "scene-name" gives the scene to load.
 			XElement node = GetNodeById(currentSceneId);
+			// For an unknown id the chain stops here, in the empty scene.
+			if (node == null)
+			{
+				return;
+			}
     		string sceneName = node.Attribute("scene-name").Value;
 			checkLevelHelper.LoadScene(sceneName);
 			checkLevelHelper.OnSceneLoaded += OnSceneLoadComplete;
@@ -147,7 +152,8 @@ namespace model
 			checkLevelHelper.OnSceneLoadProgress -= OnSceneLoadProgress;
 
 			XElement node = GetNodeById(currentSceneId);
-			// For an unknown id the chain stops here, and no models or sounds are requested.
+			// An unknown id has stopped the chain before the scene load, so no models or sounds
+			// are requested.
 			if (node == null)
 			{
 				return;
@@ -216,7 +222,8 @@ namespace model
 
 		private void LoadRequiredSounds(string viewname)
 		{
-			// Only island views load music. Every other view marks its sounds as loaded at once.
+			// Only island views load music. Every other view, and an island view with no current
+			// island, marks its sounds as loaded at once.
 			if (viewname == "Island")
 			{
 				string islandId = (Facade.RetrieveProxy("WorldProxy") as WorldProxy).currentIslandId;
@@ -229,6 +236,10 @@ namespace model
 					string[] ids = new string[] { SoundNames.GetIslandMusicName(islandId), SoundNames.GetIslandAmbienceName(islandId) };
 					string[] urls = new string[] { "Sound/"+SoundNames.GetIslandMusicName(islandId), "Sound/"+SoundNames.GetIslandAmbienceName(islandId)};
 					ResourceLoader.Instance.LoadResources(ids, urls);
+				}
+				else
+				{
+					OnSoundResourcesLoaded();
 				}
 			}
 			else
