@@ -13,8 +13,8 @@ namespace model.vo.island {
 			this.data = data;
 			id = data.AttributeValueOrDefault("id");
 			parts = new List<string>();
-			// Ordered by the index text, not as a number, so "10" sorts before "2".
-			foreach (XElement p in data.Descendants("part").OrderBy(p => p.AttributeValueOrDefault("index"))) {
+			// Ordered by the index as a number, so "2" sorts before "10"; a part without one counts as 0.
+			foreach (XElement p in data.Descendants("part").OrderBy(p => int.Parse(p.AttributeValueOrDefault("index", "0")))) {
 				parts.Add(p.AttributeValueOrDefault("id"));
 			}
 			// Decorations start locked until SetState unlocks them.
