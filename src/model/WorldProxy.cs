@@ -204,7 +204,7 @@ namespace model
 		public void CheckDynamicMissions()
 		{
 			// Before any island is entered there is none to add missions to.
-			if (currentIslandId == string.Empty || currentIsland == null)
+			if (allIslands == null || currentIslandId == string.Empty || currentIsland == null)
 				return;
 			
 			// how many missions does the player have?
