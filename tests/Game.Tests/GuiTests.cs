@@ -278,6 +278,16 @@ public class GuiTests
 		foreach (string name in new[] { "acceptButton", "deleteButton", "switchButton" }) Set(microBuildPanel, name, Button(panel, name));
 	}
 
+	/// <summary>The parents' panel: its buttons found by name, its fields set.</summary>
+	static void Parents(GameObject gui)
+	{
+		GameObject panel = Child(gui, "ParentsPanel");
+		foreach (string name in new[] { "CookieButton", "PrivacyButton", "TermsButton", "SupportButton", "NewGameButton", "CancelButton", "OKButton", "SwitchButton", "ParentsLock", "WarningBox", "TabletButtonClose", "SaveLego", "LoadLego" })
+			Add<UIEventTrigger>(panel, name);
+		ParentsPanel parents = panel.AddComponent<ParentsPanel>();
+		foreach (string field in new[] { "termswindow", "background", "backdrop", "buttonCloseWindow" }) Set(parents, field, Child(panel, field));
+	}
+
 	static void Achivements(GameObject gui)
 	{
 		GameObject panel = Child(gui, "AchivementPanel");
@@ -384,6 +394,23 @@ public class GuiTests
 		Assert.False(Host.QuitRequested);
 		panel.OnQuitConfirmButton();
 		Assert.True(Host.QuitRequested);
+	}
+
+	[Fact]
+	public void AParentsLockPressedLateAndLetGoEarlyGivesTheFrontPageBackAndStaysLocked()
+	{
+		Start(Frontpage, Parents);
+		ParentsPanel parents = Panel<ParentsPanel>();
+		UIEventTrigger continueButton = Find("Continue").GetComponent<UIEventTrigger>();
+		parents.OnSwitchButtonRelease();
+		Assert.False(continueButton.enabled);
+		Run(45);
+		parents.OnParentsLockPress();
+		Run(30);
+		parents.OnParentsLockRelease();
+		Run(90);
+		Assert.True(continueButton.enabled);
+		Assert.False(Find("CookieButton").activeSelf);
 	}
 
 	[Fact]

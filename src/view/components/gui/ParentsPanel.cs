@@ -407,9 +407,9 @@ namespace view.components.gui {
 		}
 
 		/// <summary>
-		/// Releasing always hides the lock and background. The front page comes back only if
-		/// released within PARENTALLOCK_ON_TIME of the lock appearing. For example, lock shown at
-		/// 5.0: release at 6.5 re-enables it, release at 7.5 does not.
+		/// Releasing always hides the lock and background. The front page comes back unless the
+		/// hold has already unlocked the menu. For example, lock shown at 5.0 and pressed at 6.5:
+		/// release at 7.5 re-enables it and the menu stays locked.
 		/// </summary>
 		public void OnParentsLockRelease() {
 			lockOn = false;
@@ -420,7 +420,7 @@ namespace view.components.gui {
 			switchbutton.SetActive(true);	// turn on the switch butten again
 			backdrop.SetActive(false);
 			
-			if (Time.time - lockOnTime <= PARENTALLOCK_ON_TIME) {
+			if (!parentsUnlocked) {
 				
 				if (OnEnableFrontPagePanel != null) {
 					OnEnableFrontPagePanel.Invoke(true);
