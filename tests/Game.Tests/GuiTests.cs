@@ -659,6 +659,52 @@ public class GuiTests
 	}
 
 	[Fact]
+	public void AnObstacleWithoutDataHoldsBackNoOtherObstaclesBubble()
+	{
+		Start(Island);
+		EnterIsland(0);
+		List<Obstacle> obstacles = Object.FindObjectsOfType<Obstacle>().ToList();
+		Obstacle gone = Add<Obstacle>(GameObject.Find("HomeIsland"), "gone");
+		gone.id = "gone";
+		obstacles.Insert(0, gone);
+		Facade.SendNotification("changeIslandMode", new IslandModeVO { mode = IslandEnum.MODE.OVERVIEW, buildslots = Object.FindObjectsOfType<BuildSlot>(), obstacles = obstacles, exits = new List<IslandExit>() });
+		Show(Panel<IslandPanel>());
+		Run(1);
+		Assert.NotNull(Bubble("ClearBubbleSmall", "o2"));
+		Assert.NotNull(Bubble("ClearBubbleSmall", "o3"));
+	}
+
+	[Fact]
+	public void AnInactiveMissionOfASlotHidesNotTheBubblesOfItsActiveMicroBuildMission()
+	{
+		Start(Island, MicroBuild);
+		EnterIsland(0);
+		// The repair mission of s5 waits inactive while a micro build mission asks for a flowerbed there.
+		IslandData island = World.currentIsland;
+		island.GetBuildSlotData("s5").isLocked = false;
+		Build("s5", "Lighthouse", true);
+		island.AddNewMicroBuildMission("s5", "Flowerbed", null);
+		Panel<MicroBuildPanel>().gameObject.SetActive(true);
+		Show(Panel<IslandPanel>());
+		MicrobuildState state = new MicrobuildState { id = "m1", connectedBuildSlotIds = new List<string>() };
+		Facade.SendNotification("moveMicroBuild", new MoveMicrobuildVO { microBuildData = new MicrobuildData(state, Facade.RetrieveProxy<LegoModelProxy>().GetLegoModelGameData("Flowerbed")) });
+		Run(1);
+		Assert.Equal(2, gui.GetComponentsInChildren<BuildButton>().Count(b => b.name.StartsWith("AttentionBubble") && b.id == "s5"));
+	}
+
+	[Fact]
+	public void AVehicleWhoseMoveIsCompleteShowsItsCompleteSpriteTheFirstTimeItIsSelected()
+	{
+		Start(ModelInfo);
+		EnterIsland(0);
+		Build("s3", "Car", true);
+		World.currentIsland.GetBuildSlotData("s3").moveMissionComplete = true;
+		ChangeIslandMode(IslandEnum.MODE.MODEL, "s3");
+		Assert.True(Find("missionCompleteSprite").activeSelf);
+		Assert.False(Find("Progress").activeSelf);
+	}
+
+	[Fact]
 	public void AYieldIsPaidOnceWhicheverBubbleCollectsItAndTheOtherBubbleGoes()
 	{
 		Start(Island, ModelInfo);

@@ -330,7 +330,7 @@ namespace view.components.gui
 
         /// <summary>
         /// this.missions keeps only active missions and drives Update. slotMissions is built from
-        /// the full list, inactive missions included, skipping completed ones.
+        /// the full list, skipping inactive and completed ones.
         /// </summary>
         public void UpdateMissions(List<MissionData> missions)
         {
@@ -342,7 +342,7 @@ namespace view.components.gui
             for (int i = 0; i < l; i++)
             {
                 MissionData m = missions[i];
-                if(m.isCompleted)
+                if(m.isCompleted || !m.isActive)
                     continue;
 
                 // for each of it's goals
@@ -457,7 +457,7 @@ namespace view.components.gui
                 var n = 0;
                 var d = missions.Count;
 
-                if (Input.GetKeyDown(KeyCode.I))
+                if (Config.ALLOW_DEBUGGING && Input.GetKeyDown(KeyCode.I))
                 {
                     islandRewardPanel.gameObject.SetActive(true);
                     islandRewardPanel3D.DisplayIslandReward(null, "DesertIsland");
@@ -600,6 +600,7 @@ namespace view.components.gui
                     if(data == null)
                     {
                         Debug.LogWarning("obsdata not found!");
+                        curObsId++;
                         continue;
                     }
 

@@ -173,15 +173,15 @@ namespace view.components.gui
 		/// <param name="missions">Missions.</param>
 		public void UpdateMissions(List<MissionData> missions)
 		{
-			// The field keeps active missions only, but the loop below goes over the full list
-			// passed in, skipping only completed ones.
+			// The field keeps active missions only; the loop below goes over the full list passed
+			// in, skipping inactive and completed ones.
 			this.missions = missions.Where(m => m.isActive).ToList();
 
 			slotMissions = new Dictionary<string, List<MissionData>>();
 			int nMissions = missions.Count;
 			for (int i = 0; i < nMissions; i++) {
 				MissionData mission = missions[i];
-				if (mission.isCompleted)
+				if (mission.isCompleted || !mission.isActive)
 				{
 					continue;
 				}

@@ -68,7 +68,7 @@ namespace view.components.gui
 		public void SetAsMission() {
 			
 			if(normalSprite != null) normalSprite.enabled = false;
-			missionSprite.gameObject.SetActive(false);
+			missionSprite.gameObject.SetActive(true);
 			missionCompleteSprite.gameObject.SetActive(false);
 			progressBar.gameObject.SetActive(true);
 			progressBar.value = 0;
@@ -76,11 +76,8 @@ namespace view.components.gui
 		
 		public void SetAsMissionComplete() {
 			
-			// Nothing changes until SetAsNormal has chosen a vehicle sprite at least once.
-			if(normalSprite == null) {
-				return;
-			}
-			normalSprite.enabled = false;
+			// The vehicle sprite is hidden only once SetAsNormal has chosen one.
+			if(normalSprite != null) normalSprite.enabled = false;
 			missionSprite.gameObject.SetActive(false);
 			missionCompleteSprite.gameObject.SetActive(true);
 			progressBar.gameObject.SetActive(false);
