@@ -177,6 +177,8 @@ namespace view.components.gui
             ResetUnlockCode();
             foreach (GameObject button in blueprintButtons)
             {
+                // The icon ShowPrints added last has a material made for it alone.
+                Destroy(button.GetComponentsInChildren<UITexture>().Last().material);
                 Destroy(button);
             }
             blueprintButtons.Clear();
@@ -483,7 +485,7 @@ namespace view.components.gui
                         }
                         if (widget.name == "BlueprintBg")
                         {
-                            widget.color = modelColorBase;
+                            widget.color = enoughBricks ? blueprintBg.color : modelColorDisabled;
                             widget.depth += enoughBricks ? 1 : 0;
                         }
                         if (widget.name == "costPos1")
@@ -559,7 +561,7 @@ namespace view.components.gui
             blueprintOriginal.SetActive(false);
             // Integer arithmetic. Example: 7 prints gives 214*7/2 = 749 wide, and the centre is at
             // (374.5, -204, 0).
-            dragScrollViewHitarea.size = new Vector3(214 * currentBluePrints.Count / 2, -468f, 0f);
+            dragScrollViewHitarea.size = new Vector3(214 * prints.Count / 2, -468f, 0f);
             dragScrollViewHitarea.center = dragScrollViewHitarea.size / 2.0f + new Vector3(0f, 30f, 0f);
 
             scrollView.ResetPosition();
