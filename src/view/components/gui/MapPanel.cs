@@ -142,7 +142,8 @@ namespace view.components.gui
             // ends.
             yield return new WaitForSeconds(0.36f);
 
-            if (!enableDisable)
+            // A second close within the tween finds the map already hidden and unloaded.
+            if (!enableDisable && mapAtlas != null)
             {
 				map.gameObject.SetActive(enableDisable);
                 Resources.UnloadAsset(mapAtlas.spriteMaterial.mainTexture);
