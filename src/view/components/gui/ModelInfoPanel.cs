@@ -101,9 +101,10 @@ namespace view.components.gui
 			// is something broken?
 			if(currentBuildslotData.isBroken)
 			{
-				// is there already a bubble? create it!
-				if(currentBubble == null)
+				// is there no repair bubble yet? create it in place of any other!
+				if(currentBubble == null || !currentBubble.name.Contains("Repair"))
 				{
+					ClearBubble();
 					currentBubble = CreateRepairBubble();
 					var rel = currentBubble.GetComponent<BuildButton>();
 					rel.OnRelease += OnRepairBubbleRelease;
@@ -283,6 +284,8 @@ namespace view.components.gui
 		
 		private void ClearBubble() 
 		{
+			// The need bubble's icon, added last, has a material made for it alone.
+			if(currentBubble != null && currentBubble.name.Contains("Need")) Destroy(currentBubble.GetComponentsInChildren<UITexture>().Last().material);
 			Destroy(currentBubble);	
 			// Setting this to null lets the next Update create a fresh bubble.
 			currentBubble = null;
