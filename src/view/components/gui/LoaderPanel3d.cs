@@ -37,9 +37,12 @@ namespace view.components.gui
 		private GameObject current;
 		private TweenScale currentTween;
         private GameObject tmpObj;
+        private Vector3 waterAndSkyScale;
 
 		void Awake()
 		{
+			// The backdrop's set scale is its final size.
+			waterAndSkyScale = waterAndSky.transform.localScale;
 			all = new GameObject[]
 			{
 				planeDummy,
@@ -80,6 +83,10 @@ namespace view.components.gui
 			if (isIsland)
 			{
                 string allAlongPlanePrefab = isFlying ? planePrefab : boatPrefab;
+				if (tmpObj != null)
+				{
+					GameObject.Destroy(tmpObj);
+				}
 				GameObject alongPlane = (GameObject)GameObject.Instantiate(Resources.Load(allAlongPlanePrefab));
 				alongPlane.transform.parent = waterAndSky.transform;
 				alongPlane.transform.localPosition = Vector3.zero;
@@ -88,8 +95,8 @@ namespace view.components.gui
                 tmpObj = alongPlane;
 
                 // The backdrop grows from a tenth of its set scale back to that scale over one
-                // second, so the set scale must already be the final size.
-                Vector3 destinationScale = waterAndSky.transform.localScale;
+                // second, even when an earlier grow has not finished.
+                Vector3 destinationScale = waterAndSkyScale;
                 waterAndSky.transform.localScale = destinationScale * .1f;
                 iTween.ScaleTo(waterAndSky, iTween.Hash("scale", destinationScale, "time", 1f));
 
