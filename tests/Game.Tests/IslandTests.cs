@@ -368,6 +368,23 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void AVehicleWhoseRouteLeavesAWaypointWithNoLinksOfItsOwnWaitsThereAndStillYields()
+	{
+		World.Start("Car");
+		World.Build("s3", "Car");
+		Play.Go("HomeIsland");
+		// w1 as a waypoint whose connections are left unset in the scene: the others lead to it, none from it.
+		GameObject.Find("w1").GetComponent<WayPoint>().connectedWaypoints = null;
+		BuildslotData slot = World.Home.GetBuildSlotData("s3");
+
+		World.Gui(GuiVO.GUI_TYPE.START_MOVE, "s3");
+		World.Until(() => slot.hasReward);
+
+		Assert.Contains(Host.Log, l => l.Contains("No route between: w1"));
+		Assert.Equal(World.SlotPosition("s3"), World.Island.GetBuildSlot("s3").model.transform.position);
+	}
+
+	[Fact]
 	public void TheCameraSpinsOnItsRailZoomsFliesIntoAnAreaPansAndFliesBack()
 	{
 		World.Start();

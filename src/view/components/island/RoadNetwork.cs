@@ -257,7 +257,7 @@ namespace view.components.island
 				if( lastIndex.connectedWaypoints == null )
 				{
 					Debug.LogWarning("No conntected waypoints from: "+ lastIndex.id+" - "+lastIndex.name+" ("+from+" -> "+to+")");
-				
+					continue;
 				}
 				foreach( var otherIndex in lastIndex.connectedWaypoints )
 				{
@@ -286,6 +286,8 @@ namespace view.components.island
 			if( possibleRoutes.Count == 0 )
 			{
 				Debug.LogWarning("No route between: "+from + " --> "+ to);
+				// The object stays where it stands, as for a route to itself.
+				return FindRoute( from, from, checkPhysics );
 			}
 			// On equal lengths, the first route found is kept.
 			var bestRoute     = possibleRoutes[0];
