@@ -49,6 +49,21 @@ public class SoundTests
 	}
 
 	[Fact]
+	public void StoppingAFinishedSoundLeavesTheSoundNowPlayingOnItsSource()
+	{
+		Play.Start();
+		SoundManager sounds = SoundManager.instance;
+		// The build loop played once ends at once (a placeholder clip); the fx loops then go round the pool onto its source.
+		AudioSource finished = sounds.PlaySound("build_loop"), reused = null;
+		for (int i = 0; i < 100 && reused != finished; i++) reused = sounds.PlayLoop("build_success");
+
+		sounds.StopSounds("music");
+
+		Assert.Same(finished, reused);
+		Assert.True(reused.isPlaying);
+	}
+
+	[Fact]
 	public void AModelsSoundsAreRegisteredWhenItLoads()
 	{
 		IFacade game = Play.Start();

@@ -236,11 +236,15 @@ namespace view.components.sound{
 				int idx = i % audioSourcesCount;
 				if (audioSources[idx].isPlaying == false){
 					lastUsedAudioSource = idx;
+					// the sound that played here last no longer owns the source
+					foreach (Sound sound in sounds.Values.Where(s => s.audioSource == audioSources[idx])){
+						sound.audioSource = null;
+					}
 					return audioSources[idx];	
 				}
 			}		
 			// couldn't find one available create the new source to be used
-			lastUsedAudioSource = audioSourcesCount+1;
+			lastUsedAudioSource = audioSourcesCount;
 			return CreateAudioSource();
 		}
 		
