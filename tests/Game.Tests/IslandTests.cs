@@ -385,6 +385,21 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void ABlobShadowUnderABuiltModelLeavesTheModelInItsOwnLayers()
+	{
+		World.Start();
+		World.Build("s1", "House");
+		Play.Go("HomeIsland");
+		GameObject house = World.Island.GetBuildSlot("s1").model;
+		house.layer = LayerMask.NameToLayer("UI");
+		Dictionary<GameObject, int> layers = house.GetComponentsInChildren<Transform>().ToDictionary(t => t.gameObject, t => t.gameObject.layer);
+
+		view.components.BlobShadow.AddBlobShadow(house);
+
+		Assert.All(layers, l => Assert.Equal(l.Value, l.Key.layer));
+	}
+
+	[Fact]
 	public void TheCameraSpinsOnItsRailZoomsFliesIntoAnAreaPansAndFliesBack()
 	{
 		World.Start();

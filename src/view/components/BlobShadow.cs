@@ -33,7 +33,8 @@ namespace view.components {
 			GameObject[] goList = go.GetComponentsInChildren<Transform>().Select(t => t.gameObject).ToArray();
 			
 			// Every object is moved into CastBlobShadows so that the camera's culling mask sees
-			// only this model. cachedLayers keeps the previous layers.
+			// only this model. cachedLayers keeps the previous layers, which come back once the
+			// shadow is rendered.
 			for (int i = 0; i < goList.Length; i ++) {
 				cachedLayers[goList[i]] = goList[i].layer;
 				goList[i].layer = LayerMask.NameToLayer("CastBlobShadows");
@@ -61,9 +62,13 @@ namespace view.components {
 			cam.transform.parent = go.transform;
 			cam.cullingMask = 1 << LayerMask.NameToLayer("CastBlobShadows");
 			cam.targetTexture = renderTexture;
-			// Renders once, not every frame. The texture comes from Resources.Load, so each shadow
-			// created here renders into the same asset.
+			// Renders once; the camera is then switched off, so not every frame. The texture comes
+			// from Resources.Load, so each shadow created here renders into the same asset.
 			cam.RenderWithShader(Shader.Find("Hidden/Grayscale Effect"), "");
+			cam.enabled = false;
+			foreach (KeyValuePair<GameObject, int> cached in cachedLayers) {
+				cached.Key.layer = cached.Value;
+			}
 			
 			Material shaderMaterial = new Material(Shader.Find("Projector/Multiply"));
 			shaderMaterial.SetTexture("_ShadowTex", renderTexture);
