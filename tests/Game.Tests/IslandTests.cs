@@ -400,6 +400,27 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void AWaveSheetPlaysItsCellsAtTheFramesPerSecondSet()
+	{
+		TestGame.Reset();
+		GameObject wave = new GameObject("wave");
+		wave.AddComponent<MeshRenderer>();
+		TextureAnimator animator = new GameObject("waves").AddComponent<TextureAnimator>();
+		animator.WaveMeshes = new[] { wave };
+		animator.minAnimations = 1;
+		animator.maxAnimations = 2;
+		animator.x = 4;
+		animator.y = 2;
+		animator.FPS = 30;
+
+		HashSet<Vector2> shown = new HashSet<Vector2>();
+		for (int i = 0; i < 30; i++) { Host.Step(); shown.Add(wave.renderer.material.mainTextureOffset); }
+
+		// In one second at 30 frames a second the wave goes through all 8 cells of its sheet.
+		Assert.True(shown.Count >= 8);
+	}
+
+	[Fact]
 	public void TheCameraSpinsOnItsRailZoomsFliesIntoAnAreaPansAndFliesBack()
 	{
 		World.Start();

@@ -26,8 +26,8 @@ namespace view.components.island
 		void Start()
 		{
 			AmountOfFrames = x * y;
-			// Seconds between frames. For example, an FPS of 30 gives 0.5 s.
-			TimePrFrame = FPS / 60;
+			// Seconds between frames. For example, an FPS of 30 gives 1/30 s.
+			TimePrFrame = 1 / FPS;
 			
 			foreach( GameObject WaveMesh in WaveMeshes)
 			{
@@ -59,7 +59,7 @@ namespace view.components.island
 					CurrentYOffset += 1 / (float)y;
 				}
 				CurrentFrame++;
-				if( CurrentFrame > AmountOfFrames )
+				if( CurrentFrame >= AmountOfFrames )
 				{
 					FindNextWaves();
 				}
