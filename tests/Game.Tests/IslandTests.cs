@@ -385,6 +385,22 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void AWaypointPicksARandomLinkOnlyAmongItsFilledSlots()
+	{
+		TestGame.Reset();
+		WayPoint linked = new GameObject("w1").AddComponent<WayPoint>(), unset = new GameObject("w2").AddComponent<WayPoint>();
+		GameObject go = new GameObject("w0");
+		go.SetActive(false);
+		WayPoint waypoint = go.AddComponent<WayPoint>();
+		// Slots left empty in the inspector.
+		waypoint.connections = new GameObject[] { null, linked.gameObject, null };
+		go.SetActive(true);
+
+		for (int i = 0; i < 20; i++) Assert.Same(linked, waypoint.GetRandomConnection());
+		Assert.Null(unset.GetRandomConnection());
+	}
+
+	[Fact]
 	public void ABlobShadowUnderABuiltModelLeavesTheModelInItsOwnLayers()
 	{
 		World.Start();

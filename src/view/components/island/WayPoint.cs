@@ -20,8 +20,12 @@ namespace view.components.island
 
 		public WayPoint GetRandomConnection()
 		{
-			// Int Random.Range excludes the upper bound, so any index 0 to Length-1 can be picked.
-			return connections[ Random.Range(0, connections.Length) ].GetComponent<WayPoint>();
+			// Picks among the waypoints Awake kept, so an empty slot is never picked; null when
+			// there are none. Int Random.Range excludes the upper bound, so any index 0 to Count-1
+			// can be picked.
+			if( connectedWaypoints == null || connectedWaypoints.Count == 0 )
+				return null;
+			return connectedWaypoints[ Random.Range(0, connectedWaypoints.Count) ];
 		}
 	}
 }
