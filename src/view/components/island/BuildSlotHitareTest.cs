@@ -82,8 +82,12 @@ namespace view.components.island
 			if(!HistTestPos(p))
 			{
 				Ray ray = new Ray(p + Vector3.up * 100f, Vector3.down);
-				IslandMesh.instance.collider.Raycast(ray, out raycastHit, 5000f);
-				p.y = raycastHit.point.y;
+				// The height stays p's if the ray misses the island.
+				if(IslandMesh.instance.collider.Raycast(ray, out raycastHit, 5000f))
+				{
+					p.y = raycastHit.point.y;
+				}
+				base.transform.position = p;
 				this._lastOkPos = p;
 			}
 			else
@@ -142,11 +146,11 @@ namespace view.components.island
 				}
 				while(num4 < num5);
 				Ray ray2 = new Ray(vector2 + Vector3.up * 100f, Vector3.down);
-				// Preloads the hit point so the height stays the slid y if the ray misses the
-				// island.
-				raycastHit.point = vector2;
-				IslandMesh.instance.collider.Raycast(ray2, out raycastHit, 5000f);
-				vector2.y = raycastHit.point.y;
+				// The height stays the slid y if the ray misses the island.
+				if(IslandMesh.instance.collider.Raycast(ray2, out raycastHit, 5000f))
+				{
+					vector2.y = raycastHit.point.y;
+				}
 				base.transform.position = vector2;
 				this._lastOkPos = vector2;
 			}
@@ -195,9 +199,9 @@ namespace view.components.island
 
 		public bool ForceCheckPosition()
 		{
-			// Sweeps 1 unit forward to refresh the no-build flag without waiting for trigger
-			// events.
-			RaycastHit[] array = base.rigidbody.SweepTestAll(Vector3.forward, 1f);
+			// Casts down from 100 units above, as HistTestPos does, to refresh the no-build flag
+			// without waiting for trigger events; a sweep misses the ground the box already overlaps.
+			RaycastHit[] array = Physics.RaycastAll(new Ray(base.transform.position + Vector3.up * 100f, Vector3.down));
 			this.insideNoBuildArea = false;
 			foreach(RaycastHit raycastHit in array)
 			{
