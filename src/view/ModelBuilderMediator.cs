@@ -154,6 +154,7 @@ namespace view {
      * Should dispose all references, to prevent memory leaks.
 	 **/
 		public override void OnRemove() {
+			modelBuilder.OnBuildComplete -= HandleOnBuildComplete;
 			this.ViewComponent = null;
 		}
 

@@ -130,9 +130,10 @@ namespace view.components.island
 				bool insideBuildSlot = false;
 				for(int i = 0, count = this.buildSlotColliders.Count; i < count; ++i)
 				{
-					// Bounds.Contains tests all three axes. The marker point sits at a height near
-					// 1000, so it only counts as inside when a slot's bounds reach that high.
-					if(this.buildSlotColliders[i].bounds.Contains(pos))
+					// Bounds.Contains tests all three axes and the marker point sits at a height near
+					// 1000, so the point is taken at the slot's own height.
+					Bounds slotBounds = this.buildSlotColliders[i].bounds;
+					if(slotBounds.Contains(new Vector3(pos.x, slotBounds.center.y, pos.z)))
 					{
 						insideBuildSlot = true;
 						break;

@@ -33,7 +33,7 @@ namespace view.components.island
         public Vector3 GetRandomPosition()
         {
             Vector3[] verts = new Vector3[3];
-            int rndTri = Random.Range(0, meshCollider.sharedMesh.triangles.Length / 3 - 1);
+            int rndTri = Random.Range(0, meshCollider.sharedMesh.triangles.Length / 3);
             for (int i = 0; i < 3; i++)
             {
                 verts[i] = meshCollider.sharedMesh.vertices[meshCollider.sharedMesh.triangles[rndTri * 3 + i]];

@@ -22,9 +22,8 @@ namespace view.components.preloader
 				}
 				else
 				{
-					// Turns adjustForce degrees every frame, while the other branches scale by
-					// Time.deltaTime to give degrees per second.
-					transform.Rotate( Vector3.up, adjustForce );
+					// Turns adjustForce degrees per second, as the other branches do.
+					transform.Rotate( Vector3.up, Time.deltaTime * adjustForce );
 				}
 			}
 			else
