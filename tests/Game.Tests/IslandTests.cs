@@ -368,6 +368,75 @@ public class IslandTests
 	}
 
 	[Fact]
+	public void AVehicleWhoseRouteLeavesAWaypointWithNoLinksOfItsOwnWaitsThereAndStillYields()
+	{
+		World.Start("Car");
+		World.Build("s3", "Car");
+		Play.Go("HomeIsland");
+		// w1 as a waypoint whose connections are left unset in the scene: the others lead to it, none from it.
+		GameObject.Find("w1").GetComponent<WayPoint>().connectedWaypoints = null;
+		BuildslotData slot = World.Home.GetBuildSlotData("s3");
+
+		World.Gui(GuiVO.GUI_TYPE.START_MOVE, "s3");
+		World.Until(() => slot.hasReward);
+
+		Assert.Contains(Host.Log, l => l.Contains("No route between: w1"));
+		Assert.Equal(World.SlotPosition("s3"), World.Island.GetBuildSlot("s3").model.transform.position);
+	}
+
+	[Fact]
+	public void AWaypointPicksARandomLinkOnlyAmongItsFilledSlots()
+	{
+		TestGame.Reset();
+		WayPoint linked = new GameObject("w1").AddComponent<WayPoint>(), unset = new GameObject("w2").AddComponent<WayPoint>();
+		GameObject go = new GameObject("w0");
+		go.SetActive(false);
+		WayPoint waypoint = go.AddComponent<WayPoint>();
+		// Slots left empty in the inspector.
+		waypoint.connections = new GameObject[] { null, linked.gameObject, null };
+		go.SetActive(true);
+
+		for (int i = 0; i < 20; i++) Assert.Same(linked, waypoint.GetRandomConnection());
+		Assert.Null(unset.GetRandomConnection());
+	}
+
+	[Fact]
+	public void ABlobShadowUnderABuiltModelLeavesTheModelInItsOwnLayers()
+	{
+		World.Start();
+		World.Build("s1", "House");
+		Play.Go("HomeIsland");
+		GameObject house = World.Island.GetBuildSlot("s1").model;
+		house.layer = LayerMask.NameToLayer("UI");
+		Dictionary<GameObject, int> layers = house.GetComponentsInChildren<Transform>().ToDictionary(t => t.gameObject, t => t.gameObject.layer);
+
+		view.components.BlobShadow.AddBlobShadow(house);
+
+		Assert.All(layers, l => Assert.Equal(l.Value, l.Key.layer));
+	}
+
+	[Fact]
+	public void AWaveSheetPlaysItsCellsAtTheFramesPerSecondSet()
+	{
+		TestGame.Reset();
+		GameObject wave = new GameObject("wave");
+		wave.AddComponent<MeshRenderer>();
+		TextureAnimator animator = new GameObject("waves").AddComponent<TextureAnimator>();
+		animator.WaveMeshes = new[] { wave };
+		animator.minAnimations = 1;
+		animator.maxAnimations = 2;
+		animator.x = 4;
+		animator.y = 2;
+		animator.FPS = 30;
+
+		HashSet<Vector2> shown = new HashSet<Vector2>();
+		for (int i = 0; i < 30; i++) { Host.Step(); shown.Add(wave.renderer.material.mainTextureOffset); }
+
+		// In one second at 30 frames a second the wave goes through all 8 cells of its sheet.
+		Assert.True(shown.Count >= 8);
+	}
+
+	[Fact]
 	public void TheCameraSpinsOnItsRailZoomsFliesIntoAnAreaPansAndFliesBack()
 	{
 		World.Start();
