@@ -77,7 +77,7 @@ public class AccountTests : IDisposable
 	}
 
 	/// <summary>The parents' panel as its prefab holds it, fields set as the inspector sets them.</summary>
-	static ParentsPanel Parents(GameObject gui)
+	internal static ParentsPanel Parents(GameObject gui)
 	{
 		GameObject go = Child(gui, "ParentsPanel");
 		foreach (string name in new[] { "CookieButton", "PrivacyButton", "TermsButton", "SupportButton", "NewGameButton", "CancelButton",

@@ -278,16 +278,6 @@ public class GuiTests
 		foreach (string name in new[] { "acceptButton", "deleteButton", "switchButton" }) Set(microBuildPanel, name, Button(panel, name));
 	}
 
-	/// <summary>The parents' panel: its buttons found by name, its fields set.</summary>
-	static void Parents(GameObject gui)
-	{
-		GameObject panel = Child(gui, "ParentsPanel");
-		foreach (string name in new[] { "CookieButton", "PrivacyButton", "TermsButton", "SupportButton", "NewGameButton", "CancelButton", "OKButton", "SwitchButton", "ParentsLock", "WarningBox", "TabletButtonClose", "SaveLego", "LoadLego" })
-			Add<UIEventTrigger>(panel, name);
-		ParentsPanel parents = panel.AddComponent<ParentsPanel>();
-		foreach (string field in new[] { "termswindow", "background", "backdrop", "buttonCloseWindow" }) Set(parents, field, Child(panel, field));
-	}
-
 	static void Achivements(GameObject gui)
 	{
 		GameObject panel = Child(gui, "AchivementPanel");
@@ -399,7 +389,7 @@ public class GuiTests
 	[Fact]
 	public void AParentsLockPressedLateAndLetGoEarlyGivesTheFrontPageBackAndStaysLocked()
 	{
-		Start(Frontpage, Parents);
+		Start(Frontpage, g => AccountTests.Parents(g));
 		ParentsPanel parents = Panel<ParentsPanel>();
 		UIEventTrigger continueButton = Find("Continue").GetComponent<UIEventTrigger>();
 		parents.OnSwitchButtonRelease();
