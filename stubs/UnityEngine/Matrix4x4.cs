@@ -64,9 +64,9 @@ namespace UnityEngine
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			Matrix4x4 m = new Matrix4x4();
-			m.SetColumn(0, (Vector4)(q * new Vector3(s.x, 0f, 0f)));
-			m.SetColumn(1, (Vector4)(q * new Vector3(0f, s.y, 0f)));
-			m.SetColumn(2, (Vector4)(q * new Vector3(0f, 0f, s.z)));
+			m.SetColumn(0, q * new Vector3(s.x, 0f, 0f));
+			m.SetColumn(1, q * new Vector3(0f, s.y, 0f));
+			m.SetColumn(2, q * new Vector3(0f, 0f, s.z));
 			m.SetColumn(3, new Vector4(pos.x, pos.y, pos.z, 1f));
 			return m;
 		}

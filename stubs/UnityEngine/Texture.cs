@@ -93,7 +93,7 @@ namespace UnityEngine
 		// Takes the size from a PNG header; other data leaves the texture as it is.
 		public bool LoadImage(byte[] data)
 		{
-			if (data == null || data.Length < 24 || data[1] != (byte)'P' || data[2] != (byte)'N' || data[3] != (byte)'G') return false;
+			if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
 			Resize((data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19], (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23]);
 			return true;
 		}
