@@ -126,7 +126,7 @@ namespace UnityEngine
 		public void RecalculateTangents() { }
 		public void MarkDynamic() { }
 		public void Optimize() { }
-		public void UploadMeshData(bool markNoLogerReadable) { }
+		public void UploadMeshData(bool markNoLongerReadable) { }
 
 		public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
