@@ -56,8 +56,6 @@ namespace UnityEngine
 
 		public static int allCamerasCount { get { return allCameras.Length; } }
 
-		public bool orthoGraphic { get { return orthographic; } set { orthographic = value; } }
-
 		public Rect pixelRect
 		{
 			get
