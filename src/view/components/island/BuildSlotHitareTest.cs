@@ -77,9 +77,9 @@ namespace view.components.island
 			this._lastOkPos = base.transform.position;
 			RaycastHit raycastHit;
 			raycastHit = default(RaycastHit);
-			// HistTestPos moves the transform as a side effect, so each branch sets the final
+			// HitTestPos moves the transform as a side effect, so each branch sets the final
 			// position itself.
-			if(!HistTestPos(p))
+			if(!HitTestPos(p))
 			{
 				Ray ray = new Ray(p + Vector3.up * 100f, Vector3.down);
 				// The height stays p's if the ray misses the island.
@@ -95,76 +95,76 @@ namespace view.components.island
 				base.transform.position = this._lastOkPos;
 				// Steps of 0.25 along x and z, signed toward p; an axis stops stepping once within
 				// 1 unit of p.
-				float num = 0.25f;
-				float num2 = (p.x <= base.transform.position.x) ? (-num) : num;
-				float num3 = (p.z <= base.transform.position.z) ? (-num) : num;
+				float step = 0.25f;
+				float stepX = (p.x <= base.transform.position.x) ? (-step) : step;
+				float stepZ = (p.z <= base.transform.position.z) ? (-step) : step;
 				// Within 2 units of a blocked target the building stays at the last good spot.
 				if((base.transform.position - p).magnitude < 2f)
 				{
 					return;
 				}
-				float num4 = 5.555555E+06f;
-				float num5 = 0f;
-				int num6 = 9999;
-				Vector3 vector = base.transform.position;
-				Vector3 vector2 = base.transform.position;
-				Vector3 vector3 = base.transform.position;
+				float distance = 5.555555E+06f;
+				float lastDistance = 0f;
+				int stepsLeft = 9999;
+				Vector3 beforeStep = base.transform.position;
+				Vector3 bestPos = base.transform.position;
+				Vector3 testPos = base.transform.position;
 				// Walks in small axis steps, undoing any step that lands blocked, and stops once
 				// the distance to p no longer shrinks or after 10000 iterations.
 				do
 				{
-					num5 = num4;
-					// vector2 keeps the position from before this iteration, so the final
+					lastDistance = distance;
+					// bestPos keeps the position from before this iteration, so the final
 					// placement is the last step that still reduced the distance.
-					vector2 = vector3;
-					if(Mathf.Abs(vector3.x - p.x) > 1f)
+					bestPos = testPos;
+					if(Mathf.Abs(testPos.x - p.x) > 1f)
 					{
-						vector = vector3;
-						vector3 += new Vector3(num2, 0f, 0f);
-						if(HistTestPos(vector3))
+						beforeStep = testPos;
+						testPos += new Vector3(stepX, 0f, 0f);
+						if(HitTestPos(testPos))
 						{
-							vector3 = vector;
+							testPos = beforeStep;
 						}
 					}
-					if(Mathf.Abs(vector3.z - p.z) > 1f)
+					if(Mathf.Abs(testPos.z - p.z) > 1f)
 					{
-						vector = vector3;
-						vector3 += new Vector3(0f, 0f, num3);
-						if(HistTestPos(vector3))
+						beforeStep = testPos;
+						testPos += new Vector3(0f, 0f, stepZ);
+						if(HitTestPos(testPos))
 						{
-							vector3 = vector;
+							testPos = beforeStep;
 						}
 					}
-					Vector3 vector4 = vector - p;
-					vector4.y = 0f;
-					num4 = vector4.magnitude;
-					num6--;
-					if(num6 < 0)
+					Vector3 offset = beforeStep - p;
+					offset.y = 0f;
+					distance = offset.magnitude;
+					stepsLeft--;
+					if(stepsLeft < 0)
 					{
 						break;
 					}
 				}
-				while(num4 < num5);
-				Ray ray2 = new Ray(vector2 + Vector3.up * 100f, Vector3.down);
+				while(distance < lastDistance);
+				Ray ray = new Ray(bestPos + Vector3.up * 100f, Vector3.down);
 				// The height stays the slid y if the ray misses the island.
-				if(IslandMesh.instance.collider.Raycast(ray2, out raycastHit, 5000f))
+				if(IslandMesh.instance.collider.Raycast(ray, out raycastHit, 5000f))
 				{
-					vector2.y = raycastHit.point.y;
+					bestPos.y = raycastHit.point.y;
 				}
-				base.transform.position = vector2;
-				this._lastOkPos = vector2;
+				base.transform.position = bestPos;
+				this._lastOkPos = bestPos;
 			}
 		}
 
-		private bool HistTestPos(Vector3 pos)
+		private bool HitTestPos(Vector3 pos)
 		{
 			base.transform.position = pos;
 			// Casts down from 100 units above, so a NoBuildMesh under or slightly over the spot
 			// counts as forbidden.
 			Ray ray = new Ray(pos + Vector3.up * 100f, Vector3.down * 10000f);
-			RaycastHit[] array = Physics.RaycastAll(ray);
+			RaycastHit[] hits = Physics.RaycastAll(ray);
 			this.insideNoBuildArea = false;
-			foreach(RaycastHit raycastHit in array)
+			foreach(RaycastHit raycastHit in hits)
 			{
 				if(raycastHit.collider.gameObject.GetComponent<NoBuildMesh>() != null)
 				{
@@ -199,11 +199,11 @@ namespace view.components.island
 
 		public bool ForceCheckPosition()
 		{
-			// Casts down from 100 units above, as HistTestPos does, to refresh the no-build flag
+			// Casts down from 100 units above, as HitTestPos does, to refresh the no-build flag
 			// without waiting for trigger events; a sweep misses the ground the box already overlaps.
-			RaycastHit[] array = Physics.RaycastAll(new Ray(base.transform.position + Vector3.up * 100f, Vector3.down));
+			RaycastHit[] hits = Physics.RaycastAll(new Ray(base.transform.position + Vector3.up * 100f, Vector3.down));
 			this.insideNoBuildArea = false;
-			foreach(RaycastHit raycastHit in array)
+			foreach(RaycastHit raycastHit in hits)
 			{
 				Debug.Log("Hit: " + raycastHit.collider.name);
 				if(raycastHit.collider.gameObject.GetComponent<NoBuildMesh>() != null)
