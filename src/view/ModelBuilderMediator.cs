@@ -95,23 +95,22 @@ namespace view {
     				break;
     			case "onSceneModelsLoaded":
     				modelBuilder.gameObject.SetActive(true);
-    				SoundVO vo = new SoundVO("build_loop");
-    				vo.loop = true;
-    				vo.fadeTime = 3f;
+    				SoundVO buildLoopVO = new SoundVO("build_loop");
+    				buildLoopVO.loop = true;
+    				buildLoopVO.fadeTime = 3f;
     				
 					// This VO has an empty id because ChangeSound reads only groupId and volume.
 					// It turns the ambience group down to 0.1 before the build loop starts fading
 					// in over 3 seconds.
-					SoundVO vo2 = new SoundVO(string.Empty);
-					vo2.groupId = "ambience";
-					vo2.volume = 0.1f;
+					SoundVO ambienceVO = new SoundVO(string.Empty);
+					ambienceVO.groupId = "ambience";
+					ambienceVO.volume = 0.1f;
 					
-					SendNotification ("ChangeSound", vo2);
-					SendNotification("StartSound", vo);
+					SendNotification ("ChangeSound", ambienceVO);
+					SendNotification("StartSound", buildLoopVO);
     				break;
     			case "input":
-    				InputVO vo3 = note.Body as InputVO;
-    				modelBuilder.HandleInput( vo3 );
+    				modelBuilder.HandleInput( note.Body as InputVO );
     				break;
     			case "guiEvent":
     				GuiVO guiVO = note.Body as GuiVO;
@@ -130,8 +129,8 @@ namespace view {
                 // returns to the current island.
                 Facade.RetrieveProxy<EconomyProxy>().AddBricks(cLegoModelVO.modelGameData.price);
 						
-	    					WorldProxy worldProxy0 = Facade.RetrieveProxy<WorldProxy>();
-	    					changeVO.SceneId = worldProxy0.currentIslandId;
+	    					WorldProxy worldProxy = Facade.RetrieveProxy<WorldProxy>();
+	    					changeVO.SceneId = worldProxy.currentIslandId;
     						SendNotification( "changeScene", changeVO );
 	    					break;
 						case GuiVO.GUI_TYPE.CONTINUE:
