@@ -156,15 +156,14 @@ namespace view {
 					
 					
 				case "StopSound":
-					SoundVO soundVO1 = note.Body as SoundVO;
 					break;
 					
 				case "ChangeSound":
-					SoundVO soundVO2 = note.Body as SoundVO;
+					SoundVO changeVO = note.Body as SoundVO;
 					// Only groupId and volume are read here. The id is ignored, and the volume
 					// applies to the whole group.
-					if(soundVO2.groupId != null) {
-						soundManager.SetGroupVolume(soundVO2.groupId, soundVO2.volume);
+					if(changeVO.groupId != null) {
+						soundManager.SetGroupVolume(changeVO.groupId, changeVO.volume);
 					}
 					break;
 					
