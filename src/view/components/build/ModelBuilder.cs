@@ -611,7 +611,6 @@ namespace view.components.build
             float backPlaneDist = ((objpos - minGroup.transform.position).magnitude - w2 / 2);
             float totalHeightOnBackPlane = backPlaneDist / c.aspect;
             float finalDist = totalHeightOnBackPlane / Mathf.Tan(cameraHolder.camera.fieldOfView * 0.5f * Mathf.Deg2Rad) * 0.5f;
-            Vector3 targetpos = c.transform.position - c.transform.forward * finalDist;
 
             cameraHolder.AdjustZoomAbsolute(-finalDist);
         }
@@ -653,29 +652,29 @@ namespace view.components.build
             Vector3 center = bounds.center;
             Vector3 extents = bounds.extents;
 
-            Vector3 v3Frant_top_left = new Vector3(center.x - extents.x, center.y + extents.y, center.z - extents.z);  // Front top left corner
-            Vector3 v3Frant_top_right = new Vector3(center.x + extents.x, center.y + extents.y, center.z - extents.z);  // Front top right corner
-            Vector3 v3Frant_bottom_left = new Vector3(center.x - extents.x, center.y - extents.y, center.z - extents.z);  // Front bottom left corner
-            Vector3 v3Frant_bottom_right = new Vector3(center.x + extents.x, center.y - extents.y, center.z - extents.z);  // Front bottom right corner
+            Vector3 v3Front_top_left = new Vector3(center.x - extents.x, center.y + extents.y, center.z - extents.z);  // Front top left corner
+            Vector3 v3Front_top_right = new Vector3(center.x + extents.x, center.y + extents.y, center.z - extents.z);  // Front top right corner
+            Vector3 v3Front_bottom_left = new Vector3(center.x - extents.x, center.y - extents.y, center.z - extents.z);  // Front bottom left corner
+            Vector3 v3Front_bottom_right = new Vector3(center.x + extents.x, center.y - extents.y, center.z - extents.z);  // Front bottom right corner
             Vector3 v3Back_top_left = new Vector3(center.x - extents.x, center.y + extents.y, center.z + extents.z);  // Back top left corner
             Vector3 v3Back_top_right = new Vector3(center.x + extents.x, center.y + extents.y, center.z + extents.z);  // Back top right corner
             Vector3 v3Back_bottom_left = new Vector3(center.x - extents.x, center.y - extents.y, center.z + extents.z);  // Back bottom left corner
             Vector3 v3Back_bottom_right = new Vector3(center.x + extents.x, center.y - extents.y, center.z + extents.z);  // Back bottom right corner
 
-            Debug.DrawLine(v3Frant_top_left, v3Frant_top_right, color, dur);
-            Debug.DrawLine(v3Frant_top_right, v3Frant_bottom_right, color, dur);
-            Debug.DrawLine(v3Frant_bottom_right, v3Frant_bottom_left, color, dur);
-            Debug.DrawLine(v3Frant_bottom_left, v3Frant_top_left, color, dur);
+            Debug.DrawLine(v3Front_top_left, v3Front_top_right, color, dur);
+            Debug.DrawLine(v3Front_top_right, v3Front_bottom_right, color, dur);
+            Debug.DrawLine(v3Front_bottom_right, v3Front_bottom_left, color, dur);
+            Debug.DrawLine(v3Front_bottom_left, v3Front_top_left, color, dur);
 
             Debug.DrawLine(v3Back_top_left, v3Back_top_right, color, dur);
             Debug.DrawLine(v3Back_top_right, v3Back_bottom_right, color, dur);
             Debug.DrawLine(v3Back_bottom_right, v3Back_bottom_left, color, dur);
             Debug.DrawLine(v3Back_bottom_left, v3Back_top_left, color, dur);
 
-            Debug.DrawLine(v3Frant_top_left, v3Back_top_left, color, dur);
-            Debug.DrawLine(v3Frant_top_right, v3Back_top_right, color, dur);
-            Debug.DrawLine(v3Frant_bottom_right, v3Back_bottom_right, color, dur);
-            Debug.DrawLine(v3Frant_bottom_left, v3Back_bottom_left, color, dur);
+            Debug.DrawLine(v3Front_top_left, v3Back_top_left, color, dur);
+            Debug.DrawLine(v3Front_top_right, v3Back_top_right, color, dur);
+            Debug.DrawLine(v3Front_bottom_right, v3Back_bottom_right, color, dur);
+            Debug.DrawLine(v3Front_bottom_left, v3Back_bottom_left, color, dur);
         }
 
         /// <summary>
@@ -1049,12 +1048,12 @@ namespace view.components.build
 
         public int GetNumGroupsPlacedCorrect()
         {
-            int num = 0;
+            int count = 0;
             foreach (BrickGroup g in groups.Values)
             {
-                num += g.isPlacedCorrect ? 1 : 0;
+                count += g.isPlacedCorrect ? 1 : 0;
             }
-            return num;
+            return count;
         }
 
         /// <summary>
