@@ -12,8 +12,8 @@ namespace view.components.island
 			modelAnimation = GetComponentInChildren<Animation>();
 			// The object name must contain an underscore; the part before the last one picks the
 			// walk clip, e.g. "Bunny_01" gives "anim_Bunny_P_Walk".
-			string text = name.Substring(0, name.LastIndexOf("_"));
-			this.animWalkName = string.Format("anim_{0}_P_Walk", text);
+			string modelName = name.Substring(0, name.LastIndexOf("_"));
+			this.animWalkName = string.Format("anim_{0}_P_Walk", modelName);
 		}
 
 		private void Update()
@@ -22,9 +22,9 @@ namespace view.components.island
 			{
 				// Frames are counted at 30 per second; with the defaults the pet moves only on
 				// frames 2 to 14 (0.067 to 0.467 s) of each loop and uses stopSpeed otherwise.
-				float num = this.modelAnimation[this.animWalkName].time % this.modelAnimation[this.animWalkName].length;
-				this.dbgCurFrame = (int)(num * 30f);
-				agent.speed = ((num < this.moveFrameStart / 30f) ? this.stopSpeed : ((num > this.moveFrameEnd / 30f) ? this.stopSpeed : this.moveSpeed));
+				float loopTime = this.modelAnimation[this.animWalkName].time % this.modelAnimation[this.animWalkName].length;
+				this.dbgCurFrame = (int)(loopTime * 30f);
+				agent.speed = ((loopTime < this.moveFrameStart / 30f) ? this.stopSpeed : ((loopTime > this.moveFrameEnd / 30f) ? this.stopSpeed : this.moveSpeed));
 			}
 		}
 
