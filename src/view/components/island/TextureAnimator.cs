@@ -15,7 +15,7 @@ namespace view.components.island
 		public int x;
 		public int y;
 		public float FPS;
-		private float CurrentXOffest;
+		private float CurrentXOffset;
 		private float CurrentYOffset;
 		private int CurrentFrame;
 		private float TimePrFrame;
@@ -49,13 +49,13 @@ namespace view.components.island
 					{
 						// The offset is applied before it advances, so the first frame shown is
 						// cell (0,0).
-						WaveMeshes[i].renderer.material.mainTextureOffset = new Vector2( CurrentXOffest, CurrentYOffset );
+						WaveMeshes[i].renderer.material.mainTextureOffset = new Vector2( CurrentXOffset, CurrentYOffset );
 					}
 				}
-				CurrentXOffest += 1 / (float)x;
-				if( CurrentXOffest >= 1)
+				CurrentXOffset += 1 / (float)x;
+				if( CurrentXOffset >= 1)
 				{
-					CurrentXOffest = 0;
+					CurrentXOffset = 0;
 					CurrentYOffset += 1 / (float)y;
 				}
 				CurrentFrame++;
@@ -70,7 +70,7 @@ namespace view.components.island
 		void FindNextWaves()
 		{
 			CurrentFrame = 0;
-			CurrentXOffest = 0;
+			CurrentXOffset = 0;
 			CurrentYOffset = 0;
 			WaveAnimating = new bool[WaveMeshes.Length];
 			foreach( GameObject WaveMesh in WaveMeshes)
