@@ -52,7 +52,7 @@ namespace view.components.island
         public void SetLODState(int state)
         {
             // Reread on every call, so renderers added under high after Init are counted.
-            renderers[0] = high.GetComponentsInChildren<Renderer>();
+            renderers[HIGH] = high.GetComponentsInChildren<Renderer>();
 
             if (state != LODState)
             {
