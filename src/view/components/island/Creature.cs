@@ -82,7 +82,7 @@ namespace view.components.island
 			_navMeshAgent.enabled = false;
 		}
 
-		public float GetNavMeshAgenRadius()
+		public float GetNavMeshAgentRadius()
 		{
 			if (_navMeshAgent != null)
 			{
@@ -191,7 +191,7 @@ namespace view.components.island
 			DoAction( action, string.Empty );
 		}
 		
-		public virtual void DoAction( CreatureAction action, string target, Obstacle obstac = null )
+		public virtual void DoAction( CreatureAction action, string target, Obstacle obstacle = null )
 		{
 			// An empty target keeps the earlier id, so DoAction(action) never clears the id a
 			// smash will report.
@@ -247,9 +247,9 @@ namespace view.components.island
 
 				case CreatureAction.SMASH:
 					
-					// obstac must not be null. The state only changes to SMASHING inside the
+					// obstacle must not be null. The state only changes to SMASHING inside the
 					// coroutine, after the grow-in.
-					StartCoroutine( SmashSequence( obstac ) );
+					StartCoroutine( SmashSequence( obstacle ) );
 					break;
 				
 				case CreatureAction.ATTEND :
@@ -272,7 +272,7 @@ namespace view.components.island
 			}
 		}
 		
-		private IEnumerator SmashSequence( Obstacle obstac )
+		private IEnumerator SmashSequence( Obstacle obstacle )
 		{
 			if( collider != null )
 			{
@@ -284,18 +284,18 @@ namespace view.components.island
 				navMeshAgent.Stop();
 			}
 			
-			ObstacleAnimation[] oanimlist = obstac.GetComponentsInChildren<ObstacleAnimation>( true );
+			ObstacleAnimation[] oanimlist = obstacle.GetComponentsInChildren<ObstacleAnimation>( true );
 			// With no ObstacleAnimation the sequence ends here and OnSmashComplete is not raised.
 			if( oanimlist.Length == 0 )
 			{
-				Debug.LogError("No obstacleanim found on item: "+obstac.name);
+				Debug.LogError("No obstacleanim found on item: "+obstacle.name);
 				yield break;
 			}
 			ObstacleAnimation oanim = oanimlist[0];
 			
 			if( oanim.gameObject.activeInHierarchy == false )
 			{
-				Debug.LogWarning("Obstacle is disabled-ish..."+obstac.name);
+				Debug.LogWarning("Obstacle is disabled-ish..."+obstacle.name);
 			}
 			
 			Vector3 lookdir = oanim.GetCurTransform().position - transform.position;

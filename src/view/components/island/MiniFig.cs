@@ -61,7 +61,7 @@ namespace view.components.island
             return destination;
         }
 
-        public override void DoAction(CreatureAction action, string target, Obstacle obstac = null)
+        public override void DoAction(CreatureAction action, string target, Obstacle obstacle = null)
         {
             switch (action)
             {

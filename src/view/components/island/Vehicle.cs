@@ -58,14 +58,14 @@ namespace view.components.island
 		}
 
 
-		public override void DoAction( CreatureAction action, string target, Obstacle obstac = null  )
+		public override void DoAction( CreatureAction action, string target, Obstacle obstacle = null  )
 		{
 			switch( action )
 			{
 				case CreatureAction.ATTEND:
 				break;
 				default:
-				base.DoAction( action, target, obstac );
+				base.DoAction( action, target, obstacle );
 				break;
 			}
 		}
