@@ -91,7 +91,6 @@ namespace view.components.island
 			navMeshAgent.walkableMask = 1 << NavMesh.GetNavMeshLayerFromName( routeData.navMeshLayerName );
 			subRoutes = new Dictionary<int, List<Vector3>>();
 			var home   = roadNetwork.GetClosestWayPoint( parentBuildSlot.transform.position );
-			var tr     = new List<Vector3>();
 			subRoutes.Add( START, roadNetwork.FindRoute( home.id, routeData.start, checkRoutesForPhysics ).Select(w=>w.transform.position).ToList() );
 			subRoutes[START].Insert( 0, home.transform.position);
 			subRoutes.Add( END  , roadNetwork.FindRoute( routeData.start, routeData.end, checkRoutesForPhysics ).Select(w=>w.transform.position).ToList() );
@@ -173,8 +172,7 @@ namespace view.components.island
 			
 			totalDistance -= Vector3.Distance(transform.position, currentTarget);
 			
-			var t = totalDistance / currentRouteLength;
-			return t;
+			return totalDistance / currentRouteLength;
 		}
 		
 		/// <summary>
