@@ -253,31 +253,31 @@ namespace view.components.island
 			{
 				var currentRoute    = routesTodo[0];
 				routesTodo.Remove(currentRoute);
-				var lastIndex       = currentRoute[currentRoute.Count-1];
-				if( lastIndex.connectedWaypoints == null )
+				var lastWaypoint    = currentRoute[currentRoute.Count-1];
+				if( lastWaypoint.connectedWaypoints == null )
 				{
-					Debug.LogWarning("No conntected waypoints from: "+ lastIndex.id+" - "+lastIndex.name+" ("+from+" -> "+to+")");
+					Debug.LogWarning("No conntected waypoints from: "+ lastWaypoint.id+" - "+lastWaypoint.name+" ("+from+" -> "+to+")");
 					continue;
 				}
-				foreach( var otherIndex in lastIndex.connectedWaypoints )
+				foreach( var nextWaypoint in lastWaypoint.connectedWaypoints )
 				{
 					var newRoute = new List<WayPoint>( currentRoute );
-					newRoute.Add( otherIndex );
+					newRoute.Add( nextWaypoint );
 					var  length = GetRouteLength( newRoute , checkPhysics);                    
-					if( otherIndex.id == to )
+					if( nextWaypoint.id == to )
 					{
 						possibleRoutes.Add( newRoute );
 						continue; //Reached the target -- We have a passable route
 					}                    
-					if( !distanceToNode.ContainsKey( otherIndex.id ) )
+					if( !distanceToNode.ContainsKey( nextWaypoint.id ) )
 					{
-						distanceToNode.Add( otherIndex.id, length );
+						distanceToNode.Add( nextWaypoint.id, length );
 						routesTodo.Add( newRoute ); //This node have not bean reached before -- we know this is the best one
 						continue;
 					}                    
-					if( length < distanceToNode[ otherIndex.id] )
+					if( length < distanceToNode[ nextWaypoint.id] )
 					{
-						distanceToNode[ otherIndex.id ] = length;//This node was reached faster -- we add the route back in as a route to consider further
+						distanceToNode[ nextWaypoint.id ] = length;//This node was reached faster -- we add the route back in as a route to consider further
 						routesTodo.Add( newRoute ); //We have a passable route 
 						continue;
 					}
