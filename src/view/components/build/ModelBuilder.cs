@@ -772,8 +772,8 @@ namespace view.components.build
         {
             var ray = UnityEngine.Camera.main.ScreenPointToRay(screenPos);
             var raycastHits = new List<RaycastHit>();
-            var rayCastHits = Physics.SphereCastAll(ray, 1f);
-            foreach (var hit in rayCastHits)
+            var sphereHits = Physics.SphereCastAll(ray, 1f);
+            foreach (var hit in sphereHits)
             {
                 if (hit.collider.gameObject.GetComponent<BrickGroup>() != null)
                 {
