@@ -338,8 +338,8 @@ namespace view.components.gui
             slotMissions = new Dictionary<string, List<MissionData>>();
 
             // for each mission in progress
-            var l = missions.Count;
-            for (int i = 0; i < l; i++)
+            var missionCount = missions.Count;
+            for (int i = 0; i < missionCount; i++)
             {
                 MissionData m = missions[i];
                 if(m.isCompleted || !m.isActive)
@@ -455,21 +455,21 @@ namespace view.components.gui
                 // blueprint and island popups and exit bubbles are held back.
                 bool hasUncollectedRewards = missions.Count(m => m.isCompleted && m.rewards.Count(r => r.type == RewardEnum.REWARDTYPE.DECORATION && !r.hasBeenAwarded) > 0) > 0;
                 var n = 0;
-                var d = missions.Count;
+                var missionCount = missions.Count;
 
                 if (Config.ALLOW_DEBUGGING && Input.GetKeyDown(KeyCode.I))
                 {
                     islandRewardPanel.gameObject.SetActive(true);
                     islandRewardPanel3D.DisplayIslandReward(null, "DesertIsland");
                 }
-                for (int i = 0; i < d; i++)
+                for (int i = 0; i < missionCount; i++)
                 {
                     MissionData m = missions[i];
                     if (m.isCompleted)
                     {
                         // check for rewards to pickup
-                        var ll = m.rewards.Length;
-                        for (int k = 0; k < ll; k++)
+                        var rewardCount = m.rewards.Length;
+                        for (int k = 0; k < rewardCount; k++)
                         {
                             RewardData rew = m.rewards[k];
                             n++;
@@ -520,8 +520,8 @@ namespace view.components.gui
                         if(!m.isDynamic)
                         {
                         // check for missions to start
-                        var ll = m.goals.Length;
-                        for (int k = 0; k < ll; k++)
+                        var goalCount = m.goals.Length;
+                        for (int k = 0; k < goalCount; k++)
                         {
                             GoalData goal = m.goals[k];
                             n++;
@@ -584,15 +584,14 @@ namespace view.components.gui
                 n = 0;
 
                 // update obstacles first
-                var keyval = obstacles.Length;
-                var temp = "Obstacles "+keyval;
+                var obstacleCount = obstacles.Length;
                 // Round-robin over obstacles, at most numObsUpdatesPrFrame per frame, resuming at
                 // curObsId. Example with a cap of 4 and 10 obstacles that all have data: frames
                 // cover 0–3, then 4–7, then 8, 9, 0, 1. An empty array skips the loop, so the
                 // modulo never divides by zero.
-                for (int k = 0; k < Mathf.Min(keyval, numObsUpdatesPrFrame); k++)
+                for (int k = 0; k < Mathf.Min(obstacleCount, numObsUpdatesPrFrame); k++)
                 {
-                    view.components.island.Obstacle obs = obstacles[curObsId % keyval];
+                    view.components.island.Obstacle obs = obstacles[curObsId % obstacleCount];
 
                     ObstacleData data = GetObstacleData(obs.id);
                     n++;
@@ -653,8 +652,8 @@ namespace view.components.gui
 
                 // decide which slots need bubbles
 
-                var keyval2 = buildslots.Length;
-                for (int k = 0; k < keyval2; k++)
+                var slotCount = buildslots.Length;
+                for (int k = 0; k < slotCount; k++)
                 {
                     view.components.island.BuildSlot curSlot = buildslots[k];
                     BuildslotData curSlotData = GetBuildSlotData(curSlot.id);
@@ -705,15 +704,15 @@ namespace view.components.gui
                             // continue below, even when its first goal is not a microbuild.
                             if (m.isActive && !m.isCompleted) // check if the goal of mission is a microbuild part
                             {
-                                GoalData c = m.goals[0];
+                                GoalData firstGoal = m.goals[0];
                                 // Only the first goal decides. The slot gets a happy bubble when
                                 // the current microbuild is the required one and connects to this
                                 // slot, and an attention bubble otherwise.
-                                if(c.type == GoalEnum.GOALTYPE.MICROBUILDS)
+                                if(firstGoal.type == GoalEnum.GOALTYPE.MICROBUILDS)
                                 {
                                     // does playermodel have it?
                                     if(currentMicroBuildData != null &&
-                                       currentMicroBuildData.modelGameData.id == c.microbuildRequired &&
+                                       currentMicroBuildData.modelGameData.id == firstGoal.microbuildRequired &&
                                        currentMicroBuildData.connectedBuildSlotIds.Contains(curSlot.id))
                                     {
                                         // show a bubble that tells player to put microbrick on model!
@@ -754,18 +753,18 @@ namespace view.components.gui
                                     bubbles[curSlot.id].PositionBubble(curSlot.GetInfoBubblePosition());
                             
                                     // Update bubble visibility depending on state of the creature building on the brickslot
-                                    bool vislib = !currentlyBuilding; 
+                                    bool visible = !currentlyBuilding; 
                                     if(bubbles.ContainsKey("ac_" + curSlot.id)) // Always hide the bubble when there is an "accept reward" bubble overtop
                                     {
-                                        vislib = false; 
+                                        visible = false; 
                                     }
 							
                                     // The bubble hides while the slot's creature is smashing or an
                                     // accept-clear bubble covers it. SetActive runs only when the
                                     // state changes.
-                                    if(vislib != bubbles[curSlot.id].gameObject.activeSelf)
+                                    if(visible != bubbles[curSlot.id].gameObject.activeSelf)
                                     {
-                                        bubbles[curSlot.id].gameObject.SetActive(vislib);
+                                        bubbles[curSlot.id].gameObject.SetActive(visible);
                                     }
                                 }
                                 continue; // now that we now this mission is active, goto next buildslot
@@ -796,11 +795,11 @@ namespace view.components.gui
                 }
 
                 // exits
-                foreach (view.components.island.IslandExit curSlot in exits)
+                foreach (view.components.island.IslandExit curExit in exits)
                 {
                 
-                    ExitData curSlotData = GetExitData(curSlot.id);
-                    if(curSlotData == null)
+                    ExitData curExitData = GetExitData(curExit.id);
+                    if(curExitData == null)
                     {
                         continue;
                     }
@@ -808,24 +807,24 @@ namespace view.components.gui
                     n++;
 
                     // Exits get bubbles only when unlocked and no reward popup is pending or open.
-                    if (!curSlotData.isLocked && !hasUncollectedRewards && !rewardWindow.gameObject.activeSelf && !islandRewardPanel3D.gameObject.activeSelf)
+                    if (!curExitData.isLocked && !hasUncollectedRewards && !rewardWindow.gameObject.activeSelf && !islandRewardPanel3D.gameObject.activeSelf)
                     {
-                        if (!bubbles.ContainsKey(curSlotData.id))
+                        if (!bubbles.ContainsKey(curExitData.id))
                         {
                             GameObject cb = CreateExitBubble();
-                            cb.name+="_" + curSlotData.id;
+                            cb.name+="_" + curExitData.id;
 
                             BuildButton bbu = cb.GetComponent<BuildButton>();
                             // The button carries the destination island id, not the exit id.
-                            bbu.id = curSlotData.islandId;
+                            bbu.id = curExitData.islandId;
                             bbu.OnRelease += HandleExitBubble;
 
                             Bubble b = cb.AddComponent<Bubble>();
-                            b.targetGameObject = curSlot.gameObject;
+                            b.targetGameObject = curExit.gameObject;
                             b.bubbleOffset = new Vector3(0, 2, 0);
-                            bubbles.Add(curSlotData.id, b);
+                            bubbles.Add(curExitData.id, b);
                         }
-                        bubbles[curSlotData.id].PositionBubble();
+                        bubbles[curExitData.id].PositionBubble();
                     }
                 }
             }
