@@ -947,7 +947,7 @@ namespace view.components.gui
 
             // The template needs a child UISprite named "BuildCategory", and SetModelVOs must have
             // run.
-            UISprite buildCategorySprite = cb.GetComponentsInChildren<UISprite>().Where(s => s.name == "BuildCategory").First() as UISprite;
+            UISprite buildCategorySprite = cb.GetComponentsInChildren<UISprite>().Where(s => s.name == "BuildCategory").First();
 
             // id is a model id. An unknown model or a category without an icon leaves the sprite
             // empty.
@@ -1034,7 +1034,7 @@ namespace view.components.gui
         private GameObject MakeCopy(GameObject original)
         {
             original.SetActive(true);
-            var go = NGUITools.AddChild(gameObject, original) as GameObject;
+            var go = NGUITools.AddChild(gameObject, original);
             go.SetActive(true);
             original.SetActive(false);
             return go;
