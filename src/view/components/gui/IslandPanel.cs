@@ -265,10 +265,10 @@ namespace view.components.gui
         {
             this.obstacles = obstacles.ToArray();
 
-            UpdateobstacleData(obstacleData);
+            UpdateObstacleData(obstacleData);
         }
 
-        public void UpdateobstacleData(List<ObstacleData> obstacleData)
+        public void UpdateObstacleData(List<ObstacleData> obstacleData)
         {
             this.obstacleData = obstacleData.ToArray();
         }
