@@ -21,7 +21,7 @@ namespace input {
 		private float lastPinchDistance;
 
 		/// <summary>
-		/// Runs after MainGui has seen this frame's press, so IsFallThoughActive answers for it.
+		/// Runs after MainGui has seen this frame's press, so IsFallThroughActive answers for it.
 		/// </summary>
 		void LateUpdate () {
 			uint time = (uint)(Time.time * 1000);
@@ -66,7 +66,7 @@ namespace input {
 		private void Track (TouchData data) {
 			TouchGesture gesture;
 			if (!gestures.TryGetValue(data.id, out gesture)) {
-				if (data.touchState == TouchState.TOUCH_UP || (MainGui.instance != null && !MainGui.instance.IsFallThoughActive()))
+				if (data.touchState == TouchState.TOUCH_UP || (MainGui.instance != null && !MainGui.instance.IsFallThroughActive()))
 					return;
 				gesture = new TouchGesture(data);
 				gestures.Add(data.id, gesture);

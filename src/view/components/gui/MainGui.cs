@@ -73,7 +73,7 @@ namespace view.components.gui
 			lateUpdateValue = value;
 		}
 
-		public bool IsFallThoughActive()
+		public bool IsFallThroughActive()
 		{
 			return fallThroughActive;
 		}
