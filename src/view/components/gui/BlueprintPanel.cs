@@ -313,8 +313,7 @@ namespace view.components.gui
 
         List<ModelGameData> GetAllModelDataOfSku(int sku)
         {
-            List<ModelGameData> data = allModelsInGame.Where(n => n.sku == sku.ToString()).OrderBy(n => n.price).ToList<ModelGameData>();
-            return data;
+            return allModelsInGame.Where(n => n.sku == sku.ToString()).OrderBy(n => n.price).ToList<ModelGameData>();
         }
 
         private void ShowPrints(ModelEnum.CATEGORY showCategory)
