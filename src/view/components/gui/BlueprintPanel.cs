@@ -29,7 +29,7 @@ namespace view.components.gui
         public static Color modelColorMicroBuild = new Color(79f/255f, 205f/255f, 203f/255f);
         public static Color modelColorBase = new Color(77f/255f, 186f/255f, 216f/255f);
         public static Color modelColorDisabled = new Color(148f / 255f, 217f / 255f, 236f / 255f);
-        private const int BLUEPRINT_BUTTON_WIDTH = 204;
+        private const int BLUEPRINT_BUTTON_HEIGHT = 204;
 
         public bool modelsSelectable;
         public string selectedBuildId {get;set;}
@@ -40,7 +40,7 @@ namespace view.components.gui
         private ModelEnum.CATEGORY currentCategory;
         private Dictionary<ModelEnum.CATEGORY, GameObject> tabButtons = new Dictionary<ModelEnum.CATEGORY, GameObject>();
         private int currentBricks;
-        private bool isClickAble;
+        private bool isClickable;
 
         // originals
         private GameObject blueprintOriginal;
@@ -235,7 +235,7 @@ namespace view.components.gui
             SetBlueprints(prints, bricks, clickable, ModelEnum.CATEGORY.VEHICLE, allUnlocked);
         }
 
-        public void SetBlueprints(List<ModelGameData> prints, int bricks, bool clickable, ModelEnum.CATEGORY prefered, List<ModelGameData> _allUnlocked)
+        public void SetBlueprints(List<ModelGameData> prints, int bricks, bool clickable, ModelEnum.CATEGORY preferred, List<ModelGameData> _allUnlocked)
         {
             // The full model catalogue is loaded and sorted once, then reused on every later call.
             if (allModelsInGame == null)
@@ -253,7 +253,7 @@ namespace view.components.gui
 
             currentBluePrints       = prints;
             currentBricks           = bricks;
-            isClickAble             = true;
+            isClickable             = true;
 
             ModelEnum.CATEGORY category;
 
@@ -262,7 +262,7 @@ namespace view.components.gui
             if(clickable == false){ // show tabs        
                 codeWindow.gameObject.SetActive(true); // unlock code is active in this mode too
 
-                category = prefered;
+                category = preferred;
                 // NONE would show every category at once, so tabbed mode falls back to VEHICLE.
                 if(category == ModelEnum.CATEGORY.NONE){
                     category = ModelEnum.CATEGORY.VEHICLE;
@@ -446,7 +446,7 @@ namespace view.components.gui
                     UIWidget buildButtonWidget = go.GetComponent<UIWidget>();
                     // Example: variantCount 3 gives 204 - 2*15 = 174. Before any sku group,
                     // variantCount is 0, giving 204.
-                    buildButtonWidget.height = BLUEPRINT_BUTTON_WIDTH - Mathf.Max(0, variantCount - 1) * 15;
+                    buildButtonWidget.height = BLUEPRINT_BUTTON_HEIGHT - Mathf.Max(0, variantCount - 1) * 15;
                     buildButtonWidget.MarkAsChanged();
                     go.transform.localPosition = buttonPosition + new Vector2(offsets[x], 0f);
 
@@ -596,7 +596,7 @@ namespace view.components.gui
         {
  
             // A release that ends a scroll drag must not start a build.
-            if(scrollView.isDragging || isClickAble == false)
+            if(scrollView.isDragging || isClickable == false)
             {
                 return;
             }
