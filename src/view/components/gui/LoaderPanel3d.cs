@@ -36,7 +36,7 @@ namespace view.components.gui
 		private GameObject[] all;
 		private GameObject current;
 		private TweenScale currentTween;
-        private GameObject tmpObj;
+        private GameObject currentVehicle;
         private Vector3 waterAndSkyScale;
 
 		void Awake()
@@ -83,16 +83,16 @@ namespace view.components.gui
 			if (isIsland)
 			{
                 string allAlongPlanePrefab = isFlying ? planePrefab : boatPrefab;
-				if (tmpObj != null)
+				if (currentVehicle != null)
 				{
-					GameObject.Destroy(tmpObj);
+					GameObject.Destroy(currentVehicle);
 				}
 				GameObject alongPlane = (GameObject)GameObject.Instantiate(Resources.Load(allAlongPlanePrefab));
 				alongPlane.transform.parent = waterAndSky.transform;
 				alongPlane.transform.localPosition = Vector3.zero;
 				alongPlane.transform.localScale = Vector3.one*0.5f;
 				alongPlane.transform.localRotation = Quaternion.identity;
-                tmpObj = alongPlane;
+                currentVehicle = alongPlane;
 
                 // The backdrop grows from a tenth of its set scale back to that scale over one
                 // second, even when an earlier grow has not finished.
@@ -127,9 +127,9 @@ namespace view.components.gui
 
 		public void RemoveModel()
 		{
-            if( tmpObj != null)
+            if( currentVehicle != null)
             {
-                Destroy(tmpObj);
+                Destroy(currentVehicle);
             }
 
 			// Needs a prior AddModel call, since currentTween is only set there. The delay is
