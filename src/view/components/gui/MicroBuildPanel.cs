@@ -135,8 +135,8 @@ namespace view.components.gui
 								GameObject copyAttention = CreateAttentionBubble();
 
 								copyAttention.name = copyAttention.name + "_" + buildslot.id;
-								BuildButton bbAttnetion = copyAttention.GetComponent<BuildButton>();
-								bbAttnetion.id = buildslotData.id;
+								BuildButton bbAttention = copyAttention.GetComponent<BuildButton>();
+								bbAttention.id = buildslotData.id;
 
 								Bubble bubbleAttention = copyAttention.AddComponent<Bubble>();
 								bubbles.Add(buildslot.id, bubbleAttention);
