@@ -106,9 +106,9 @@ namespace view.components.gui
 				{
 					ClearBubble();
 					currentBubble = CreateRepairBubble();
-					var rel = currentBubble.GetComponent<BuildButton>();
-					rel.OnRelease += OnRepairBubbleRelease;
-					rel.id = currentBuildslotData.id;
+					var bubbleButton = currentBubble.GetComponent<BuildButton>();
+					bubbleButton.OnRelease += OnRepairBubbleRelease;
+					bubbleButton.id = currentBuildslotData.id;
 				}
 				
 				// just update the position
@@ -160,9 +160,9 @@ namespace view.components.gui
 								itemIcon.transform.localPosition = new Vector3(60f,90,0);
 								itemIcon.MakePixelPerfect();
 								
-								var rel = currentBubble.GetComponent<BuildButton>();
-								rel.OnRelease += OnNeedBubbleRelease;
-								rel.id = currentBuildslotData.id;
+								var bubbleButton = currentBubble.GetComponent<BuildButton>();
+								bubbleButton.OnRelease += OnNeedBubbleRelease;
+								bubbleButton.id = currentBuildslotData.id;
 							}
 						}
 
@@ -181,9 +181,9 @@ namespace view.components.gui
 					if(currentBubble == null)
 					{
 						currentBubble = CreateRewardBubble();
-						var rel = currentBubble.GetComponent<BuildButton>();
-						rel.id = currentBuildslotData.id;
-						rel.OnRelease += HandleOnBrickYieldClick;	
+						var bubbleButton = currentBubble.GetComponent<BuildButton>();
+						bubbleButton.id = currentBuildslotData.id;
+						bubbleButton.OnRelease += HandleOnBrickYieldClick;	
 						// The vehicle button switches to its complete state only once, when the
 						// reward bubble is first created.
 						startMovingButton.SetAsMissionComplete();
