@@ -19,10 +19,10 @@ namespace view.components.gui {
 		public event SlideEvent OnSlider;
 
 		public void Awake() {
-			UIWidget[] gg = GetComponentsInChildren<UIWidget>();
+			UIWidget[] widgets = GetComponentsInChildren<UIWidget>();
 			
-			this.bg = (from g in gg where g.name == "Bg" select g).First();
-			this.thumb = (from g in gg where g.name == "Thumb" select g).First();
+			this.bg = (from g in widgets where g.name == "Bg" select g).First();
+			this.thumb = (from g in widgets where g.name == "Thumb" select g).First();
 			
 			BuildButton thumbInteractive = this.thumb.GetComponent<BuildButton>();
 			
