@@ -87,7 +87,7 @@ namespace view.components.gui
                 }
                 // Closes 20% of the remaining gap each frame: from 0 toward 1 the bar reads 0.2,
                 // 0.36, 0.488. The speed therefore depends on frame rate.
-                this.progressBar.value += (targetProgress - this.progressBar.value) * 0.2f; ;
+                this.progressBar.value += (targetProgress - this.progressBar.value) * 0.2f;
             }
         }
 
