@@ -8,8 +8,7 @@ public class Cloud : MonoBehaviour
 	public void UpdateMaterial(Camera look)
 	{
 		this.lookCam = look;
-		MeshRenderer component = GetComponent<MeshRenderer>();
-		component.enabled = false;
+		GetComponent<MeshRenderer>().enabled = false;
 	}
 
 	private void Update()
