@@ -240,7 +240,7 @@ public class CameraHolder : MonoBehaviour {
         // TRANSISTION is saved as RESTRICTED so a restore never waits on a tween that is not
         // running. On the rail there is no area.
         model.vo.CameraPositionVO vo = new model.vo.CameraPositionVO(){
-            state =           (CAMERA_STATE) (state == CAMERA_STATE.TRANSISTION ? CAMERA_STATE.RESTRICTED : state),
+            state =           state == CAMERA_STATE.TRANSISTION ? CAMERA_STATE.RESTRICTED : state,
             worldPosition =  transform.position,
             worldRotation =  transform.rotation,
             cameraWorldRotation =  mainCamera.transform.rotation,
@@ -366,9 +366,9 @@ public class CameraHolder : MonoBehaviour {
             Ray newPos = Camera.main.ScreenPointToRay(pos + delta);
             float tDistance;
             if (hPlane.Raycast(oldPos, out rDistance) && hPlane.Raycast(newPos, out tDistance)) {
-                Vector3 v1 = currentArea.transform.InverseTransformPoint(oldPos.GetPoint(rDistance));
-                Vector3 v2 = currentArea.transform.InverseTransformPoint(newPos.GetPoint(tDistance));
-                Vector3 dir = v1 - v2;
+                Vector3 oldPoint = currentArea.transform.InverseTransformPoint(oldPos.GetPoint(rDistance));
+                Vector3 newPoint = currentArea.transform.InverseTransformPoint(newPos.GetPoint(tDistance));
+                Vector3 dir = oldPoint - newPoint;
                 roamingPlaneOffset += dir;
                 Vector3 offsetInv = currentArea.RestrictPosition(roamingPlaneOffset, true);
                 // This is what RestrictPosition removed, and it is zero while inside the area.
