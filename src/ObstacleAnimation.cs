@@ -92,14 +92,14 @@ public class ObstacleAnimation : MonoBehaviour
             Vector3 startPos = curTarget.position;
             // The shake moves a tenth of the full offset, e.g. offset -2 gives a 0.2 dip before
             // the -2 sink.
-            Vector3 atackPos = curTarget.position + Vector3.up * nonAnimationYOffset * 0.1f;
+            Vector3 shakePos = curTarget.position + Vector3.up * nonAnimationYOffset * 0.1f;
             Vector3 destPos = curTarget.position + Vector3.up * nonAnimationYOffset;
 
             // All five tweens are queued at once and separated only by delays: four shakes of 0.1
             // each, then a sink of 0.6 starting at 0.4, for 1.0 × moveDownSpeed in total.
-            iTween.MoveTo(curTarget.gameObject, iTween.Hash("position", atackPos, "time", moveDownSpeed * 0.1f, "delay", 0));
+            iTween.MoveTo(curTarget.gameObject, iTween.Hash("position", shakePos, "time", moveDownSpeed * 0.1f, "delay", 0));
             iTween.MoveTo(curTarget.gameObject, iTween.Hash("position", startPos, "time", moveDownSpeed * 0.1f, "delay", moveDownSpeed * 0.1f));
-            iTween.MoveTo(curTarget.gameObject, iTween.Hash("position", atackPos, "time", moveDownSpeed * 0.1f, "delay", moveDownSpeed * 0.2f));
+            iTween.MoveTo(curTarget.gameObject, iTween.Hash("position", shakePos, "time", moveDownSpeed * 0.1f, "delay", moveDownSpeed * 0.2f));
             iTween.MoveTo(curTarget.gameObject, iTween.Hash("position", startPos, "time", moveDownSpeed * 0.1f, "delay", moveDownSpeed * 0.3f));
             iTween.MoveTo(curTarget.gameObject, iTween.Hash("position", destPos, "time", moveDownSpeed * 0.6f, "delay", moveDownSpeed * 0.4f, "easetype", iTween.EaseType.easeOutSine));
 
