@@ -49,9 +49,9 @@ namespace helpers {
 
 			iTween.MoveTo(go, iTween.Hash("position", go.transform.position+Vector3.up*5, "delay", actualDelay, "time", actualTime, "easetype", iTween.EaseType.easeOutQuad));
 			// The scale is captured before shrinking, so ScaleTo restores the original size.
-			var s = go.transform.localScale;
+			var originalScale = go.transform.localScale;
 			go.transform.localScale = Vector3.one*0.1f;
-			iTween.ScaleTo(go, iTween.Hash("scale", s, "delay", actualDelay, "time", actualTime, "easetype", iTween.EaseType.easeOutQuad));
+			iTween.ScaleTo(go, iTween.Hash("scale", originalScale, "delay", actualDelay, "time", actualTime, "easetype", iTween.EaseType.easeOutQuad));
 			actualDelay+= actualTime;
 			iTween.MoveTo(go, iTween.Hash("position", go.transform.position, "delay", actualDelay, "time", actualTime, "easetype", iTween.EaseType.easeInQuad));
 			actualDelay+= actualTime;
