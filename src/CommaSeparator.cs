@@ -16,7 +16,7 @@ public class CommaSeparator
 	
 	public static string Separate(Vector3 vector)
 	{
-		return FloatToString(vector.x) + ',' + FloatToString(vector.y) + ',' + FloatToString(vector.z);
+		return FloatToString(vector.x) + DEFAULT_SEPARATOR + FloatToString(vector.y) + DEFAULT_SEPARATOR + FloatToString(vector.z);
 	}
 	
 	/// <summary>
@@ -34,7 +34,7 @@ public class CommaSeparator
 	
 	public static string Separate(Quaternion quaternion)
 	{
-		return FloatToString(quaternion.x) + ',' + FloatToString(quaternion.y) + ',' + FloatToString(quaternion.z) + ',' + FloatToString(quaternion.w);
+		return FloatToString(quaternion.x) + DEFAULT_SEPARATOR + FloatToString(quaternion.y) + DEFAULT_SEPARATOR + FloatToString(quaternion.z) + DEFAULT_SEPARATOR + FloatToString(quaternion.w);
 	}
 	
 	/// <summary>
