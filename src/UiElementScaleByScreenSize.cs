@@ -72,19 +72,19 @@ public class UIElementScaleByScreenSize : MonoBehaviour {
 	void Start() {
 	}
 
-	float sh;
+	float lastHeightPixels;
 	/// <summary>
-	/// sh starts at 0, so the first Update rescales and applies the offset whenever the height is
-	/// non-zero; after that, only a change in pixel height triggers it.
+	/// lastHeightPixels starts at 0, so the first Update rescales and applies the offset whenever the
+	/// height is non-zero; after that, only a change in pixel height triggers it.
 	/// </summary>
 	void Update() {
-		if(sh != HeightPixels) {
+		if(lastHeightPixels != HeightPixels) {
 			float normheight = Mathf.Clamp01 ( (screenHeightCM - minScaleScreenHeightCM)/ (maxScaleScreenHeightCM - minScaleScreenHeightCM));
 			float scale = minScale + (maxScale-minScale) * normheight;
 			transform.localScale = Vector3.one * scale;
 			if (offsetPosition && positionOffsetTarget != null)
 				positionOffsetTarget.transform.localPosition = origTargetLclPos + offsetMax * normheight;
-			sh = HeightPixels;
+			lastHeightPixels = HeightPixels;
 		}
 	}
 
