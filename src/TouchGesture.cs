@@ -172,7 +172,7 @@ public class TouchGesture {
 
 	public InputVO ToInputVO() {
 		var vo = new InputVO();
-		vo.posititon = position;
+		vo.position = position;
 		vo.delta = currentDelta;
 		vo.relativeDelta = vo.delta;
 		// Converted to a fraction of the screen, not to inches: 96 px across a 1920 px-wide screen

@@ -103,7 +103,7 @@ namespace input {
 		private void SendZoom (Vector2 position, float zoomDelta) {
 			InputVO vo = new InputVO();
 			vo.type = InputVO.INPUT_TYPE.ZOOM;
-			vo.posititon = position;
+			vo.position = position;
 			vo.zoomDelta = zoomDelta;
 			Send(vo);
 		}

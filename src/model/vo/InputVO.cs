@@ -27,7 +27,7 @@ namespace model.vo
             get;
             set;
         }
-        public Vector2 posititon{
+        public Vector2 position{
             get;
             set;
         }

@@ -208,7 +208,7 @@ namespace view.components.build
                 input.onUp = true;
             }
 
-            List<RaycastHit> groupHits = GetGroupsHitAt(input.posititon);
+            List<RaycastHit> groupHits = GetGroupsHitAt(input.position);
 
 
             if (groupHits.Count > 0)
@@ -307,7 +307,7 @@ namespace view.components.build
                             else
                             {
                                 Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
-                                dragSpinSpeed = input.relativeDelta.magnitude * (isClockwise(center, input.posititon, input.posititon + input.delta) ? -1 : 1);
+                                dragSpinSpeed = input.relativeDelta.magnitude * (isClockwise(center, input.position, input.position + input.delta) ? -1 : 1);
                                 cameraHolder.MoveAlongRail(dragSpinSpeed * 100);
                             }
                         }
@@ -320,7 +320,7 @@ namespace view.components.build
             if (dragTarget != null)
             {
                 ResetLastDragTime();
-                Ray ray = Camera.main.ScreenPointToRay(input.posititon);
+                Ray ray = Camera.main.ScreenPointToRay(input.position);
                 float distance;
                 if (dragPlane.Raycast(ray, out distance))
                 {
@@ -339,7 +339,7 @@ namespace view.components.build
                             distance = Mathf.Min(start - 5, distance);
                         }
                     }
-                    dragTarget.transform.position = cameraHolder.camera.ScreenPointToRay(input.posititon).GetPoint(distance) + dragOffset;
+                    dragTarget.transform.position = cameraHolder.camera.ScreenPointToRay(input.position).GetPoint(distance) + dragOffset;
 
                     if (dragTarget.transform.position.y < 0)
                     {

@@ -74,7 +74,7 @@ namespace view.components.island
 			model.vo.InputVO input = new model.vo.InputVO ();
 			input.onDown = true;
 			input.type = global::model.vo.InputVO.INPUT_TYPE.CLICK;
-			input.posititon = Camera.main.WorldToScreenPoint (transform.position);
+			input.position = Camera.main.WorldToScreenPoint (transform.position);
 				
 			island.HandleInput (input);
 

@@ -221,7 +221,7 @@ namespace view.components.island
 		/// </summary>
 		public void HandleInput (InputVO input)
 		{
-			Ray ray = Camera.main.ScreenPointToRay (input.posititon);
+			Ray ray = Camera.main.ScreenPointToRay (input.position);
 			switch (input.type) {
 			case InputVO.INPUT_TYPE.DOWN:
 				touchedSlot = GetHit<BuildSlot> (ray);
@@ -237,14 +237,14 @@ namespace view.components.island
 				break;
 			case InputVO.INPUT_TYPE.DRAG:
 				if (input.onDown && movingMicroBuild != null) {
-					isDraggingMicroBuild = GetHit<MicroBuildSlot> (Camera.main.ScreenPointToRay (input.posititon - input.totalDelta)) == movingMicroBuild;
+					isDraggingMicroBuild = GetHit<MicroBuildSlot> (Camera.main.ScreenPointToRay (input.position - input.totalDelta)) == movingMicroBuild;
 				}
 				if (isDraggingMicroBuild) {
 					DragMicroBuild (ray, input.onUp);
 				} else if (cameraHolder.state == CameraHolder.CAMERA_STATE.RAIL) {
 					Spin (input);
 				} else {
-					cameraHolder.MoveBy (input.posititon - input.delta, input.delta);
+					cameraHolder.MoveBy (input.position - input.delta, input.delta);
 				}
 				break;
 			case InputVO.INPUT_TYPE.ZOOM:
@@ -307,8 +307,8 @@ namespace view.components.island
 				cameraHolder.Brake ();
 			} else {
 				Vector2 center = new Vector2 (Screen.width / 2, Screen.height / 2);
-				Vector2 from = input.posititon - input.delta;
-				bool clockwise = (from.x - center.x) * (input.posititon.y - center.y) - (from.y - center.y) * (input.posititon.x - center.x) > 0;
+				Vector2 from = input.position - input.delta;
+				bool clockwise = (from.x - center.x) * (input.position.y - center.y) - (from.y - center.y) * (input.position.x - center.x) > 0;
 				cameraHolder.MoveAlongRail (input.relativeDelta.magnitude * (clockwise ? -SPIN_FORCE : SPIN_FORCE));
 			}
 		}

@@ -46,7 +46,7 @@ namespace view.components.island
             inputVO.type = model.vo.InputVO.INPUT_TYPE.CLICK;
             // Simulates a click at the brick's screen position so it goes through the island's
             // normal input handling.
-            inputVO.posititon = Camera.main.WorldToScreenPoint(transform.position);
+            inputVO.position = Camera.main.WorldToScreenPoint(transform.position);
             island.HandleInput(inputVO);
         }
     }
