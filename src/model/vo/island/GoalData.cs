@@ -23,8 +23,8 @@ namespace model.vo.island {
 			microbuildRequired = data.AttributeValueOrDefault("micros-required", string.Empty);
 			// Defaults to 1 when absent; a non-numeric value throws FormatException.
 			microbuildsRequiredAmount = int.Parse(data.AttributeValueOrDefault("micros-amount", "1"));
-			repairedRequired = data.AttributeValueAsBoolean("repair-required");
-			if (repairedRequired) {
+			repairRequired = data.AttributeValueAsBoolean("repair-required");
+			if (repairRequired) {
 				type = GoalEnum.GOALTYPE.REPAIR;
 			}
 			if (obstacleId != string.Empty) {
@@ -39,7 +39,7 @@ namespace model.vo.island {
 		}
 
 		/// <summary>
-		/// microbuildsRequiredAmount and repairedRequired are not saved, so after SetState they
+		/// microbuildsRequiredAmount and repairRequired are not saved, so after SetState they
 		/// keep the values from the XML.
 		/// </summary>
 		public GoalState GetState() {
@@ -65,7 +65,7 @@ namespace model.vo.island {
 		public string microbuildRequired { get; set; }
 		public int microbuildsRequiredAmount { get; set; }
 		public string obstacleId { get; set; }
-		public bool repairedRequired { get; set; }
+		public bool repairRequired { get; set; }
 
 		public GoalEnum.GOALTYPE type { get; set; }
 

@@ -323,7 +323,7 @@ namespace model.vo.island {
 			GoalData goal = new GoalData();
 			goal.type = GoalEnum.GOALTYPE.REPAIR;
 			goal.slotId = slot.id;
-			goal.repairedRequired = true;
+			goal.repairRequired = true;
 			AddDynamicMission(goal, rewardMicrobuildId);
 			return true;
 		}

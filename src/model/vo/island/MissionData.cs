@@ -49,7 +49,7 @@ namespace model.vo.island {
 					GoalData g = new GoalData();
 					g.SetState(s);
 					g.microbuildsRequiredAmount = 1;
-					g.repairedRequired = g.type == GoalEnum.GOALTYPE.REPAIR;
+					g.repairRequired = g.type == GoalEnum.GOALTYPE.REPAIR;
 					return g;
 				}).ToArray();
 				rewards = state.rewardStates.Select(s => {
