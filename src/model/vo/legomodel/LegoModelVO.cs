@@ -79,11 +79,11 @@ namespace model.vo.legomodel
 			return bricks [id];
 		}
 
-		public void AddDecoration (string id, Texture2D brick)
+		public void AddDecoration (string id, Texture2D decoration)
 		{
 			// A repeated id is ignored and the first texture kept.
 			if (!decorations.ContainsKey (id)) {
-				decorations.Add (id, brick);
+				decorations.Add (id, decoration);
 			}
 		}
 
