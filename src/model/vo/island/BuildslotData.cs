@@ -16,7 +16,7 @@ namespace model.vo.island {
 
 		private XElement data;
 		private string[] _modelsAllowed;
-        private ModelGameData mgd;
+        private ModelGameData _modelGameData;
         private bool _isLocked;
 
 		public BuildslotData(XElement data) {
@@ -114,8 +114,8 @@ namespace model.vo.island {
 		public Vector3 position { get; set; }
 
 		public ModelGameData modelGameData {
-			get { return mgd; }
-			set { mgd = value; }
+			get { return _modelGameData; }
+			set { _modelGameData = value; }
 		}
 
         public bool isLocked {
@@ -147,8 +147,7 @@ namespace model.vo.island {
 		public void ResetYield(int yieldTime) {
 			lastYieldReset = DateTime.Now;
 			if (isBuildOn) {
-				DateTime now = DateTime.Now;
-				nextYieldTime = now.AddSeconds(yieldTime > 0 ? yieldTime : modelGameData.yieldTime);
+				nextYieldTime = DateTime.Now.AddSeconds(yieldTime > 0 ? yieldTime : modelGameData.yieldTime);
 			} else {
 				nextYieldTime = DateTime.Now;
 			}
