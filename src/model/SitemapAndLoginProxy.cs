@@ -42,7 +42,7 @@ namespace model
 		{
 			// Subscribed before any file is queued, so no completion is missed.
 			ExternalFileLoader.Instance.OnFileLoaded += HandleOnFileLoaded;
-			ExternalFileLoader.Instance.OnQueueEmpty += HandleQueEmpty;
+			ExternalFileLoader.Instance.OnQueueEmpty += HandleQueueEmpty;
 
 			// The editor and web player read only the prepackaged file. Offline, the local copy is
 			// the update candidate. Online, local is the main file, external is the candidate and
@@ -71,7 +71,7 @@ namespace model
 		private void HandleOnFileLoaded(int id, object content) 
 		{
 			// A failed load, or content that is not XML, leaves its document null, and
-			// HandleQueEmpty chooses a source based on that.
+			// HandleQueueEmpty chooses a source based on that.
 			if (content != null) 
 			{ 	// Handle loaded .xml files
 				try
@@ -96,10 +96,10 @@ namespace model
 			}
 		}
 		
-		private void HandleQueEmpty()
+		private void HandleQueueEmpty()
 		{
 			ExternalFileLoader.Instance.OnFileLoaded -= HandleOnFileLoaded;
-			ExternalFileLoader.Instance.OnQueueEmpty -= HandleQueEmpty;
+			ExternalFileLoader.Instance.OnQueueEmpty -= HandleQueueEmpty;
 
 			// Priorities: Use External version if exists, else confirm local has been loaded
 			
@@ -125,12 +125,12 @@ namespace model
 				// The first "version" element of each file is read, and the larger integer
 				// "version" attribute wins. Example: external 5 over local 4 overwrites the local
 				// file and uses the external one.
-				XElement internalSitemap = (from elements in mainSiteMap.Root.Descendants ("version") select elements).First ();
-				XElement externalSitemap = (from elements in externalSiteMap.Root.Descendants ("version") select elements).First ();
+				XElement internalVersion = (from elements in mainSiteMap.Root.Descendants ("version") select elements).First ();
+				XElement externalVersion = (from elements in externalSiteMap.Root.Descendants ("version") select elements).First ();
 
 				
 				// get version and release numbers from Sitemap
-				if (int.Parse (externalSitemap.Attribute ("version").Value) > int.Parse (internalSitemap.Attribute ("version").Value)) 
+				if (int.Parse (externalVersion.Attribute ("version").Value) > int.Parse (internalVersion.Attribute ("version").Value)) 
 				{
 					SaveExternalAsLocal();
 					mainSiteMap = externalSiteMap;
