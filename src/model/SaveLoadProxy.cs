@@ -38,9 +38,9 @@ namespace model
 				gameSettings.SetAttributeValue("legoID","guest");
 			}
 			
-			XElement warldState = new XElement("world");	
-			warldState.Add(WorldStateParser.GetXmlDocument(((WorldProxy)Facade.RetrieveProxy("WorldProxy")).GetWorldState()));		
-			gameSettings.Add(warldState);
+			XElement worldState = new XElement("world");	
+			worldState.Add(WorldStateParser.GetXmlDocument(((WorldProxy)Facade.RetrieveProxy("WorldProxy")).GetWorldState()));		
+			gameSettings.Add(worldState);
 			
 			XElement playerState = new XElement("player");
 			// Stored as one attribute through Separator; LoadGame splits it back with
@@ -104,9 +104,9 @@ namespace model
 			if (CapeEndpointSettings.DEBUG_LOG) {
 				Debug.Log("External Data loaded");
 			}
-			string RemoteSavedGame = CapeLegoID.Instance.latestLoadedData;
+			string remoteSavedGame = CapeLegoID.Instance.latestLoadedData;
 			if (CapeEndpointSettings.DEBUG_LOG) {
-				Debug.Log("Loaded data: " + RemoteSavedGame);
+				Debug.Log("Loaded data: " + remoteSavedGame);
 			}
 			string localSavedGame = LoadLocalGame();
 			
@@ -134,8 +134,8 @@ namespace model
 				// account then passes the empty string to LoadGame, which starts a new game.
 				long remoteSaveTime = 0;
 				int remoteBricksAmount = 0;
-				if (RemoteSavedGame != string.Empty) {
-					XElement remoteGame = XElement.Parse(RemoteSavedGame);
+				if (remoteSavedGame != string.Empty) {
+					XElement remoteGame = XElement.Parse(remoteSavedGame);
 					remoteSaveTime =  long.Parse(remoteGame.AttributeValueOrDefault("savedAt","0"));
 					XElement remoteAchivement = remoteGame.Element("achivements");
 					remoteBricksAmount = int.Parse(remoteAchivement.AttributeValueOrDefault("bricks","0"));
@@ -148,7 +148,7 @@ namespace model
 					if (CapeEndpointSettings.DEBUG_LOG) {
 						Debug.Log("Remote game, saved at: " + remoteSaveTime + ", newer than local game, saved at: " + localSaveTime + " - Loading game from Lego server");
 					}
-					LoadGame(RemoteSavedGame);
+					LoadGame(remoteSavedGame);
 				} else {
 					if (CapeEndpointSettings.DEBUG_LOG) {
 						Debug.Log("Local game, saved at: " + localSaveTime + ", newer than remote game, saved at: " + remoteSaveTime );
@@ -164,14 +164,14 @@ namespace model
 						if (CapeEndpointSettings.DEBUG_LOG) {
 							Debug.Log("legoID mismatch: " + localLegoID + ", loading remote game");
 						}
-						LoadGame(RemoteSavedGame);
+						LoadGame(remoteSavedGame);
 					}
 				}
 			} else {
 				if (CapeEndpointSettings.DEBUG_LOG) {
 					Debug.Log("No localgame present - Loading remote");
 				}
-				LoadGame(RemoteSavedGame);
+				LoadGame(remoteSavedGame);
 			}
 			
 		}
