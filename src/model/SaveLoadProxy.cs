@@ -32,7 +32,7 @@ namespace model
 			gameSettings.SetAttributeValue("savedAt", DateTime.Now.ToFileTime());
 			// The account name is written only when signed in and online; otherwise "guest".
 			// Loading uses this to decide whether a local save may win.
-			if ((bool)CapeLegoID.Instance && CapeLegoID.Instance.Authenticated && Application.internetReachability != NetworkReachability.NotReachable ) {
+			if (CapeLegoID.Instance && CapeLegoID.Instance.Authenticated && Application.internetReachability != NetworkReachability.NotReachable ) {
 				gameSettings.SetAttributeValue("legoID",CapeLegoID.Instance.LogInName);
 			} else {
 				gameSettings.SetAttributeValue("legoID","guest");
@@ -59,7 +59,7 @@ namespace model
 			Debug.Log ("Saving: " + achivementState.ToString());
 			gameSettings.Add(achivementState);
 			
-			if ((bool)CapeLegoID.Instance && CapeLegoID.Instance.Authenticated && Application.internetReachability != NetworkReachability.NotReachable ) {
+			if (CapeLegoID.Instance && CapeLegoID.Instance.Authenticated && Application.internetReachability != NetworkReachability.NotReachable ) {
 				// Both copies receive the same string, so their savedAt values are equal.
 				CapeLegoID.Instance.save(gameSettings.ToString(SaveOptions.DisableFormatting));
 			}
@@ -81,7 +81,7 @@ namespace model
 			Debug.Log ("Load Game");
 			// The remote path only starts CapeLegoID's load. LoadGameExternalDone later reads
 			// latestLoadedData and applies a save.
-			if ((bool)CapeLegoID.Instance && CapeLegoID.Instance.legoIDReady() && 
+			if (CapeLegoID.Instance && CapeLegoID.Instance.legoIDReady() && 
 			    !forceLocal && 
 			    Application.internetReachability != NetworkReachability.NotReachable && 
 			    CapeLegoID.Instance.Authenticated  ) {
@@ -192,7 +192,7 @@ namespace model
 			if (savegame != string.Empty) {
 				XElement gamesettings = XElement.Parse(savegame);
 				 
-				String models = ((XElement)gamesettings.Element("player")).AttributeValueOrDefault("unlocked-models");
+				String models = gamesettings.Element("player").AttributeValueOrDefault("unlocked-models");
 				// An empty unlocked-models attribute keeps the list already held by PlayerProxy.
 				if (models != string.Empty) {
 					((PlayerProxy)Facade.RetrieveProxy("PlayerProxy")).SetAllowedModelIds(Separator.AsList(models));
@@ -205,8 +205,8 @@ namespace model
 				}
 				
 
-				((EconomyProxy)Facade.RetrieveProxy("EconomyProxy")).SetBricks(int.Parse(((XElement)gamesettings.Element("economy")).AttributeValueOrDefault("bricks")));
-				((WorldProxy)Facade.RetrieveProxy("WorldProxy")).SetState (WorldStateParser.GetWorldState((XElement)gamesettings.Element("world")));
+				((EconomyProxy)Facade.RetrieveProxy("EconomyProxy")).SetBricks(int.Parse(gamesettings.Element("economy").AttributeValueOrDefault("bricks")));
+				((WorldProxy)Facade.RetrieveProxy("WorldProxy")).SetState (WorldStateParser.GetWorldState(gamesettings.Element("world")));
 				((AchivementProxy)Facade.RetrieveProxy("AchivementProxy")).ResetState ();
 				((AchivementProxy)Facade.RetrieveProxy("AchivementProxy")).SetState (gamesettings.Element("achivements"));
 
