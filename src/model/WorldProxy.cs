@@ -373,10 +373,10 @@ namespace model
 			var microBuildIds = Facade.RetrieveProxy<LegoModelProxy>().GetAllLegoModelGameData().Values.Where((m) => m.category == ModelEnum.CATEGORY.MICROBUILD).Select((m) => m.id);
 			var notAvailableMicroBuildIds = microBuildIds.Except(Facade.RetrieveProxy<PlayerProxy>().GetUnlockedModelIds());
 			// sometimes give a locked microbuild
-			int nunlocked = microBuildIds.Count() - notAvailableMicroBuildIds.Count();
+			int unlockedCount = microBuildIds.Count() - notAvailableMicroBuildIds.Count();
 			// Example: 10 unlocked microbuilds give 0.7 / 7 = 0.1. Four or fewer give 0.7. An
 			// empty string is returned when the roll fails or nothing is locked.
-			float chanceToGetLocked = 0.7f / Math.Max(1, nunlocked - 3);
+			float chanceToGetLocked = 0.7f / Math.Max(1, unlockedCount - 3);
 			if (UnityEngine.Random.value < chanceToGetLocked && notAvailableMicroBuildIds.Count() > 0)
 			{
 				string addedMicrobuildId = notAvailableMicroBuildIds.RandomElement();
