@@ -355,17 +355,13 @@ namespace model
 			string randomMicrobuildId = unlockedObstacleModelIds.ElementAt(UnityEngine.Random.Range(0, unlockedObstacleModelIds.Count()));
 			
 			// lets attempt to add mission
-			var addednew = currentIsland.AddNewClearActivity(ObstacleEnum.GetObstacleCanClear(randomMicrobuildId), randomMicrobuildId, GetRandomMicrobuildId());
-			
-			return addednew;
+			return currentIsland.AddNewClearActivity(ObstacleEnum.GetObstacleCanClear(randomMicrobuildId), randomMicrobuildId, GetRandomMicrobuildId());
 		}
 		
 		private bool AddNewRepairMission()
 		{
 			// the island handles which buildslots we can use
-			var microbuildId = GetRandomMicrobuildId();
-			var addednew = currentIsland.AddNewRepairMission(microbuildId);
-			return addednew;
+			return currentIsland.AddNewRepairMission(GetRandomMicrobuildId());
 		}
 
 		private string GetRandomMicrobuildId()
@@ -379,8 +375,7 @@ namespace model
 			float chanceToGetLocked = 0.7f / Math.Max(1, unlockedCount - 3);
 			if (UnityEngine.Random.value < chanceToGetLocked && notAvailableMicroBuildIds.Count() > 0)
 			{
-				string addedMicrobuildId = notAvailableMicroBuildIds.RandomElement();
-				return addedMicrobuildId;
+				return notAvailableMicroBuildIds.RandomElement();
 			}
 			return string.Empty;
 		}
