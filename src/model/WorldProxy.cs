@@ -60,7 +60,7 @@ namespace model
 			return allMissions;
 		}
 		
-		public new List<string> GetCurrentModelsRequired()
+		public List<string> GetCurrentModelsRequired()
 		{
 			return currentIsland.GetModelsRequired();
 		}
@@ -432,18 +432,18 @@ namespace model
 			return (allIslands[ islandId ]);
 		}
 		
-		public new List<string> GetAllIslandIds()
+		public List<string> GetAllIslandIds()
 		{
 			return (from d in allIslands
 				select d.Value.id).ToList();
 		}
 		
-		public new List<IslandData> GetAllIslandData()
+		public List<IslandData> GetAllIslandData()
 		{
 			return allIslands.Values.ToList();
 		}
 		
-		public new Dictionary<string, bool> GetIslandUnlockState()
+		public Dictionary<string, bool> GetIslandUnlockState()
 		{
 			return allIslands.ToDictionary(i => i.Key, i => !i.Value.isLocked);
 		}
