@@ -37,16 +37,16 @@ namespace model
 		{
 			modelRessources = ModelResources.Instance;
 			modelRessources.OnModelReady += HandleOnModelReady;
-			LegoModelVO legoModelVO1 = new LegoModelVO("Grass");
+			LegoModelVO grassVO = new LegoModelVO("Grass");
             // Obstacles use the same prefab for both detail levels.
-            legoModelVO1.prebuildModelLow = legoModelVO1.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Grass");
-			modelRessources.AddLegoModelVO(legoModelVO1);
-			LegoModelVO legoModelVO2 = new LegoModelVO("Rubble");
-            legoModelVO2.prebuildModelLow = legoModelVO2.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Rubble");
-			modelRessources.AddLegoModelVO(legoModelVO2);
-			LegoModelVO legoModelVO3 = new LegoModelVO("Rock");
-            legoModelVO3.prebuildModelLow = legoModelVO3.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Rock");
-			modelRessources.AddLegoModelVO(legoModelVO3);
+            grassVO.prebuildModelLow = grassVO.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Grass");
+			modelRessources.AddLegoModelVO(grassVO);
+			LegoModelVO rubbleVO = new LegoModelVO("Rubble");
+            rubbleVO.prebuildModelLow = rubbleVO.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Rubble");
+			modelRessources.AddLegoModelVO(rubbleVO);
+			LegoModelVO rockVO = new LegoModelVO("Rock");
+            rockVO.prebuildModelLow = rockVO.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Rock");
+			modelRessources.AddLegoModelVO(rockVO);
 			this.AddMaterials();
 			this.AddDefaultDecorations();
 			ExternalFileLoader.Instance.OnFileLoaded += this.HandleOnFileLoaded;
@@ -56,9 +56,9 @@ namespace model
 
 		public void SetModelSettings(XElement settings)
 		{
-			XElement[] elementArray = settings.Descendants("model").ToArray();
+			XElement[] modelElements = settings.Descendants("model").ToArray();
 
-			foreach (XElement model in elementArray)
+			foreach (XElement model in modelElements)
 			{
 				var itemId = model.Attribute("id").Value;
 
@@ -92,11 +92,11 @@ namespace model
 			// run once.
 			dynamicMissions = new DynamicMissionData();
 
-			XElement[] mission = settings.Descendants("mission").ToArray();
-			foreach (XElement MissionSettings in mission)
+			XElement[] missions = settings.Descendants("mission").ToArray();
+			foreach (XElement missionSettings in missions)
 			{
-				string id = MissionSettings.Attribute("id").Value;
-				List<string> microbuilds = CommaSeparator.AsStringArray(MissionSettings.AttributeValueOrDefault("microbuilds")).ToList();
+				string id = missionSettings.Attribute("id").Value;
+				List<string> microbuilds = CommaSeparator.AsStringArray(missionSettings.AttributeValueOrDefault("microbuilds")).ToList();
 
 				dynamicMissions.AddMicrobuildMissions(id, microbuilds);
 			}
