@@ -194,10 +194,10 @@ namespace model
 				string id = modelLoadId[loadId];
 				if(brickpackageIds != null && brickpackageIds.Contains( id ))
 				{
-					modelRessources.UnpackageBrickAssetBundle(id, content as AssetBundle);
+					modelRessources.UnpackageBrickAssetBundle(id, bundle);
 					onLoadComplete(id);
 				}else{
-					modelRessources.UnpackageAssetbundle(id,content as AssetBundle);
+					modelRessources.UnpackageAssetbundle(id,bundle);
 				}
 			}
 		}
@@ -285,8 +285,7 @@ namespace model
 			Material[] materials = new Material[objs.Count];
 			for (int i = 0; i < materials.Length; i++) {
 				Material material = (Material)objs[i];
-				string name = material.name;
-				modelRessources.AddMaterial(name, material);
+				modelRessources.AddMaterial(material.name, material);
 			}
 		}
 	}
