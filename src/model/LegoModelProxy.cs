@@ -29,24 +29,24 @@ namespace model
 		private float filesToLoad;
 		private List<string> filesToLoadIds = new List<string>();
 
-		private ModelResources modelRessources;
+		private ModelResources modelResources;
 
 		private DynamicMissionData dynamicMissions;
 
 		public LegoModelProxy() : base(LegoModelProxy.NAME)
 		{
-			modelRessources = ModelResources.Instance;
-			modelRessources.OnModelReady += HandleOnModelReady;
+			modelResources = ModelResources.Instance;
+			modelResources.OnModelReady += HandleOnModelReady;
 			LegoModelVO grassVO = new LegoModelVO("Grass");
             // Obstacles use the same prefab for both detail levels.
             grassVO.prebuildModelLow = grassVO.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Grass");
-			modelRessources.AddLegoModelVO(grassVO);
+			modelResources.AddLegoModelVO(grassVO);
 			LegoModelVO rubbleVO = new LegoModelVO("Rubble");
             rubbleVO.prebuildModelLow = rubbleVO.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Rubble");
-			modelRessources.AddLegoModelVO(rubbleVO);
+			modelResources.AddLegoModelVO(rubbleVO);
 			LegoModelVO rockVO = new LegoModelVO("Rock");
             rockVO.prebuildModelLow = rockVO.prebuildModel = (GameObject)Resources.Load("Prefabs/Obstacles/Obstacle_Rock");
-			modelRessources.AddLegoModelVO(rockVO);
+			modelResources.AddLegoModelVO(rockVO);
 			this.AddMaterials();
 			this.AddDefaultDecorations();
 			ExternalFileLoader.Instance.OnFileLoaded += this.HandleOnFileLoaded;
@@ -78,7 +78,7 @@ namespace model
 				modelVO.baseplateId = model.AttributeValueOrDefault("baseplate-id", modelVO.id);
 				modelVO.vehicleClass = VehicleEnum.ParseVehicleClass(model.AttributeValueOrDefault("vehicle-class"));
 				modelVO.unlockable = model.AttributeValueAsBoolean("unlockable", false);
-				modelRessources.AddModelGameData(itemId, modelVO);
+				modelResources.AddModelGameData(itemId, modelVO);
 
 				if (Config.ALLOW_DEBUGGING && Config.DEBUG_UNLOCK_ALL_MODELS) {					
 					Facade.RetrieveProxy<PlayerProxy>().AwardModel(modelVO.id);
@@ -157,7 +157,7 @@ namespace model
 		/// </summary>
 		public void LoadModel(string id)
 		{
-			if(!modelRessources.HasModel(id))
+			if(!modelResources.HasModel(id))
 			{
 				Debug.Log ("LegoModelProxy load "+id  +" at "+ Path.Combine(Config.streamingAssetsPath,id+".unity3d"));
 				int loadId = ExternalFileLoader.Instance.LoadFile(Path.Combine(Config.streamingAssetsPath,id+".unity3d"));
@@ -169,12 +169,12 @@ namespace model
 			
 		public bool HasModel(string id)
 		{
-			return modelRessources.HasModel(id);
+			return modelResources.HasModel(id);
 		}
 
 		public bool HasModels(string[] ids)
 		{
-			return modelRessources.HasModels(ids);
+			return modelResources.HasModels(ids);
 		}
 
 		private void HandleOnFileLoaded(int loadId, object content)
@@ -194,17 +194,17 @@ namespace model
 				string id = modelLoadId[loadId];
 				if(brickpackageIds != null && brickpackageIds.Contains( id ))
 				{
-					modelRessources.UnpackageBrickAssetBundle(id, bundle);
+					modelResources.UnpackageBrickAssetBundle(id, bundle);
 					onLoadComplete(id);
 				}else{
-					modelRessources.UnpackageAssetbundle(id,bundle);
+					modelResources.UnpackageAssetbundle(id,bundle);
 				}
 			}
 		}
 
 		private void HandleOnModelReady(string id, LegoModelVO model)
 		{
-			SendNotification("onLegoModelLoaded", modelRessources.GetLegoModelVO(id));
+			SendNotification("onLegoModelLoaded", modelResources.GetLegoModelVO(id));
 			onLoadComplete(id);
 		}
 
@@ -212,21 +212,21 @@ namespace model
 		{
 			// Listeners hear about this model before the next load is started.
 			if(OnAssetLoaded != null)
-				OnAssetLoaded(id,modelRessources.GetLegoModelVO(id));
+				OnAssetLoaded(id,modelResources.GetLegoModelVO(id));
 			LoadNextModel();
 		}
 
 		public void RemoveLegoModelVOs(List<string> except)
 		{
-			List<string> removedIds = modelRessources.RemoveLegoModelAssetsExcept(except);
+			List<string> removedIds = modelResources.RemoveLegoModelAssetsExcept(except);
 
 			foreach (string id in removedIds)
-				SendNotification("onLegoModelUnLoaded", modelRessources.GetLegoModelVO(id));			
+				SendNotification("onLegoModelUnLoaded", modelResources.GetLegoModelVO(id));			
 		}
 
 		public Dictionary<string, LegoModelVO> GetAllLegoModelVOs()
 		{
-			return modelRessources.GetAllLegoModelVOs();
+			return modelResources.GetAllLegoModelVOs();
 		}
 
 		public List<LegoModelVO> GetLegoModelVOs(string[] ids)
@@ -241,39 +241,39 @@ namespace model
 
 		public LegoModelVO GetLegoModelVO(string id)
 		{
-			return modelRessources.GetLegoModelVO(id);
+			return modelResources.GetLegoModelVO(id);
 		}
 
 		public List<ModelGameData> GetLegoModelGameDatas(List<string> ids)
 		{
-			return ids.Select(id=>modelRessources.GetModelGameData(id)).ToList();
+			return ids.Select(id=>modelResources.GetModelGameData(id)).ToList();
 		}
 
 		public Dictionary<string, ModelGameData> GetAllLegoModelGameData() {
-			return modelRessources.GetAllModelGameData();
+			return modelResources.GetAllModelGameData();
 		}
 
 		public List<ModelGameData> GetLegoModelGameDataCategory(ModelEnum.CATEGORY category) {
-			return modelRessources.GetAllModelGameData().Where(v=>v.Value.category == category).Select(v=>v.Value).ToList();
+			return modelResources.GetAllModelGameData().Where(v=>v.Value.category == category).Select(v=>v.Value).ToList();
 		}
 
 		public List<ModelGameData> GetLegoModelGameDataBuildslotCategory(BuildslotEnum.CATEGORY category) {
-			return modelRessources.GetAllModelGameData().Where(v=>v.Value.buildslotCategory == category).Select(v=>v.Value).ToList();
+			return modelResources.GetAllModelGameData().Where(v=>v.Value.buildslotCategory == category).Select(v=>v.Value).ToList();
 		}
 
 		public ModelGameData GetLegoModelGameData(string id)
 		{
-			return modelRessources.GetModelGameData(id);
+			return modelResources.GetModelGameData(id);
 		}
 			
 		public List<ModelGameData> GetAutoGive(string modelId)
 		{
-			return modelRessources.GetAutoGive(modelId);
+			return modelResources.GetAutoGive(modelId);
 		}
 
 		private void AddDefaultDecorations() {
-			modelRessources.AddDecoration("603159", (Texture2D)Resources.Load("Decorations/decoration_603159"));
-			modelRessources.AddDecoration("groundshadow", (Texture2D)Resources.Load("Decorations/groundshadow"));
+			modelResources.AddDecoration("603159", (Texture2D)Resources.Load("Decorations/decoration_603159"));
+			modelResources.AddDecoration("groundshadow", (Texture2D)Resources.Load("Decorations/groundshadow"));
 		}
 
 		private void AddMaterials()
@@ -285,7 +285,7 @@ namespace model
 			Material[] materials = new Material[objs.Count];
 			for (int i = 0; i < materials.Length; i++) {
 				Material material = (Material)objs[i];
-				modelRessources.AddMaterial(material.name, material);
+				modelResources.AddMaterial(material.name, material);
 			}
 		}
 	}
