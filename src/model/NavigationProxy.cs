@@ -61,10 +61,9 @@ namespace model
 			// Example: empty scene done, next scene at 0.5, models at 0, one of two sounds loaded
 			// gives 0.05 + 0.1 + 0 + 0.075 = 0.225. Models count as 0 until the LegoModelProxy has
 			// been retrieved.
-			float p =  progressLoadEmptyScene * 0.05f + progressLoadNextScene * 0.2f + 
+			return progressLoadEmptyScene * 0.05f + progressLoadNextScene * 0.2f + 
 				(sceneModelsLoaded ? 1.0f : (legoModelProxy == null ? 0.0f : legoModelProxy.GetLoadProgress())) * 0.6f + 
 				progressLoadSounds * 0.15f;
-			return p;
 		}
 		
 		public void SetNavigationData(XDocument sitemap)
@@ -190,8 +189,7 @@ namespace model
 			// are looked up.
 			if (Config.START_ISLAND != null)
 			{
-				WorldProxy wp = Facade.RetrieveProxy<WorldProxy>();
-				wp.SetCurrentIsland(Config.START_ISLAND);
+				Facade.RetrieveProxy<WorldProxy>().SetCurrentIsland(Config.START_ISLAND);
 			}
 
 			SendNotification("onSceneChanged");
@@ -364,23 +362,23 @@ namespace model
 		{
 			// Matches "scene" elements at any depth. SetNavigationData must have been called
 			// first.
-			IEnumerable<XElement> node = from elements in nav.Root.Descendants("scene")
+			IEnumerable<XElement> nodes = from elements in nav.Root.Descendants("scene")
 											where (string)elements.Attribute("id") == id
 											select elements;
 			// An unknown id logs an error, sends "alert" and returns null. Duplicate ids return
 			// the first in document order.
-			if (node.Count() == 0)
+			if (nodes.Count() == 0)
 			{
 				Debug.LogError("NavigationProxy >> No element found in tree with id: " + id);
 				SendNotification("alert", new AlertVO("NavigationProxy >> No element found in tree with id: " + id));
 				return null;
 			}
-			else if (node.Count() > 1)
+			else if (nodes.Count() > 1)
 			{
 				Debug.LogWarning("NavigationProxy >> Multiple elements found in tree with id: " + id + ", returning the first occurance");
 			}
 			
-			return node.First();
+			return nodes.First();
 		}
 	}
 }
