@@ -86,18 +86,18 @@ namespace model
 
             ++modelCategoryBuildCount[data.category];
 
-            foreach (int i in modelCategoryBuildCountAchivements)
-                if (modelCategoryBuildCount[data.category] == i)
-                    SendNotification("achivement", new AchivementVO(AchivementEnum.ACHIVEMENT_CATEGORY.NUM_MODEL_CATEGORY_BUILD) { id = data.id, modelCategory = data.category, count = i });
+            foreach (int threshold in modelCategoryBuildCountAchivements)
+                if (modelCategoryBuildCount[data.category] == threshold)
+                    SendNotification("achivement", new AchivementVO(AchivementEnum.ACHIVEMENT_CATEGORY.NUM_MODEL_CATEGORY_BUILD) { id = data.id, modelCategory = data.category, count = threshold });
         }
 
         public void AddBricksCollected(int amount)
         {
             // Threshold check must run before the total is updated: it looks for thresholds
             // crossed by this amount, e.g. total 450 plus 600 fires 500 and 1000 in one call.
-            foreach (int i in totalBricksCollectedAchivements)
-                if (totalBricksCollected < i && i <= (totalBricksCollected + amount))
-                    SendNotification("achivement", new AchivementVO(AchivementEnum.ACHIVEMENT_CATEGORY.BRICKS_COLLECTED){ count = i });
+            foreach (int threshold in totalBricksCollectedAchivements)
+                if (totalBricksCollected < threshold && threshold <= (totalBricksCollected + amount))
+                    SendNotification("achivement", new AchivementVO(AchivementEnum.ACHIVEMENT_CATEGORY.BRICKS_COLLECTED){ count = threshold });
 
             totalBricksCollected += amount;
         }
