@@ -108,8 +108,8 @@ namespace model.parsers
                 XElement elemIsland = new XElement (island);
                 root.Add (elemIsland);
 
-                elemIsland.SetAttributeValue ("i",   islandState.id);
-                elemIsland.SetAttributeValue ("l",   islandState.isLocked);
+                elemIsland.SetAttributeValue (id,   islandState.id);
+                elemIsland.SetAttributeValue (locked,   islandState.isLocked);
                 // The last visit is stored as raw ticks, which drops the DateTimeKind. The loader
                 // rebuilds it from ticks alone.
                 elemIsland.SetAttributeValue (lastVisit, islandState.lastVisit.Ticks);
@@ -119,8 +119,8 @@ namespace model.parsers
                 XElement elemMissions = new XElement (missions);
                 elemIsland.Add (elemMissions);
                 foreach (MissionState missionState in islandState.missionStates) {
-                    XElement elemMission = new XElement ("m");
-                    elemMission.SetAttributeValue ("i", missionState.id);
+                    XElement elemMission = new XElement (mission);
+                    elemMission.SetAttributeValue (id, missionState.id);
                     elemMission.SetAttributeValue (isCompleted, missionState.isCompleted);
                     elemMission.SetAttributeValue (isDynamic, missionState.isDynamic);
 
@@ -165,7 +165,7 @@ namespace model.parsers
                 elemIsland.Add(elemBuildslots);
                 foreach (BuildslotState buildslotState in islandState.buildSlotStates ) {
                     XElement elemBuildslot = new XElement(buildslot);
-                    elemBuildslot.SetAttributeValue("i", buildslotState.id);
+                    elemBuildslot.SetAttributeValue(id, buildslotState.id);
                     elemBuildslot.SetAttributeValue(brokenModules, buildslotState.brokenModules);
                     elemBuildslot.SetAttributeValue(isLocked, buildslotState.isLocked);
                     elemBuildslot.SetAttributeValue(wasLocked, buildslotState.wasLocked);
@@ -189,7 +189,7 @@ namespace model.parsers
                 elemIsland.Add(elemObstacles);
                 foreach (ObstacleState obstacleState in islandState.obstacleStates) {
                     XElement elemObstacle = new XElement(obstacle);
-                    elemObstacle.SetAttributeValue("i", obstacleState.id);
+                    elemObstacle.SetAttributeValue(id, obstacleState.id);
                     elemObstacle.SetAttributeValue(isCleared, obstacleState.isCleared);
                     elemObstacle.SetAttributeValue(isLocked, obstacleState.isLocked);
                     elemObstacle.SetAttributeValue(isDynamic, obstacleState.isDynamic);
@@ -204,7 +204,7 @@ namespace model.parsers
                 elemIsland.Add(elemDecorations);
                 foreach (DecorationState decorationState in islandState.decorationStates) {
                     XElement elemDecoration = new XElement(decoration);
-                    elemDecoration.SetAttributeValue("i", decorationState.id);
+                    elemDecoration.SetAttributeValue(id, decorationState.id);
                     elemDecoration.SetAttributeValue(isLocked, decorationState.isLocked);
                     elemDecorations.Add(elemDecoration);
                 }
@@ -214,7 +214,7 @@ namespace model.parsers
                 elemIsland.Add(elemExits);
                 foreach (ExitState exitState in islandState.exitStates) {
                     XElement elemExit = new XElement(exit);
-                    elemExit.SetAttributeValue("i", exitState.id);
+                    elemExit.SetAttributeValue(id, exitState.id);
                     elemExit.SetAttributeValue(isLocked, exitState.isLocked);
                     elemExits.Add(elemExit);
                 }
@@ -224,7 +224,7 @@ namespace model.parsers
                 elemIsland.Add(elemMicrobuilds);
                 foreach (MicrobuildState microbuildState in islandState.microBuildStates) {
                     XElement elemMicrobuild = new XElement(microbuild);
-                    elemMicrobuild.SetAttributeValue("i", microbuildState.id);
+                    elemMicrobuild.SetAttributeValue(id, microbuildState.id);
                     // A null list of connected slots is written as an empty string, so the
                     // attribute is always present.
                     elemMicrobuild.SetAttributeValue(connectedBuildSlotIds, (microbuildState.connectedBuildSlotIds != null ? Separator.Separate(microbuildState.connectedBuildSlotIds) : string.Empty));
@@ -255,7 +255,7 @@ namespace model.parsers
                 IslandState islandState = new IslandState ();
                 worldState.islandStates.Add (islandState);
                 
-                islandState.id         = elemIsland.AttributeValueOrDefault ("i");
+                islandState.id         = elemIsland.AttributeValueOrDefault (id);
                 islandState.isLocked   = elemIsland.AttributeValueAsBoolean (locked, true);
                 // There is no default here, so a missing "lv" attribute makes long.Parse fail.
                 // Every island written by GetXmlDocument has one.
@@ -267,10 +267,10 @@ namespace model.parsers
                 // Descendants searches the whole subtree, so each list below relies on its element
                 // name being unique within an island. Build slots use "b", the same name as the
                 // reward brick attribute, but attributes are not matched.
-                foreach (XElement elemMission in elemIsland.Descendants("m")) {
+                foreach (XElement elemMission in elemIsland.Descendants(mission)) {
                     MissionState missionState = new MissionState();
                     
-                    missionState.id =           elemMission.AttributeValueOrDefault("i");
+                    missionState.id =           elemMission.AttributeValueOrDefault(id);
                     missionState.isCompleted =  elemMission.AttributeValueAsBoolean(isCompleted);
                     missionState.isDynamic =    elemMission.AttributeValueAsBoolean (isDynamic);
 
@@ -306,7 +306,7 @@ namespace model.parsers
                 islandState.buildSlotStates = new System.Collections.Generic.List<BuildslotState>();
                 foreach (XElement elemBuildslot in elemIsland.Descendants(buildslot)) {
                     BuildslotState buildslotState = new BuildslotState();
-                    buildslotState.id = elemBuildslot.AttributeValueOrDefault("i");
+                    buildslotState.id = elemBuildslot.AttributeValueOrDefault(id);
                     buildslotState.brokenModules = int.Parse (elemBuildslot.AttributeValueOrDefault(brokenModules, "0"));
                     buildslotState.isLocked = elemBuildslot.AttributeValueAsBoolean(isLocked);
                     // When "wl" is absent, wasLocked takes the current isLocked value.
@@ -330,7 +330,7 @@ namespace model.parsers
                 islandState.obstacleStates = new System.Collections.Generic.List<ObstacleState>();
                 foreach (XElement elemObstacle in elemIsland.Descendants(obstacle)) {
                     ObstacleState obstacleState = new ObstacleState();
-                    obstacleState.id = elemObstacle.AttributeValueOrDefault("i");
+                    obstacleState.id = elemObstacle.AttributeValueOrDefault(id);
                     obstacleState.isCleared = elemObstacle.AttributeValueAsBoolean(isCleared);
                     obstacleState.isLocked = elemObstacle.AttributeValueAsBoolean(isLocked);
                     obstacleState.isDynamic = elemObstacle.AttributeValueAsBoolean(isDynamic);
@@ -344,7 +344,7 @@ namespace model.parsers
                 islandState.decorationStates = new System.Collections.Generic.List<DecorationState>();
                 foreach (XElement elemDecoration in elemIsland.Descendants(decoration)) {
                     DecorationState decorationState = new DecorationState();
-                    decorationState.id = elemDecoration.AttributeValueOrDefault("i");
+                    decorationState.id = elemDecoration.AttributeValueOrDefault(id);
                     decorationState.isLocked = elemDecoration.AttributeValueAsBoolean(isLocked);
                     islandState.decorationStates.Add(decorationState);
                 }
@@ -353,7 +353,7 @@ namespace model.parsers
                 islandState.exitStates = new System.Collections.Generic.List<ExitState>();
                 foreach (XElement elemExit in elemIsland.Descendants(exit)) {
                     ExitState exitState = new ExitState();
-                    exitState.id = elemExit.AttributeValueOrDefault("i");
+                    exitState.id = elemExit.AttributeValueOrDefault(id);
                     exitState.isLocked = elemExit.AttributeValueAsBoolean(isLocked);
                     islandState.exitStates.Add(exitState);
                 }
@@ -364,7 +364,7 @@ namespace model.parsers
                 foreach (XElement elemMicrobuild in elemIsland.Descendants(microbuild)) {
                     MicrobuildState microbuildState = new MicrobuildState();
 
-                    microbuildState.id = elemMicrobuild.AttributeValueOrDefault("i");
+                    microbuildState.id = elemMicrobuild.AttributeValueOrDefault(id);
                     microbuildState.connectedBuildSlotIds = elemMicrobuild.AttributeValueOrDefault(connectedBuildSlotIds).AsList();
                     microbuildState.modelId = elemMicrobuild.AttributeValueOrDefault(WorldStateParser.modelId);
                     // Older or partial entries default to the origin and to an all-zero
