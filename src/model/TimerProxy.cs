@@ -14,9 +14,9 @@ namespace model
 		/// </summary>
 		public TimerProxy() : base(NAME)
 		{
-			GameObject tg = new GameObject();
-			tg.name = "_RepeatTimerGameObject";
-			repeatTimer = tg.AddComponent<RepeatTimerGameObject>();
+			GameObject timerGameObject = new GameObject();
+			timerGameObject.name = "_RepeatTimerGameObject";
+			repeatTimer = timerGameObject.AddComponent<RepeatTimerGameObject>();
 			repeatTimer.OnInterval += onTimer;
 		}
 		public void StartTimer()
