@@ -32,15 +32,15 @@ namespace model
 			gameSettings.SetAttributeValue("savedAt", DateTime.Now.ToFileTime());
 			// The account name is written only when signed in and online; otherwise "guest".
 			// Loading uses this to decide whether a local save may win.
-			if ((bool)CapeLegoID.Instance && CapeLegoID.Instance.Authenticated && Application.internetReachability != NetworkReachability.NotReachable ) {
+			if (CapeLegoID.Instance && CapeLegoID.Instance.Authenticated && Application.internetReachability != NetworkReachability.NotReachable ) {
 				gameSettings.SetAttributeValue("legoID",CapeLegoID.Instance.LogInName);
 			} else {
 				gameSettings.SetAttributeValue("legoID","guest");
 			}
 			
-			XElement warldState = new XElement("world");	
-			warldState.Add(WorldStateParser.GetXmlDocument(((WorldProxy)Facade.RetrieveProxy("WorldProxy")).GetWorldState()));		
-			gameSettings.Add(warldState);
+			XElement worldState = new XElement("world");	
+			worldState.Add(WorldStateParser.GetXmlDocument(((WorldProxy)Facade.RetrieveProxy("WorldProxy")).GetWorldState()));		
+			gameSettings.Add(worldState);
 			
 			XElement playerState = new XElement("player");
 			// Stored as one attribute through Separator; LoadGame splits it back with
@@ -59,7 +59,7 @@ namespace model
 			Debug.Log ("Saving: " + achivementState.ToString());
 			gameSettings.Add(achivementState);
 			
-			if ((bool)CapeLegoID.Instance && CapeLegoID.Instance.Authenticated && Application.internetReachability != NetworkReachability.NotReachable ) {
+			if (CapeLegoID.Instance && CapeLegoID.Instance.Authenticated && Application.internetReachability != NetworkReachability.NotReachable ) {
 				// Both copies receive the same string, so their savedAt values are equal.
 				CapeLegoID.Instance.save(gameSettings.ToString(SaveOptions.DisableFormatting));
 			}
@@ -81,7 +81,7 @@ namespace model
 			Debug.Log ("Load Game");
 			// The remote path only starts CapeLegoID's load. LoadGameExternalDone later reads
 			// latestLoadedData and applies a save.
-			if ((bool)CapeLegoID.Instance && CapeLegoID.Instance.legoIDReady() && 
+			if (CapeLegoID.Instance && CapeLegoID.Instance.legoIDReady() && 
 			    !forceLocal && 
 			    Application.internetReachability != NetworkReachability.NotReachable && 
 			    CapeLegoID.Instance.Authenticated  ) {
@@ -104,9 +104,9 @@ namespace model
 			if (CapeEndpointSettings.DEBUG_LOG) {
 				Debug.Log("External Data loaded");
 			}
-			string RemoteSavedGame = CapeLegoID.Instance.latestLoadedData;
+			string remoteSavedGame = CapeLegoID.Instance.latestLoadedData;
 			if (CapeEndpointSettings.DEBUG_LOG) {
-				Debug.Log("Loaded data: " + RemoteSavedGame);
+				Debug.Log("Loaded data: " + remoteSavedGame);
 			}
 			string localSavedGame = LoadLocalGame();
 			
@@ -134,8 +134,8 @@ namespace model
 				// account then passes the empty string to LoadGame, which starts a new game.
 				long remoteSaveTime = 0;
 				int remoteBricksAmount = 0;
-				if (RemoteSavedGame != string.Empty) {
-					XElement remoteGame = XElement.Parse(RemoteSavedGame);
+				if (remoteSavedGame != string.Empty) {
+					XElement remoteGame = XElement.Parse(remoteSavedGame);
 					remoteSaveTime =  long.Parse(remoteGame.AttributeValueOrDefault("savedAt","0"));
 					XElement remoteAchivement = remoteGame.Element("achivements");
 					remoteBricksAmount = int.Parse(remoteAchivement.AttributeValueOrDefault("bricks","0"));
@@ -148,7 +148,7 @@ namespace model
 					if (CapeEndpointSettings.DEBUG_LOG) {
 						Debug.Log("Remote game, saved at: " + remoteSaveTime + ", newer than local game, saved at: " + localSaveTime + " - Loading game from Lego server");
 					}
-					LoadGame(RemoteSavedGame);
+					LoadGame(remoteSavedGame);
 				} else {
 					if (CapeEndpointSettings.DEBUG_LOG) {
 						Debug.Log("Local game, saved at: " + localSaveTime + ", newer than remote game, saved at: " + remoteSaveTime );
@@ -164,14 +164,14 @@ namespace model
 						if (CapeEndpointSettings.DEBUG_LOG) {
 							Debug.Log("legoID mismatch: " + localLegoID + ", loading remote game");
 						}
-						LoadGame(RemoteSavedGame);
+						LoadGame(remoteSavedGame);
 					}
 				}
 			} else {
 				if (CapeEndpointSettings.DEBUG_LOG) {
 					Debug.Log("No localgame present - Loading remote");
 				}
-				LoadGame(RemoteSavedGame);
+				LoadGame(remoteSavedGame);
 			}
 			
 		}
@@ -192,7 +192,7 @@ namespace model
 			if (savegame != string.Empty) {
 				XElement gamesettings = XElement.Parse(savegame);
 				 
-				String models = ((XElement)gamesettings.Element("player")).AttributeValueOrDefault("unlocked-models");
+				String models = gamesettings.Element("player").AttributeValueOrDefault("unlocked-models");
 				// An empty unlocked-models attribute keeps the list already held by PlayerProxy.
 				if (models != string.Empty) {
 					((PlayerProxy)Facade.RetrieveProxy("PlayerProxy")).SetAllowedModelIds(Separator.AsList(models));
@@ -205,8 +205,8 @@ namespace model
 				}
 				
 
-				((EconomyProxy)Facade.RetrieveProxy("EconomyProxy")).SetBricks(int.Parse(((XElement)gamesettings.Element("economy")).AttributeValueOrDefault("bricks")));
-				((WorldProxy)Facade.RetrieveProxy("WorldProxy")).SetState (WorldStateParser.GetWorldState((XElement)gamesettings.Element("world")));
+				((EconomyProxy)Facade.RetrieveProxy("EconomyProxy")).SetBricks(int.Parse(gamesettings.Element("economy").AttributeValueOrDefault("bricks")));
+				((WorldProxy)Facade.RetrieveProxy("WorldProxy")).SetState (WorldStateParser.GetWorldState(gamesettings.Element("world")));
 				((AchivementProxy)Facade.RetrieveProxy("AchivementProxy")).ResetState ();
 				((AchivementProxy)Facade.RetrieveProxy("AchivementProxy")).SetState (gamesettings.Element("achivements"));
 

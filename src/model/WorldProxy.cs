@@ -60,7 +60,7 @@ namespace model
 			return allMissions;
 		}
 		
-		public new List<string> GetCurrentModelsRequired()
+		public List<string> GetCurrentModelsRequired()
 		{
 			return currentIsland.GetModelsRequired();
 		}
@@ -355,17 +355,13 @@ namespace model
 			string randomMicrobuildId = unlockedObstacleModelIds.ElementAt(UnityEngine.Random.Range(0, unlockedObstacleModelIds.Count()));
 			
 			// lets attempt to add mission
-			var addednew = currentIsland.AddNewClearActivity(ObstacleEnum.GetObstacleCanClear(randomMicrobuildId), randomMicrobuildId, GetRandomMicrobuildId());
-			
-			return addednew;
+			return currentIsland.AddNewClearActivity(ObstacleEnum.GetObstacleCanClear(randomMicrobuildId), randomMicrobuildId, GetRandomMicrobuildId());
 		}
 		
 		private bool AddNewRepairMission()
 		{
 			// the island handles which buildslots we can use
-			var microbuildId = GetRandomMicrobuildId();
-			var addednew = currentIsland.AddNewRepairMission(microbuildId);
-			return addednew;
+			return currentIsland.AddNewRepairMission(GetRandomMicrobuildId());
 		}
 
 		private string GetRandomMicrobuildId()
@@ -373,14 +369,13 @@ namespace model
 			var microBuildIds = Facade.RetrieveProxy<LegoModelProxy>().GetAllLegoModelGameData().Values.Where((m) => m.category == ModelEnum.CATEGORY.MICROBUILD).Select((m) => m.id);
 			var notAvailableMicroBuildIds = microBuildIds.Except(Facade.RetrieveProxy<PlayerProxy>().GetUnlockedModelIds());
 			// sometimes give a locked microbuild
-			int nunlocked = microBuildIds.Count() - notAvailableMicroBuildIds.Count();
+			int unlockedCount = microBuildIds.Count() - notAvailableMicroBuildIds.Count();
 			// Example: 10 unlocked microbuilds give 0.7 / 7 = 0.1. Four or fewer give 0.7. An
 			// empty string is returned when the roll fails or nothing is locked.
-			float chanceToGetLocked = 0.7f / Math.Max(1, nunlocked - 3);
+			float chanceToGetLocked = 0.7f / Math.Max(1, unlockedCount - 3);
 			if (UnityEngine.Random.value < chanceToGetLocked && notAvailableMicroBuildIds.Count() > 0)
 			{
-				string addedMicrobuildId = notAvailableMicroBuildIds.RandomElement();
-				return addedMicrobuildId;
+				return notAvailableMicroBuildIds.RandomElement();
 			}
 			return string.Empty;
 		}
@@ -437,18 +432,18 @@ namespace model
 			return (allIslands[ islandId ]);
 		}
 		
-		public new List<string> GetAllIslandIds()
+		public List<string> GetAllIslandIds()
 		{
 			return (from d in allIslands
 				select d.Value.id).ToList();
 		}
 		
-		public new List<IslandData> GetAllIslandData()
+		public List<IslandData> GetAllIslandData()
 		{
 			return allIslands.Values.ToList();
 		}
 		
-		public new Dictionary<string, bool> GetIslandUnlockState()
+		public Dictionary<string, bool> GetIslandUnlockState()
 		{
 			return allIslands.ToDictionary(i => i.Key, i => !i.Value.isLocked);
 		}
